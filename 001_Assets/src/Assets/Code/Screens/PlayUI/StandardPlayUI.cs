@@ -1,0 +1,101 @@
+using System;
+using Assets.Code.Maps;
+using Code.Posts;
+using Com.Ootii.Cameras;
+using UnityEngine.Events;
+using Assets.Code.Cats;
+using Assets.Code.Cats.Catbots;
+using Assets.Code.ControlPanel;
+using Assets.Code.ControlPanel.Drawing;
+using Assets.Code.Game.Analytics;
+using Assets.Code.Game.Tutorials;
+using Assets.Code.Game.Util;
+using Assets.Code.Misc;
+using Assets.Code.Modding;
+using Assets.Code.Needs;
+using Assets.Code.Screens.PlayUI;
+using Assets.Code.Sound;
+using Assets.Code.Util;
+using Cars;
+using Cars.Interfaces;
+using Code.Buttons;
+using Code.Car;
+using Code.Common;
+using Code.Fuel;
+using Code.Parts;
+using Code.Parts.Configurable;
+using Code.Playroom;
+using Code.Playroom.Widgets;
+using Code.Playroom.Widgets.Tools;
+using Code.Screens.PlayUI.Rewards;
+using Code.Ui.Elements;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
+using Common.Audio;
+using Common.Query;
+using Data.Vault;
+using FullInspector;
+using GameAnalyticsSDK;
+using GreedyGame.Commons.Model.Gafor;
+using log4net;
+using Playroom;
+using Playroom.Model;
+using Playroom.Model.Swipe;
+using Rackspace.Collections.Immutable;
+using RSG;
+using TypeSafe;
+using UI.Cameras_and_Post_Boost;
+using UI.Results;
+using UIWidgets;
+using UnityEngine;
+using Vectrosity;
+using Car = Assets.Code.Maps.Car;
+using Random = System.Random;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Components.ui;
+using com.beltelor.LORVARELLib.Reactive;
+
+
+namespace Assets.Code.Screens.PlayUI {
+  public class StandardPlayUI : PlayUI {
+    [SerializeField]
+    private Transform uIPosition;
+    public UIDownUp goButton;
+
+    [SerializeField]
+    private int bannerOffsetY = 75;
+
+    /// <summary>
+    /// Forward is true if the on-screen button, gamepad button 0, Up arrow, Space or the base input
+    /// says so; back and tilt pass through unchanged.
+    /// </summary>
+    public override PlayScreen.CarInput fixedUpdateControls() {
+      var orig = base.fixedUpdateControls();
+      var goButton = this.goButton.isDown;
+      goButton |= Input.GetKey(KeyCode.JoystickButton0);
+      goButton |= Input.GetKey(KeyCode.UpArrow);
+      goButton |= Input.GetKey(KeyCode.Space);
+      return new PlayScreen.CarInput(goButton || orig.forward, orig.back, orig.tilt);
+    }
+
+    /// <summary>
+    /// Any exception from base init or the subscription is only logged as a warning. If base init
+    /// throws, the banner subscription is never made.
+    /// </summary>
+    public void init(WorldBinding selectedWorld, IRxVal<bool> moveGUIUp) {
+      foreach (var e in F.doTry(() => {
+        base.init(selectedWorld);
+        // Lasts while this gameObject is alive. A shown banner puts the UI at y = bannerOffsetY
+        // (75 by default), otherwise 0; x and z are always reset to 0.
+        moveGUIUp.subscribeWhileAlive(
+          gameObject,
+          (b) => uIPosition.localPosition = new Vector3(0, b ? bannerOffsetY : 0)
+        );
+      }).exception) {
+        if (Log.d.isWarn()) Log.d.warn(e.Message);
+      }
+    }
+  }
+}
