@@ -1,6 +1,6 @@
 using Assets.Code.Utils;
-using com.beltelor.CalroRa.Extensions;
-using com.beltelor.CalroRa.Functional;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using JetBrains.Annotations;
 using UnityEngine;
 

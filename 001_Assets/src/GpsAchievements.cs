@@ -1,11 +1,11 @@
-using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Data;
-using com.beltelor.CalroRa.Extensions;
-using com.beltelor.CalroRa.Functional;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.u3d_gps_bridge;
 using JetBrains.Annotations;
 using UnityEngine;
-using static com.beltelor.CalroRa.Logger.Log;
+using static com.beltelor.LORVARELLib.Logger.Log;
 
 ///
 /// Goolge/IOS games services client wrapper.

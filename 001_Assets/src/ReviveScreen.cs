@@ -3,12 +3,12 @@ using System.Linq;
 using Assets.Code.Models;
 using Assets.Code.Screens.Events;
 using DG.Tweening;
-using com.beltelor.CalroRa.Components;
-using com.beltelor.CalroRa.Components.Interfaces;
-using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Extensions;
-using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Reactive;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 using UnityEngine.UI;
 

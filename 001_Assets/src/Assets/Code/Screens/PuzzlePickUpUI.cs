@@ -1,7 +1,7 @@
-using com.beltelor.CalroRa.Components.Interfaces;
-using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Extensions;
-using com.beltelor.CalroRa.Functional;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
