@@ -14,6 +14,7 @@ public static class Parts {
     public static bool applovin { get; } = true;
     public static bool appnext { get; } = true;
     public static bool appodeal { get; } = false;
+    public static bool beltarix { get; } = true;
     public static bool chartboost { get; } = true;
     public static bool cuebiq { get; } = true;
     public static bool epom { get; } = true;

@@ -1,9 +1,7 @@
 using System;
 using AdvancedInspector;
-using Assets.Code.Math;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Components.Interfaces;
-using com.beltelor.LORVARELLib.Components.Path;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.unity_serialization;

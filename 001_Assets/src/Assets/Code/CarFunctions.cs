@@ -1,5 +1,4 @@
 using Assets.Code.Screens;
-using com.beltelor.LORVARELLib.Components.Animate;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Code.ApiScripts;
-using Assets.Code.ApiScripts.Server_recieved_data;
 using Assets.Code.Screens;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Utils;

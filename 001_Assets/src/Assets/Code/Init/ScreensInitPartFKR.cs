@@ -16,7 +16,6 @@ using com.beltelor.LORVARELGame.Init;
 using com.beltelor.LORVARELGame.beltarix;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Debug;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;

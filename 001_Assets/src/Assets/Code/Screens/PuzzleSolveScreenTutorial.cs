@@ -1,6 +1,5 @@
 using Assets.Code.Modules.Puzzle;
 using DG.Tweening;
-using DG.Tweening.Plugins;
 using UnityEngine;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Components;

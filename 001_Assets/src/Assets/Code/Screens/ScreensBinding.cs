@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Code.Endless;
-using Rackspace.Collections.Immutable;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using Assets.Code.UI;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Components;
 using DG.Tweening;
 using Assets.Code.Screens.Events;
 

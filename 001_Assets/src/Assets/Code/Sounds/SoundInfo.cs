@@ -5,7 +5,6 @@ using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
-using utility.logger;
 using static UnityEngine.Application;
 using static UnityEngine.Object;
 using static UnityEngine.Random;

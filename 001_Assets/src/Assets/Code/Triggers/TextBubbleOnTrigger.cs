@@ -9,7 +9,6 @@ using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;
-using utility.logger;
 using static com.beltelor.LORVARELLib.Concurrent.ASync;
 using static com.beltelor.LORVARELLib.Functional.F;
 

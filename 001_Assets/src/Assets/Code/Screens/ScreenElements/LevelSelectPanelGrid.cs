@@ -6,7 +6,6 @@ using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using ItemUnlockScreen = Assets.Code.Screens.Unlock.ItemUnlockScreen;
 using Unit = com.beltelor.LORVARELLib.Functional.Unit;

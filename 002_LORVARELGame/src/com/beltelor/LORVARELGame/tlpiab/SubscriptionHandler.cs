@@ -1,5 +1,5 @@
 using com.beltelor.LORVARELGame.Purchases;
-using com.beltelor.LORVARELGame.Purchases.IAP;
+using static com.beltelor.LORVARELGame.Purchases.IAP;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 
@@ -20,7 +20,7 @@ namespace com.beltelor.LORVARELGame.tlpiab
       // Checks the running platform, not the build target, so the Unity editor gets None.
       if (
         UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android &&
-        GeneratedBuildInfo.iapStore.exists(Store.GOOGLE_PLAY)
+        GeneratedBuildInfo.iapStore.exists(Store.GooglePlay)
       ) {
         factory = new Factory((iab, iap) => new SubscriptionHandlerAndroid(iab, iap)).some();
       } else {

@@ -1,0 +1,9 @@
+// Stand-in for the GreedyGame SDK (GreedyGame.Runtime.GreedyGameAgent): the SDK's one agent,
+// through which the game would get in-game ad textures. The stand-in has no ad campaign.
+namespace GreedyGame.Runtime {
+  public class GreedyGameAgent {
+    public static GreedyGameAgent Instance { get; } = new GreedyGameAgent();
+
+    GreedyGameAgent() { }
+  }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the Unity engine's audio (AudioSource, AudioClip, AudioListener,
+// UnityEngine.Audio.AudioMixerGroup): keeps the values code sets and whether a source plays;
+// makes no sound.
+namespace UnityEngine {
+  public class AudioClip : Object {
+    // No sound data is ever loaded, so every clip is empty.
+    public float length => 0;
+  }
+
+  public class AudioSource : Behaviour {
+    public AudioClip clip;
+    public float volume = 1, pitch = 1;
+    public bool loop;
+    public Audio.AudioMixerGroup outputAudioMixerGroup;
+    public bool isPlaying { get; private set; }
+
+    public void Play() => isPlaying = true;
+    // Starts at the given time of the audio clock; with no clock here it starts now.
+    public void PlayScheduled(double time) => isPlaying = true;
+    public void Stop() => isPlaying = false;
+  }
+
+  public class AudioListener : Behaviour { }
+}
+
+namespace UnityEngine.Audio {
+  public class AudioMixerGroup : Object { }
+}
