@@ -14,7 +14,7 @@ namespace OnePF {
     const string USER_CANCELLED_MESSAGE = "User canceled. (response: -1005:User cancelled)";
 
     static bool debugLogging;
-    static string debugTag = "OpenIAB";
+    static string debugTag;
     static bool nextPurchaseSucceeds;
 
     public static void enableDebugLogging(bool enabled, string tag) {

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's rendering (Renderer, SpriteRenderer, MeshRenderer, MeshFilter,
-// Mesh, Material, Texture, Texture2D, Sprite, RenderSettings, GUI): keeps the values code sets,
+// Mesh, Material, Texture, Texture2D, Sprite, Camera, RenderSettings, GUI): keeps the values code sets,
 // draws nothing.
 namespace UnityEngine {
   public class Renderer : Component {
@@ -51,10 +51,21 @@ namespace UnityEngine {
   public class Texture : Object { }
 
   public class Texture2D : Texture {
-    public static readonly Texture2D whiteTexture = new Texture2D();
+    public static readonly Texture2D whiteTexture = new Texture2D(4, 4);
+
+    public readonly int width, height;
+
+    public Texture2D(int width, int height) { this.width = width; this.height = height; }
   }
 
-  public class Sprite : Object { }
+  public class Sprite : Object {
+    public Texture2D texture { get; private set; }
+
+    // Rect and pivot place the sprite on its texture; nothing is drawn, so only the texture is kept.
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
+  }
+
+  public class Camera : Behaviour { }
 
   public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 

@@ -54,7 +54,7 @@ namespace UnityEngine {
     static GameObject cloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map) {
       var dst = new GameObject(src.name) { layer = src.layer, tag = src.tag, _activeSelf = src.activeSelf };
       map[src] = dst;
-      if (src.transform.GetType() != typeof(Transform)) dst.AddComponent(src.transform.GetType());
+      if (src.transform.GetType() != typeof(Transform)) dst.add(src.transform.GetType());
       dst.transform.copyFrom(src.transform);
       map[src.transform] = dst.transform;
       if (parent != null) dst.transform.SetParent(parent, false);

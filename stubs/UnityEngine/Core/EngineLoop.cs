@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine (its player loop): calls the message methods of MonoBehaviours by
 // name, in the engine's order: Awake and OnEnable when an object becomes active in a loaded scene,
 // Start before its first Update, FixedUpdate, Update and LateUpdate each frame, OnDisable when it
-// goes inactive, OnDestroy when destroyed; Destroy takes effect at the end of the frame. An
-// exception in a message is logged and the frame goes on, as in the engine.
+// goes inactive, OnDestroy when destroyed (OnValidate after a scene or prefab is built,
+// SceneManagement.cs); Destroy takes effect at the end of the frame. An exception in a message is
+// logged and the frame goes on, as in the engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -10,6 +10,8 @@ namespace UnityEngine.EventSystems {
     public enum InputButton { Left, Right, Middle }
 
     public Vector2 position;
+    // None: the host's pointer is on an overlay canvas.
+    public Camera pressEventCamera;
     public InputButton button = InputButton.Left;
   }
 

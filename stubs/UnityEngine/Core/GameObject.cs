@@ -53,10 +53,10 @@ namespace UnityEngine {
 
     public bool CompareTag(string tag) => this.tag == tag;
 
-    public T AddComponent<T>() where T : Component => (T) AddComponent(typeof(T));
+    public T AddComponent<T>() where T : Component => (T) add(typeof(T));
 
     // Adding a Transform kind (RectTransform) replaces the Transform, as the engine does.
-    public Component AddComponent(Type componentType) {
+    internal Component add(Type componentType) {
       var c = (Component) Activator.CreateInstance(componentType, true);
       if (c is Transform t) {
         t.takeOver(transform);

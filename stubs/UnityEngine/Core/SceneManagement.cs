@@ -52,9 +52,12 @@ namespace UnityEngine.SceneManagement {
 
     internal static void register(string name, Action build) => builders[name] = build;
 
-    // Builds under target (a scene, or null for a prefab) with no messages until it is whole; then
-    // Awake/OnEnable go to what became active, the builder's objects elsewhere too.
+    // Builds under target (a scene, or null for a prefab) with no messages until it is whole. The
+    // builder stands for data saved from the editor, which has been through OnValidate: so the new
+    // behaviours get OnValidate, then Awake/OnEnable go to what became active (the builder's
+    // objects outside the target too).
     internal static void build(SceneData target, Action builder) {
+      var before = new HashSet<MonoBehaviour>(EngineLoop.behaviours);
       building.Push(target);
       EngineLoop.building++;
       try {
@@ -64,9 +67,10 @@ namespace UnityEngine.SceneManagement {
         EngineLoop.building--;
         building.Pop();
       }
-      if (EngineLoop.building == 0)
-        foreach (var go in GameObject.all.ToList())
-          if (go.transform.parent == null) EngineLoop.syncTree(go);
+      if (EngineLoop.building > 0) return;
+      foreach (var b in EngineLoop.behaviours.Where(b => !before.Contains(b)).ToList()) EngineLoop.send(b, "OnValidate");
+      foreach (var go in GameObject.all.ToList())
+        if (go.transform.parent == null) EngineLoop.syncTree(go);
     }
 
     public static void LoadScene(string sceneName) => load(sceneName, LoadSceneMode.Single);

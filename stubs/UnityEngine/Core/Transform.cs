@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Transform, RectTransform, Space): the hierarchy of
-// GameObjects and their position, rotation and scale, local and in the world, with real math.
-// A RectTransform keeps its size; nothing lays it out.
+// Stand-in for the Unity engine (UnityEngine.Transform, RectTransform, RectTransformUtility,
+// Space): the hierarchy of GameObjects and their position, rotation and scale, local and in the
+// world, with real math. A RectTransform keeps its size; nothing lays it out.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -162,6 +162,17 @@ namespace UnityEngine {
     internal override void copyFrom(Transform other) {
       base.copyFrom(other);
       if (other is RectTransform r) sizeDelta = r.sizeDelta;
+    }
+  }
+
+  public static class RectTransformUtility {
+    // With nothing rendered, screen points are taken as world points of the canvas, as on an
+    // overlay canvas; so the camera is not needed.
+    public static bool ScreenPointToLocalPointInRectangle(
+      RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint
+    ) {
+      localPoint = rect.InverseTransformPoint(screenPoint);
+      return true;
     }
   }
 }

@@ -66,7 +66,7 @@ namespace com.beltelor.LORVARELLib.Concurrent {
 
     /// <summary>Calls f on every frame from the next one on, until it returns false.</summary>
     public static ISubscription EveryFrame(Fn<bool> f) => run(null, everyFrameEnum(f));
-    public static ISubscription EveryFrame(MonoBehaviour behaviour, Fn<bool> f) =>
+    public static ISubscription EveryFrame(this MonoBehaviour behaviour, Fn<bool> f) =>
       run(behaviour, everyFrameEnum(f));
 
     static IEnumerator everyFrameEnum(Fn<bool> f) {

@@ -36,7 +36,12 @@ namespace com.beltelor.LORVARELLib.Data {
     /// <summary>An IRxRef that starts with the stored value and stores every value set on it.</summary>
     public IRxRef<A> toRxRef() {
       var rx = new RxRef<A>(value);
-      rx.subscribe(a => value = a);
+      var initial = true;
+      // The first call only hands over the current value, which needs no store.
+      rx.subscribe(a => {
+        if (initial) initial = false;
+        else value = a;
+      });
       return rx;
     }
 

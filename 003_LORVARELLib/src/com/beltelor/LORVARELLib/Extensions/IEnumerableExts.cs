@@ -49,6 +49,13 @@ namespace com.beltelor.LORVARELLib.Extensions {
   }
 
   public static class IListExts {
+    /// <summary>The element at index; out of range fails with the index and the count.</summary>
+    public static A a<A>(this IList<A> list, int index) {
+      if (index < 0 || index >= list.Count)
+        throw new System.ArgumentOutOfRangeException(nameof(index), $"Index {index} is out of range for {list.Count} elements");
+      return list[index];
+    }
+
     /// <summary>The element at index, or None when out of range.</summary>
     public static Option<A> get<A>(this IList<A> list, int index) =>
       index >= 0 && index < list.Count ? list[index].some() : Option<A>.None;
@@ -75,9 +82,6 @@ namespace com.beltelor.LORVARELLib.Extensions {
       for (var i = 0; i < arr.Length; i++) res[i] = f(arr[i]);
       return res;
     }
-
-    /// <summary>An empty array for null (fields the inspector never filled).</summary>
-    public static A[] ensureNotNull<A>(this A[] arr) => arr ?? new A[0];
   }
 
   public static class IDictionaryExts {

@@ -1,6 +1,7 @@
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace com.beltelor.LORVARELLib.Extensions {
@@ -43,6 +44,32 @@ namespace com.beltelor.LORVARELLib.Extensions {
     public static A dontDestroyOnLoad<A>(this A a) where A : Object {
       Object.DontDestroyOnLoad(a is Component c ? c.gameObject : a);
       return a;
+    }
+  }
+
+  public static class TransformExts {
+    /// <summary>Sets the local scale's given axes; the others keep their value.</summary>
+    public static void setScale(
+      this Transform t, Option<float> x = default, Option<float> y = default, Option<float> z = default
+    ) {
+      var s = t.localScale;
+      t.localScale = new Vector3(x.getOrElse(s.x), y.getOrElse(s.y), z.getOrElse(s.z));
+    }
+  }
+
+  public static class ImageExts {
+    /// <summary>Shows the whole texture as the image's sprite, pivot in the middle.</summary>
+    public static void replaceSpriteTexture(this Image image, Texture2D texture) =>
+      image.sprite = Sprite.Create(
+        texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)
+      );
+  }
+
+  public static class PointerEventDataExts {
+    /// <summary>The event's screen point in the rect's local space.</summary>
+    public static Vector2 screenPointToLocalPointInRectangle(this PointerEventData data, RectTransform rect) {
+      RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, data.position, data.pressEventCamera, out var local);
+      return local;
     }
   }
 

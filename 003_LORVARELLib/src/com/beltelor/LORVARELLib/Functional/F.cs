@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 
 namespace com.beltelor.LORVARELLib.Functional {
+  public static class NullExts {
+    /// <summary>An empty array for null (fields the inspector never filled).</summary>
+    public static A[] ensureNotNull<A>(this A[] arr) => arr ?? new A[0];
+  }
+
   public static class F {
     public static readonly Unit unit = Unit._;
 

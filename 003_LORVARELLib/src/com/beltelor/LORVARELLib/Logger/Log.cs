@@ -10,6 +10,8 @@ namespace com.beltelor.LORVARELLib.Logger {
     void info(object o);
     void warn(object o);
     void error(object o);
+    void error(object o, Exception e);
+    void error(object o, UnityEngine.Object context);
   }
 
   public static class ILogExts {
@@ -44,6 +46,9 @@ namespace com.beltelor.LORVARELLib.Logger {
     public void info(object o) => write(LogLevel.INFO, o);
     public void warn(object o) => write(LogLevel.WARN, o);
     public void error(object o) => write(LogLevel.ERROR, o);
+    public void error(object o, Exception e) => write(LogLevel.ERROR, $"{o}\n{e}");
+    /// <summary>Names the engine object the error is about.</summary>
+    public void error(object o, UnityEngine.Object context) => write(LogLevel.ERROR, $"{o} (in {context})");
   }
 
   public static class Log {

@@ -10,6 +10,9 @@ namespace com.beltelor.LORVARELLib.Reactive {
   public class Observable<A> : IObservable<A> {
     readonly List<Act<A>> subscribers = new List<Act<A>>();
 
+    /// <summary>This stream seen only as an IObservable (so a Subject's push is not exposed).</summary>
+    public IObservable<A> asObservable => this;
+
     public virtual ISubscription subscribe(Act<A> onEvent) {
       subscribers.Add(onEvent);
       return new Subscription(() => subscribers.Remove(onEvent));

@@ -12,7 +12,7 @@ namespace com.beltelor.LORVARELLib.Utilities {
 
   public class Timing : ITiming {
     public readonly struct Data {
-      /// <summary>The scope's path, outer names first, e.g. "root.StartFetchConfigs".</summary>
+      /// <summary>The name the scope was opened with.</summary>
       public readonly string scope;
       public readonly Duration duration;
 
@@ -31,8 +31,7 @@ namespace com.beltelor.LORVARELLib.Utilities {
     public Timing(Act<Data> onReport) { this.onReport = onReport; }
 
     public void openScope(string name) {
-      var path = scopes.Count == 0 ? name : $"{scopes.Peek()._1}.{name}";
-      scopes.Push(F.t(path, Stopwatch.StartNew()));
+      scopes.Push(F.t(name, Stopwatch.StartNew()));
     }
 
     /// <summary>Closing with no open scope does nothing.</summary>
