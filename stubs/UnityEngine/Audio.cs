@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's audio (AudioSource, AudioClip, AudioListener,
+// Stand-in for the Unity engine's audio (AudioSource, AudioClip, AudioListener, AudioSettings,
 // UnityEngine.Audio.AudioMixerGroup): keeps the values code sets and whether a source plays;
 // makes no sound.
 namespace UnityEngine {
@@ -21,6 +21,11 @@ namespace UnityEngine {
   }
 
   public class AudioListener : Behaviour { }
+
+  public static class AudioSettings {
+    // The audio clock, in seconds; it runs with real time.
+    public static double dspTime => Time.realtimeSinceStartup;
+  }
 }
 
 namespace UnityEngine.Audio {

@@ -13,6 +13,13 @@ namespace UnityEngine {
 
     public float magnitude => (float) Math.Sqrt(x * x + y * y);
 
+    public Vector2 normalized {
+      get {
+        var m = magnitude;
+        return m > 1e-5f ? this / m : zero;
+      }
+    }
+
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
     public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
 

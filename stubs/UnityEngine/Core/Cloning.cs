@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (Object.Instantiate): clones an object as the engine does through
 // its serializer. A GameObject (or a component's GameObject) is cloned with its whole hierarchy and
 // every component; fields are copied as the engine serializes them: public or [SerializeField]
-// ones of serializable types (the engine's own component types keep all their state), lists,
+// ones of serializable types (the engine's own component types keep all such fields), lists,
 // arrays and [Serializable] classes deep-copied; references to objects inside the cloned hierarchy
 // point at the clones. Awake and OnEnable follow once the clone is whole.
 using System;
@@ -13,6 +13,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
   static class Cloning {
+    const BindingFlags instanceMembers = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     static readonly Type[] engineBases = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
 
     internal static Object instantiate(
@@ -69,12 +70,12 @@ namespace UnityEngine {
 
     static void copyFields(object src, object dst, Dictionary<Object, Object> map) {
       for (var t = src.GetType(); t != null && t != typeof(object) && !engineBases.Contains(t); t = t.BaseType)
-        foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        foreach (var f in t.GetFields(instanceMembers | BindingFlags.DeclaredOnly))
           if (serialized(f)) f.SetValue(dst, copy(f.GetValue(src), map));
     }
 
     static bool serialized(FieldInfo f) =>
-      !f.IsInitOnly && !f.IsNotSerialized &&
+      !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) &&
       (f.IsPublic || f.IsDefined(typeof(SerializeField)) || isEngineType(f.DeclaringType)) &&
       serializable(f.FieldType);
 
@@ -82,11 +83,14 @@ namespace UnityEngine {
 
     static bool isSystemType(Type t) => t.Namespace != null && t.Namespace.StartsWith("System");
 
+    // As the engine: values, objects, lists and arrays of those, the engine's structs (and the
+    // listeners of a UnityEvent), and [Serializable] classes and structs of the game.
     static bool serializable(Type t) =>
       t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) ||
       (t.IsArray ? serializable(t.GetElementType()) :
       t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? serializable(t.GetGenericArguments()[0]) :
-      isEngineType(t) || (!isSystemType(t) && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)));
+      isEngineType(t) && (t.IsValueType || t == typeof(Events.UnityAction)) ||
+      !isSystemType(t) && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false));
 
     static object copy(object value, Dictionary<Object, Object> map) {
       switch (value) {
@@ -110,8 +114,8 @@ namespace UnityEngine {
         }
       }
       var t = value.GetType();
-      if (t.IsPrimitive || t.IsEnum || isSystemType(t)) return value;
-      var result = t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) == null
+      if (t.IsPrimitive || t.IsEnum || isSystemType(t) || isEngineType(t) && t.IsValueType) return value;
+      var result = t.IsValueType || t.GetConstructor(instanceMembers, Type.EmptyTypes) == null
         ? RuntimeHelpers.GetUninitializedObject(t)
         : Activator.CreateInstance(t, true);
       copyFields(value, result, map);

@@ -33,7 +33,8 @@ namespace UnityEngine {
 
     public bool activeSelf => _activeSelf;
 
-    public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+    public bool activeInHierarchy =>
+      _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
     internal bool inLoadedScene {
       get {

@@ -68,7 +68,8 @@ namespace UnityEngine.SceneManagement {
         building.Pop();
       }
       if (EngineLoop.building > 0) return;
-      foreach (var b in EngineLoop.behaviours.Where(b => !before.Contains(b)).ToList()) EngineLoop.send(b, "OnValidate");
+      foreach (var b in EngineLoop.behaviours.Where(b => !before.Contains(b)).ToList())
+        EngineLoop.send(b, "OnValidate");
       foreach (var go in GameObject.all.ToList())
         if (go.transform.parent == null) EngineLoop.syncTree(go);
     }
