@@ -23,6 +23,9 @@ namespace com.beltelor.LORVARELLib.Extensions {
 
     public static string mkString<A>(this IEnumerable<A> e, char separator) => e.mkString(separator.ToString());
 
+    /// <summary>The elements followed by a.</summary>
+    public static IEnumerable<A> Concat<A>(this IEnumerable<A> e, A a) => e.Append(a);
+
     /// <summary>For logs: the elements in brackets, or "null".</summary>
     public static string asDebugString<A>(this IEnumerable<A> e) => e == null ? "null" : e.mkStringEnum();
 
