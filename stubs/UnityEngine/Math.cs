@@ -265,8 +265,6 @@ namespace UnityEngine {
 
   public struct Bounds {
     public Vector3 center, extents;
-
-    public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2; }
   }
 
   // Draws from one shared generator.
@@ -283,10 +281,8 @@ namespace UnityEngine {
     public static float Range(float min, float max) => min + (max - min) * value;
   }
 
+  // One bit per layer.
   public struct LayerMask {
     public int value;
-
-    public static implicit operator int(LayerMask mask) => mask.value;
-    public static implicit operator LayerMask(int value) => new LayerMask { value = value };
   }
 }
