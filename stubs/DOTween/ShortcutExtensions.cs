@@ -26,24 +26,23 @@ namespace DG.Tweening {
       vector(target, () => target.eulerAngles, v => target.eulerAngles = v, endValue, duration);
 
     public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
-      number(target, () => target.color.a, a => {
-        var c = target.color;
-        c.a = a;
-        target.color = c;
-      }, endValue, duration);
+      alpha(target, () => target.color, c => target.color = c, endValue, duration);
 
     public static Tweener DOFade(this Material target, float endValue, float duration) =>
-      number(target, () => target.color.a, a => {
-        var c = target.color;
-        c.a = a;
-        target.color = c;
-      }, endValue, duration);
+      alpha(target, () => target.color, c => target.color = c, endValue, duration);
 
     static Vector3 round(Vector3 v) =>
       new Vector3((float) System.Math.Round(v.x), (float) System.Math.Round(v.y), (float) System.Math.Round(v.z));
 
     static Tweener vector(object target, System.Func<Vector3> get, System.Action<Vector3> set, Vector3 end, float duration) =>
       DOTween.add(new ValueTweener<Vector3>(target, get, set, (a, b, f) => a + (b - a) * f, end, duration));
+
+    static Tweener alpha(object target, System.Func<Color> get, System.Action<Color> set, float end, float duration) =>
+      number(target, () => get().a, a => {
+        var c = get();
+        c.a = a;
+        set(c);
+      }, end, duration);
 
     static Tweener number(object target, System.Func<float> get, System.Action<float> set, float end, float duration) =>
       DOTween.add(new ValueTweener<float>(target, get, set, (a, b, f) => a + (b - a) * f, end, duration));
