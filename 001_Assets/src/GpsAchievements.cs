@@ -2,6 +2,7 @@ using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.u3d_gps_bridge;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -17,6 +17,16 @@ namespace UnityEngine {
         "called; no Java here, nothing answers"
       );
 
+    public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) {
+      CallStatic(methodName, args);
+      return default;
+    }
+
+    public ReturnType Call<ReturnType>(string methodName, params object[] args) {
+      Debug.Log($"[AndroidJava] {className}#{methodName} called; no Java here, nothing answers");
+      return default;
+    }
+
     public FieldType GetStatic<FieldType>(string fieldName) {
       Debug.Log($"[AndroidJava] {className}.{fieldName} read; no Java here, nothing answers");
       return default;

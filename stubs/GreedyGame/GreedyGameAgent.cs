@@ -5,5 +5,8 @@ namespace GreedyGame.Runtime {
     public static GreedyGameAgent Instance { get; } = new GreedyGameAgent();
 
     GreedyGameAgent() { }
+
+    /// <summary>The texture of a native ad unit; with no campaign there is none (null).</summary>
+    public UnityEngine.Texture2D GetNativeUnitTexture(string unitId) => null;
   }
 }

@@ -28,6 +28,10 @@ namespace UnityEngine {
     public static void keyDown(KeyCode key) => Input.keyDown(key);
     public static void keyUp(KeyCode key) => Input.keyUp(key);
 
+    // The root objects of every loaded scene (DontDestroyOnLoad too), in creation order.
+    public static GameObject[] roots =>
+      GameObject.all.Where(go => go.transform.parent == null && go.inLoadedScene).ToArray();
+
     // Set once the game called Application.Quit.
     public static bool quitRequested => Application.quitCalled;
 

@@ -2,6 +2,7 @@ using System;
 using AdvancedInspector;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.unity_serialization;
@@ -73,6 +74,15 @@ namespace Assets.Code {
     private bool smoothSpeedupOn => smoothSpeedup;
     private bool lowerSpeedOn => lowerSpeedWhenFrontWheelNotTouching;
     private bool brakeWhenReleasedOn => brakeWhenReleased;
+
+    public override void init(bool realPlayer = false) {
+      wheelJoints = GetComponentsInChildren<WheelJoint2D>();
+      hingeJoints = GetComponentsInChildren<HingeJoint2D>();
+      sliders = GetComponentsInChildren<SliderJoint2D>();
+      if (leftWheel) leftWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(onWheelContact1);
+      if (rightWheel) rightWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(onWheelContact);
+      base.init(realPlayer);
+    }
 
     //	This function does all the real work, i.e. applies forces to the car
     public override void updatePhysicsInner(bool accelerate, bool goBack, float tilt) {

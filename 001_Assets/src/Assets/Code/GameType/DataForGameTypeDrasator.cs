@@ -17,7 +17,7 @@ namespace Assets.Code.GameType {
         public override IEnumerable<UnvalidatedIAP> allIAPs() {
             // The local shadows the field on purpose: nameof(refillFuel) yields the ID
             // "DataForGameTypeDrasator.refillFuel", and this.refillFuel reads the field.
-            var refillFuel = new UnvalidatedIAP($"{nameof(DataForGameTypeDrasator)}.{nameof(refillFuel)}", this.refillFuel);
+            var refillFuel = new UnvalidatedIAP($"{nameof(DataForGameTypeDrasator)}.{nameof(DataForGameTypeDrasator.refillFuel)}", this.refillFuel);
             return base.allIAPs().Concat(refillFuel);
         }
     }

@@ -115,8 +115,8 @@ namespace Assets.Code.Init {
       var noAdsDisabled = Future.successful(F.unit);
       var mainLogoTextureReplacement = ggManager.map(ggm => ggm.mainLogoF).extract();
 
-      yield return MainControllerChhota.init(
-        stageReporting, main.gameData.cast().to<DataForGameTypeChhota>(), main.screens, iabOpt,
+      yield return MainControllerDrasator.init(
+        stageReporting, main.gameData.cast().to<DataForGameTypeDrasator>(), main.screens, iabOpt,
         main.rateUs, main.additionalButtonsPanel, main.background, main.noAds, isLevelTestMode,
         main.offerwallButtonPositions, main.menuTerrain, main.backgroundAudio,
         main.unlockScreens, main.buyWholeGameScreens,

@@ -318,7 +318,7 @@ namespace Assets.Code.Init {
       // Defaults to "no API" so later code gets a value even when the beltarix part is off.
       Either<IDelayedInitSubsystem<LORVARELAds>, Option<IBeltarixApi>> adsSystem = F.none<IBeltarixApi>();
       if (Parts.beltarix) {
-        var beltarixF = BeltarixApi.init(DrasatorPrefs.instance.isFirstSession);
+        var beltarixF = BeltarixApi.init(ChhotaPrefs.instance.isFirstSession);
         while (!beltarixF.isCompleted) {
           yield return null;
         }
@@ -328,7 +328,7 @@ namespace Assets.Code.Init {
         
       }
 
-      DrasatorPrefs.init();
+      ChhotaPrefs.init();
 
       #region Start geocoding ASAP.
       
@@ -342,7 +342,7 @@ namespace Assets.Code.Init {
 
       onBootup(analytics, ageGateData);
 
-      var cPrefs = DrasatorPrefs.instance;
+      var cPrefs = ChhotaPrefs.instance;
       DrasatorAnalytics.onAppAbandoned.subscribe(_ => {
         if (Log.d.isInfo()) Log.d.info("App abandoned, reporting to analytics.");
         analytics.report(new AE_DrasatorAbandonGame(cPrefs, LORVARELSettings.currentScreen));
@@ -423,7 +423,7 @@ namespace Assets.Code.Init {
       );
       // Zero means the config subsystem starts during loading; other values leave it to a later
       // level load.
-      if (DrasatorPrefs.initLORVARELConfigAtNthLevelLoad == 0) {
+      if (ChhotaPrefs.initLORVARELConfigAtNthLevelLoad == 0) {
         if (Log.d.isDebug())
           log.debug("Trying to init LORVARELConfig at load.");
         parsedConfigs.lorvarelCfgSubsystem.tryInit();

@@ -178,7 +178,7 @@ namespace Assets.Code.Init {
       var worldTitles = gameData.worlds.map(world => world.iapData.defaultLanguageListing.title);
 
       // boost
-      var boost = modelsInitPart.boostModels[DrasatorPlayUI.BoostType.BOOST];
+      var boost = modelsInitPart.boostModels[Screens.PlayUI.DrasatorPlayUI.BoostType.BOOST];
       // Boost is offered only when world index 1 has at least one completed level, the boost is at
       // level 0 or below, and coins cover the next upgrade price. This requires wModels to have at
       // least two entries.
@@ -247,12 +247,12 @@ namespace Assets.Code.Init {
           // constructor cannot rely on it.
           return new PurchasesInitPartFKRs(
             cModels: modelsInitPart.cModels, wModels: modelsInitPart.wModels,
-            Future.unfulfilled<LORVARELAds>(), screens: screens, gameIAPs: gameData.gameIAPs, iab: iab,
-            screensPart: screensPart, noAds: noAds, unlockedAll: unlockedAll,
+            Future.unfulfilled<LORVARELAds>(), screens: screens, iaps: gameData.gameIAPs, iabOpt: iab,
+            screenInitPartFkr: screensPart, noAds: noAds, unlockedAll: unlockedAll,
             unlockScreens: unlockScreens, buyWholeGameScreens: buyWholeGameScreens,
             analytics: analytics, dialogFactory: dialogFactory, gameCoins: gameState.gameCoins,
             gameCoinsView: gameCoinsView, gameEnergyView: gameEnergyView,
-            buyCoinsSource: gameData.currencyModule.buyCoins, buyCoinsScreen: buyCoinsScreen,
+            iapCoins: gameData.currencyModule.buyCoins, shopScreen: buyCoinsScreen,
             noAdsDisabled: noAdsDisabled
           ) { refillFuelIap = gameData.refillFuel };
         },

@@ -27,7 +27,7 @@ using static com.beltelor.LORVARELLib.Functional.F;
 using com.beltelor.LORVARELGame.Configuration;
 using JetBrains.Annotations;
 using Assets.Code.Endless;
-using static ChhotaPrefs;
+using static Assets.Code.ChhotaPrefs;
 
 namespace Assets.Code.Init {
   public class ScreensInitPartFKR : ScreensInitPart {
@@ -156,7 +156,7 @@ namespace Assets.Code.Init {
         // A current mission exists only when the game data is DataForGameTypeChhota, and is none
         // otherwise.
         var missionData = MissionData.fromMissionData(
-          opt(gameData as DataForGameTypeChhota).flatMap(currentMissionFor), screens.play.missionCompleted);
+          opt(gameData as DataForGameTypeDrasator).flatMap(currentMissionFor), screens.play.missionCompleted);
         // Every revive type other than AD is reported as a coin revive.
         if (((ScreenEventRevive)evt).type == ScreenEventRevive.ReviveType.AD) {
           analytics.report(new AE_ReviveByAd(raceEventAnalyticsData, missionData));
@@ -235,7 +235,7 @@ namespace Assets.Code.Init {
       );
     }
 
-    Option<MissionDataWithDesc> currentMissionFor(DataForGameTypeChhota data) =>
+    Option<MissionDataWithDesc> currentMissionFor(DataForGameTypeDrasator data) =>
       data.playerMissions.currentMission((PlayerMissions.WorldLevelId) highestWorldLevelUnlocked(), wModels);
   }
 }

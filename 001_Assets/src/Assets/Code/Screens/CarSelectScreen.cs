@@ -64,7 +64,7 @@ namespace Assets.Code.Screens {
     /// it is destroyed.
     /// </summary>
     public void boostInit(
-      Dictionary<ChhotaPlayUI.BoostType, ChhotaBoostModel> boostModels,
+      Dictionary<PlayUI.DrasatorPlayUI.BoostType, ChhotaBoostModel> boostModels,
       DialogFactory dialogFactory,
       GameCoinsModel gameCoinsModel,
       string[] worldNames,
@@ -95,7 +95,7 @@ namespace Assets.Code.Screens {
 
         boostBindingClone.boostName.text = boostInstance.boostName;
 
-        if (boostIconBinding.boostType == ChhotaPlayUI.BoostType.BOOST) {
+        if (boostIconBinding.boostType == PlayUI.DrasatorPlayUI.BoostType.BOOST) {
           initiateForcing = () => {
             forcingHand.transform.SetParent(boostBindingClone.handPosition);
             forcingHand.customPos = Vector3.zero.some();
@@ -186,7 +186,7 @@ namespace Assets.Code.Screens {
         });
 
         boostType.subscribeWhileAlive(onDispose: gameObject,
-          act: delegate(ChhotaPlayUI.BoostType type) {
+          act: delegate(PlayUI.DrasatorPlayUI.BoostType type) {
             // Only the model matching the chosen type ends up with boostSelected true.
             foreach (ChhotaBoostModel m in boostModels.Values) {
               m.boostSelected.value = (type == m.type);

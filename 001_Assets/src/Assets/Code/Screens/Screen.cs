@@ -1,6 +1,6 @@
 using UnityEngine;
 using Assets.Code.Models;
-using Assets.Code.Screens.PlayUI.ChhotaPlayUI;
+using Assets.Code.Screens.PlayUI.DrasatorPlayUI;
 using com.beltelor.LORVARELGame.Analytics;
 using TypeSafe;
 using Assets.Code.Screens.enums;

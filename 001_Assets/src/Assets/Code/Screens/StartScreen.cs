@@ -58,14 +58,14 @@ namespace Assets.Code.Screens {
 
         public override void enable(IScreenChangeIntent intent) {
             base.enable(intent);
-            analytics.report(new AE_DrasatorHomeScreen(DrasatorPrefs.instance, AE_DrasatorHomeScreen.Action.Opened));
+            analytics.report(new AE_DrasatorHomeScreen(ChhotaPrefs.instance, AE_DrasatorHomeScreen.Action.Opened));
             // Replaced on every enable and unsubscribed in disable, so abandonment is reported
             // only while this screen is active.
             abandonedSubscription = DrasatorAnalytics.onAppAbandoned.subscribe(_ => 
-                analytics.report(new AE_DrasatorHomeScreen(DrasatorPrefs.instance, AE_DrasatorHomeScreen.Action.AppAbandoned))
+                analytics.report(new AE_DrasatorHomeScreen(ChhotaPrefs.instance, AE_DrasatorHomeScreen.Action.AppAbandoned))
             );
             if (Parts.beltarix) {
-                if (DrasatorPrefs.instance.sessionNumberOfDay > 1) {
+                if (ChhotaPrefs.instance.sessionNumberOfDay > 1) {
                     vootTv.gameObject.SetActive(true);
                     analytics.report(new AE_VootTV(AE_VootTV.Action.IconVisible));
                 }
@@ -74,7 +74,7 @@ namespace Assets.Code.Screens {
 
         public override void disable() {
             base.disable();
-            DrasatorPrefs.instance.firstHomeExited();
+            ChhotaPrefs.instance.firstHomeExited();
             abandonedSubscription.unsubscribe();
         }
 

@@ -59,6 +59,28 @@ namespace Assets.Code.Screens.PlayUI {
 
     private float cooldownLeft;
 
+    /// <summary>
+    /// A turbo tap outside the cooldown swaps in turboParameters for turboDuration, then puts the
+    /// car's own parameters back.
+    /// </summary>
+    public void init(Car car) {
+      var normal = new CarSpeedParameters(car);
+      var particles = car.GetComponentsInChildren<RCTurboParticles>();
+      turbo.onClick.subscribe(_ => {
+        if (cooldownLeft > 0) return;
+        cooldownLeft = turboCooldown;
+        turboParameters.apply(car);
+        turboSound.playIfSet();
+        foreach (var p in particles) p.setEmission(true);
+        ASync.WithDelay(turboDuration, () => {
+          normal.apply(car);
+          foreach (var p in particles) p.setEmission(false);
+        }, this);
+      });
+    }
+
+    public override void completedLevel(float totalTime) => _onRCFinished.push(finishCounter.playerFinished());
+
     public void Update() {
       // cooldownLeft keeps falling below zero, and the gauge simply stays full.
       cooldownLeft -= Time.deltaTime;

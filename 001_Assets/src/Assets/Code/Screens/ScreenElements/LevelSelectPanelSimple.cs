@@ -1,6 +1,6 @@
 using System.Linq;
 using Assets.Code.Endless;
-using Assets.Code.Endless.PlayerMissions;
+using static Assets.Code.Endless.PlayerMissions;
 using Assets.Code.Models;
 using com.beltelor.LORVARELLib.Collection;
 using com.beltelor.LORVARELLib.Concurrent;

@@ -134,6 +134,12 @@ namespace com.beltelor.LORVARELGame.Purchases {
     public override Type type => Type.Consumable;
   }
 
+  [Serializable]
+  public class NonConsumableIAP : IAP {
+    public NonConsumableIAP(StoreData googlePlay, StoreData amazon) : base(googlePlay, amazon) {}
+    public override Type type => Type.NonConsumable;
+  }
+
   /// <summary>
   /// A pack of the game's currency: amount is the advertised amount, the bonus comes on top of it.
   /// </summary>

@@ -63,6 +63,12 @@ namespace com.beltelor.LORVARELLib.Extensions {
       image.sprite = Sprite.Create(
         texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)
       );
+
+    /// <summary>Shows the whole texture as the renderer's sprite, pivot in the middle.</summary>
+    public static void replaceSpriteTexture(this SpriteRenderer renderer, Texture2D texture) =>
+      renderer.sprite = Sprite.Create(
+        texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)
+      );
   }
 
   public static class PointerEventDataExts {

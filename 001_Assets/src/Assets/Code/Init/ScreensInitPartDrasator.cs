@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Collections.Immutable;
+using Assets.Code.Currency;
+using Assets.Code.Daily;
+using Assets.Code.GameType;
+using Assets.Code.Models;
+using Assets.Code.Screens;
+using Assets.Code.Screens.Coins;
+using Assets.Code.Screens.Factories;
+using Assets.Code.Screens.PlayUI.DrasatorPlayUI;
+using Assets.Code.Screens.Unlock;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELGame.Init;
+using com.beltelor.LORVARELGame.LocalNotifications;
+using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using UnityEngine;
+
+namespace Assets.Code.Init {
+  public class ScreensInitPartDrasator : ScreensInitPartFKR {
+    readonly GpsAchievements gpsAchievements = new GpsAchievements();
+    readonly DataForGameTypeDrasator gameData;
+    readonly AdvancedGameModel gameModel;
+
+    public ScreensInitPartDrasator(
+      DataForGameTypeDrasator gameData, ImmutableArray<WorldModel> wModels, ScreensBinding screens,
+      Option<RateUs> rateUs, RectTransform additionalButtonsPanel, IRxRef<WorldModel> selectedWorld,
+      bool isLevelTestMode, AdsInitPartFKRs ads, Ferr2DT_PathTerrain terrain,
+      ImmutableArray<IHasBuyWholeGameButton> buyWholeGameScreens, LORVARELAnalytics analytics,
+      Option<ITLPIAB> iab, DialogFactory dialogFactory, GameCoinsModel gameCoins, GameCoinsView gameCoinsView,
+      ShopScreen buyCoinsScreen, Promise<IRxVal<bool>> inBuyCoinsScreenPromise, AdvancedGameModel gameModel,
+      ILocalNotifications notifications, GameEnergyView gameEnergyView,
+      Future<Texture2D> mainLogoTextureReplacement,
+      Dictionary<BoostType, ChhotaBoostModel> boostModels, DailyRewards dailyRewards,
+      DailyRewardsModel dailyRewardsModel, IDelayedInitSubsystem<LORVARELConfig> lorvarelConfig
+    ) : base(
+      gameData, wModels, screens, rateUs, additionalButtonsPanel, selectedWorld, isLevelTestMode, ads,
+      terrain, buyWholeGameScreens, analytics, iab, dialogFactory, gameCoins, gameCoinsView, buyCoinsScreen,
+      dailyRewards, inBuyCoinsScreenPromise, mainLogoTextureReplacement, lorvarelConfig
+    ) {
+      this.gameData = gameData;
+      this.gameModel = gameModel;
+    }
+
+    public override void init() {
+      base.init();
+      achievmentsButton.gameObject.uiClick().subscribe(_ => gpsAchievements.showAchievements());
+      screens.levelFinished.buttonTapped.join(screens.missionPopup.rewardTap)
+        .subscribe(tap => analytics.report(new AE_RaceEndTap(tap, raceEventAnalyticsData)));
+      // The energy refill is bought through the store and fills the tank.
+      foreach (var iab in iabOpt)
+        iab.billingSupported.onComplete(supportedOpt => {
+          foreach (var supported in supportedOpt)
+            shopScreen.buyEnergy.subscribe(_ => PurchasesInitPart.purchaseItem(
+              sc, PurchasesInitPart.useParentalGate, analytics, supported, gameData.refillFuel, screens, dialogFactory
+            ).onComplete(success => { if (success) gameModel.refill(); }));
+        });
+    }
+
+    /// <summary>This game's finished screen only counts the coins, so they are granted here.</summary>
+    protected override void onLevelCompleted(LevelCompletedData data, Option<uint> nextWorldUnlocked) {
+      gameCoins.coins += data.coins;
+      base.onLevelCompleted(data, nextWorldUnlocked);
+    }
+  }
+}

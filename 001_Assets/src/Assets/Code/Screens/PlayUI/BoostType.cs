@@ -1,0 +1,5 @@
+namespace Assets.Code.Screens.PlayUI.DrasatorPlayUI {
+  public enum BoostType {
+    BOOST
+  }
+}
