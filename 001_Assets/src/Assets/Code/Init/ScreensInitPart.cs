@@ -40,6 +40,7 @@ namespace Assets.Code.Init {
     protected readonly Option<ITLPIAB> iabOpt;
     protected readonly DialogFactory dialogFactory;
     protected readonly RectTransform backButton;
+    readonly Option<RectTransform> settingsButton;
     protected LevelNumber selectedLevelNumber = new LevelNumber(1);
     protected Option<CarsSkinModel> selectedCar = F.none<CarsSkinModel>();
 
@@ -79,10 +80,12 @@ namespace Assets.Code.Init {
         screens, selectedWorld, analytics, RxRef.a(BoostType.BOOST), _ => { }, dialogFactory
       );
       backButton = gameData.gamePrefabs.backButton.clone(parent: additionalButtonsPanel);
+      settingsButton = F.opt(gameData.gamePrefabs.settingsButton).map(b => b.clone(parent: additionalButtonsPanel));
     }
 
     public virtual void init() {
       backButton.gameObject.uiClick().subscribe(_ => sc.back());
+      foreach (var b in settingsButton) b.gameObject.uiClick().subscribe(_ => sc.changeScreen(screens.settings));
 
       screens.start.init(
         rateUs, lorvarelConfig.future, gameData.logoUiPrefab, null, mainLogoTextureReplacement
@@ -172,6 +175,7 @@ namespace Assets.Code.Init {
       currentScreenOpt = F.some(screen);
       LORVARELSettings.currentScreen = screen.analyticsScreenName;
       backButton.gameObject.SetActive(!hideBackButton(screen));
+      foreach (var b in settingsButton) b.gameObject.SetActive(screen is StartScreen);
     }
 
     /// <summary>Stops the sound this part played last and plays the given one, if set.</summary>
@@ -196,9 +200,14 @@ namespace Assets.Code.Init {
         result.errorInBetween, result.adNetwork
       ));
 
-    /// <summary>A world with a single level prefab plays it for every level up to the endless one.</summary>
-    static int levelCount(WorldModel world) =>
-      world.binding.levels.Length == 1 ? EndlessLevel.ENDLESS_LVL.value + 1 : world.binding.levels.Length;
+    /// <summary>
+    /// Levels played in order: up to the endless one (the puzzle level has its own way in). A world
+    /// with a single level prefab plays it for every level.
+    /// </summary>
+    static int levelCount(WorldModel world) {
+      var n = world.binding.levels.Length;
+      return n == 1 || n > EndlessLevel.ENDLESS_LVL.value ? EndlessLevel.ENDLESS_LVL.value + 1 : n;
+    }
 
     /// <summary>The last unlocked world and the first level in it not completed yet.</summary>
     public PlayerMissions.WorldLevelId highestWorldLevelUnlocked() {

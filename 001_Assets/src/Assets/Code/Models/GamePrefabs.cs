@@ -10,5 +10,6 @@ namespace Assets.Code {
     public RectTransform backButton;
     public RectTransform leaderBoardButton;
     public RectTransform shoppingcartButton;
+    public RectTransform settingsButton;
   }
 }

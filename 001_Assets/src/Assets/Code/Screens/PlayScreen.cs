@@ -123,7 +123,7 @@ namespace Assets.Code.Screens {
       var endless = levelInstance.GetComponentInChildren<EndlessLevel>();
 
       var carSprites = carModel.prefab;
-      var car = Instantiate(defaultCarPrefab);
+      var car = Instantiate(level.carPrefab ? level.carPrefab : defaultCarPrefab);
       car.transform.position = level.playerStartPos ? level.playerStartPos.position : Vector3.zero;
       car.addSprites(carSprites, carAudioGroup);
       car.init(realPlayer: true);

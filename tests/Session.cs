@@ -1,0 +1,40 @@
+// Plays the start program (player/) the way a player does: its own process, its own saved-data
+// folder (so a second play is a second launch), typed lines on standard input.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests {
+  public sealed class Session {
+    public readonly string prefsDir = Path.Combine(Path.GetTempPath(), "lorvarel-test-" + Guid.NewGuid().ToString("N"));
+    public readonly Dictionary<string, string> env = new Dictionary<string, string>();
+
+    /// <summary>The lines that take a first launch through the consent and age gates.</summary>
+    public static readonly string[] gates = { "click continueButton", "click left", "click boy", "click ok", "wait 3s" };
+
+    public string play(params string[] lines) {
+      var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"") {
+        RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
+      };
+      psi.Environment["UNITY_PREFS_DIR"] = prefsDir;
+      foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
+      using var p = Process.Start(psi);
+      var output = p.StandardOutput.ReadToEndAsync();
+      foreach (var line in lines) p.StandardInput.WriteLine(line);
+      p.StandardInput.Close();
+      if (!p.WaitForExit(120_000)) { p.Kill(); throw new TimeoutException(output.Result); }
+      return output.Result;
+    }
+
+    /// <summary>A launch that has passed the gates, then plays the lines.</summary>
+    public string playFromStart(params string[] lines) {
+      var all = new List<string>(gates);
+      all.AddRange(lines);
+      return play(all.ToArray());
+    }
+
+    /// <summary>What each `show` line printed (and what followed it, up to the next `show`), in order.</summary>
+    public static string[] shows(string output) => output.Split("> show\n")[1..];
+  }
+}
