@@ -83,6 +83,7 @@ namespace Player {
       coin(child(l, "Coin", 20));
       trigger(child(l, "Finish", 50), "finish");
       if (world == 1 && n == 2) riderEvent(l);
+      if (world == 1 && n == 4) riderEvent(l, 2);
       if (world == 1 && n == 3) textBubble(l);
       // World 1 ends with an RC race and a firefighter level.
       if (world == 1 && n == 6) l.carPrefab = rcCar();
@@ -110,7 +111,10 @@ namespace Player {
       var finish = trigger(plainPrefab("Finish"), "finish");
       e.set("level", l).set("parts", parts).set("partsWithEvents", new EndlessPartBinding[0])
         .set("levels", new[] { from(0, 1), from(1, 0), from(0, 2), from(1, 2), from(2, 1) })
-        .set("puzzleLevel", from(0, 2)).set("finishPrefab", finish);
+        .set("puzzleLevel", from(0, 2)).set("finishPrefab", finish).set("backgroundTerrainsPrefab", EngineHost.prefab(() => {
+          var b = new GameObject("BackgroundTerrains").AddComponent<EndlessLevelBackgroundTerrains>();
+          return b.set("backgroundTerrains", new[] { child(b, "terrain").AddComponent<Ferr2DT_PathTerrain>() }).gameObject;
+        }).GetComponent<EndlessLevelBackgroundTerrains>());
       return l.gameObject;
     }).GetComponent<Level>();
 
@@ -124,13 +128,15 @@ namespace Player {
       return a.gameObject;
     }).GetComponent<ChhotaAnimations>();
 
-    static void riderEvent(Level l) {
+    static void riderEvent(Level l, int steps = 1) {
       var e = trigger(child(l, "RiderEvent", 30), "Untagged", (int) SRLayers.Chhota_event).AddComponent<ChhotaEvent>();
       e.carPosition = child(e, "carPosition").transform;
-      e.events = new[] { new ChhotaEvent.EventData {
-        character = new ChhotaEvent.AnimData { position = child(e, "riderPosition").transform },
-        buttonPosition = child(e, "buttonPosition").transform
-      } };
+      // A later step waits for a tap on the rider button (7 s, then the rider goes back).
+      e.events = Enumerable.Range(1, steps).Select(i => new ChhotaEvent.EventData {
+        character = new ChhotaEvent.AnimData { position = child(e, i == 1 ? "riderPosition" : "riderPosition" + i).transform },
+        buttonPosition = child(e, i == 1 ? "buttonPosition" : "buttonPosition" + i).transform,
+        customTimeout = new com.beltelor.LORVARELLib.unity_serialization.UnityOptionFloat()
+      }).ToArray();
       // The camera chases the rider before the jump and comes back at the end; the engine is quiet meanwhile.
       T ev<T>() where T : CodeEvent => child(e, typeof(T).Name).AddComponent<T>();
       e.beforeJump = new CodeEvent[] {
@@ -204,10 +210,17 @@ namespace Player {
       wb.prefix = $"world{w}";
       wb.iapData.uniqueId = $"world{w}";
       wb.iapData.defaultLanguageListing.title = $"World {w}";
+      // World 2 can be bought for coins before world 1 is won.
+      if (w == 2) wb.coinsPrice = 100;
       var endless = w == 2 ? endlessLevel() : null;
       if (w == 2) {
         // A 3x2 picture puzzle: levels 3, 4, 5 and the puzzle level each hide one piece.
         wb.puzzleBox = EngineHost.prefab(() => new GameObject("PuzzleBox")).AddComponent<PuzzleBox>();
+        // The picture: a blank material.
+        var picture = (Material) System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Material));
+        picture.name = "Picture";
+        picture.color = Color.white;
+        wb.puzzleBox.material = picture;
         wb.puzzlePartsForLevels = Enumerable.Range(0, EndlessLevel.LEVEL_COUNT).Select(i => new PuzzlePartsForLevel {
           parts = new[] { 2, 3, 4, 6 }.Contains(i) ? new[] { new PuzzlePartsForLevel.Part { x = i % 3, y = i / 4 } } : new PuzzlePartsForLevel.Part[0]
         }).ToArray();
@@ -221,7 +234,8 @@ namespace Player {
           prefab<BoostIconBinding>("BoostIcon", b => b.boostName = "Boost")
         }));
       wb.levelSelectScreen = w == 1 ? levelPanel<LevelSelectPanelGrid>() : levelPanel<LevelSelectPanelSimple>();
-      var finished = prefab<LevelFinishedScreenDrasator>("LevelFinishedScreen");
+      var finished = prefab<LevelFinishedScreenDrasator>("LevelFinishedScreen",
+        s => s.set("stars", Enumerable.Range(1, 3).Select(i => B.ui("star" + i, s.transform)).ToArray()));
       // The won and lost views hold their own texts and buttons.
       tr(finished.get("doubleAd")).SetParent(finished.get<GameObject>("doubleAdContainer").transform, false);
       foreach (var (view, parts) in new[] {
@@ -239,6 +253,10 @@ namespace Player {
         b.set("uiClickForwarder", b.gameObject.AddComponent<UIClickForwarder>());
         Scenes.label(b, "Level " + i);
         B.fill(b);
+        // The simple panel marks the levels with a puzzle part still to find.
+        if (s is LevelSelectPanelSimple)
+          b.set("puzzlePartIcon", new com.beltelor.LORVARELLib.unity_serialization.UnityOptionGameObject()
+            .set("_isSome", true).set("_value", B.ui("puzzlePart", b.transform)));
       }
       if (s is LevelSelectPanelGrid) s.set("button", s.GetComponentInChildren<LevelButton>());
     });
@@ -359,6 +377,7 @@ namespace Player {
         .set("defaultCarPrefab", carPrefab()).set("defaultPlayUI", playUI<StandardPlayUI>()).set("gummyBearPrefab", rider());
       B.fill(screens.play.set("coinPrefab", coin(plainPrefab("Coin"))));
       Scenes.label(screens.play.get<Component>("chhotaEventButton"), "Rider");
+      B.fill(screens.play.get<Component>("chhotaEventButton").gameObject.AddComponent<ChhotaEventForcer>());
       // The settings screen's sound toggle.
       screens.settings = B.add<SettingsScreen>(screens.transform, "settings");
       var sound = B.add<SoundToggle>(screens.settings.transform, "sound");
@@ -380,6 +399,11 @@ namespace Player {
       Scenes.label(main.noAds, "No ads");
       main.offerwallButtonPositions = B.fill(B.add<OfferwallButtonPositions>(canvas, "offerwall"));
       main.canvasForeground = (RectTransform) B.ui("foreground", canvas).transform;
+      // The parental gate (purchases on iPhone) waits hidden on the foreground.
+      var gate = B.add<ParentalGate>(main.canvasForeground, "parentalGate");
+      gate.set("buttons", Enumerable.Range(1, 4).Select(i => B.fill(B.add<ParentalButton>(gate.transform, "number" + i))).ToArray());
+      Scenes.label(B.fill(gate).get<UIClickForwarder>("cancel"), "Cancel");
+      gate.gameObject.SetActive(false);
       return main;
     }
   }

@@ -37,6 +37,7 @@ namespace Player {
           Console.WriteLine("! " + e.Message);
         }
       }
+      EngineHost.applicationQuit();
       return 0;
     }
 

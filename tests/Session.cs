@@ -13,6 +13,8 @@ namespace Tests {
     /// <summary>The lines that take a first launch through the consent and age gates.</summary>
     public static readonly string[] gates = { "click continueButton", "click left", "click boy", "click ok", "wait 3s" };
 
+    public const string pause = "# pause ";
+
     public string play(params string[] lines) {
       var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"") {
         RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
@@ -21,7 +23,12 @@ namespace Tests {
       foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
       using var p = Process.Start(psi);
       var output = p.StandardOutput.ReadToEndAsync();
-      foreach (var line in lines) p.StandardInput.WriteLine(line);
+      foreach (var line in lines) {
+        // "# pause 2": the player gets no line (so runs no frame) for 2 real seconds, e.g. while a
+        // server answers.
+        if (line.StartsWith(pause)) System.Threading.Thread.Sleep(int.Parse(line.Substring(pause.Length)) * 1000);
+        p.StandardInput.WriteLine(line);
+      }
       p.StandardInput.Close();
       if (!p.WaitForExit(120_000)) { p.Kill(); throw new TimeoutException(output.Result); }
       return output.Result;

@@ -16,6 +16,10 @@ namespace OnePF {
     static bool debugLogging;
     static string debugTag;
     static bool nextPurchaseSucceeds;
+    static int? nextPurchaseError;
+    static Inventory nextInventory;
+    static readonly System.Collections.Generic.Queue<string> inventoryFailures = new System.Collections.Generic.Queue<string>();
+    static string[] restorable = new string[0];
 
     public static void enableDebugLogging(bool enabled, string tag) {
       debugLogging = enabled;
@@ -28,8 +32,13 @@ namespace OnePF {
     }
 
     public static void queryInventory(string[] skus) {
+      if (inventoryFailures.Count > 0) {
+        OpenIABEventManager.sendQueryInventoryFailed(inventoryFailures.Dequeue());
+        return;
+      }
       log($"queryInventory({string.Join(", ", skus)}): no purchases, no prices");
-      OpenIABEventManager.sendQueryInventorySucceeded(new Inventory());
+      OpenIABEventManager.sendQueryInventorySucceeded(nextInventory ?? new Inventory());
+      nextInventory = null;
     }
 
     public static void purchaseProduct(string sku, string developerPayload) => purchase(sku, developerPayload);
@@ -41,7 +50,11 @@ namespace OnePF {
       OpenIABEventManager.sendConsumePurchaseSucceeded(purchase);
     }
 
-    public static void restoreTransactions() => log("restoreTransactions: nothing to restore");
+    public static void restoreTransactions() {
+      log("restoreTransactions: nothing to restore");
+      foreach (var sku in restorable) OpenIABEventManager.sendTransactionRestored(sku);
+      restorable = new string[0];
+    }
 
     /// <summary>
     /// TEST HOOK, for tests only: no game code and no start program calls it. The next purchase
@@ -49,8 +62,22 @@ namespace OnePF {
     /// </summary>
     public static void testHookNextPurchaseSucceeds() => nextPurchaseSucceeds = true;
 
+    // TEST HOOKS, for tests only like the one above: the next purchase fails with this error
+    // code; the next inventory queries fail with these messages, then one answers this
+    // inventory; the next restore restores these SKUs.
+    public static void testHookNextPurchaseFails(int errorCode) => nextPurchaseError = errorCode;
+    public static void testHookInventory(Inventory inventory, params string[] failuresFirst) {
+      nextInventory = inventory;
+      foreach (var f in failuresFirst) inventoryFailures.Enqueue(f);
+    }
+    public static void testHookRestores(params string[] skus) => restorable = skus;
+
     static void purchase(string sku, string developerPayload) {
-      if (nextPurchaseSucceeds) {
+      if (nextPurchaseError is int code) {
+        nextPurchaseError = null;
+        OpenIABEventManager.sendPurchaseFailed(code, $"test hook error (response: {code})");
+      }
+      else if (nextPurchaseSucceeds) {
         nextPurchaseSucceeds = false;
         var token = $"test-hook-{Guid.NewGuid():N}";
         var json = JsonSerializer.Serialize(new {

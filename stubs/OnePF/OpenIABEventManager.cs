@@ -27,6 +27,9 @@ namespace OnePF {
       answers.Enqueue(() => purchaseSucceededEvent?.Invoke(purchase));
     internal static void sendPurchaseFailed(int errorCode, string error) =>
       answers.Enqueue(() => purchaseFailedEvent?.Invoke(errorCode, error));
+    internal static void sendQueryInventoryFailed(string error) =>
+      answers.Enqueue(() => queryInventoryFailedEvent?.Invoke(error));
+    internal static void sendTransactionRestored(string sku) => answers.Enqueue(() => transactionRestoredEvent?.Invoke(sku));
     internal static void sendConsumePurchaseSucceeded(Purchase purchase) =>
       answers.Enqueue(() => consumePurchaseSucceededEvent?.Invoke(purchase));
 

@@ -27,9 +27,13 @@ namespace UnityEngine {
     public void MovePosition(Vector2 position) => this.position = position;
     public void MoveRotation(float angle) => rotation = angle;
 
-    public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { }
+    // As the engine's: what was added since the step (nothing steps here, so until reset).
+    public Vector2 totalForce;
+    public float totalTorque;
+
+    public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) => totalForce += force;
     public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode = ForceMode2D.Force) { }
-    public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { }
+    public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) => totalTorque += torque;
 
     // No contacts are simulated, so the body touches nothing.
     public bool IsTouchingLayers() => false;

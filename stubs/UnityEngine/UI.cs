@@ -35,7 +35,17 @@ namespace UnityEngine.UI {
   }
 
   public class InputField : Selectable {
-    public string text = "";
+    string _text = "";
+    public Graphic placeholder;
+
+    // As the engine's: the placeholder shows only while the text is empty.
+    public string text {
+      get => _text;
+      set {
+        _text = value ?? "";
+        if (placeholder) placeholder.enabled = _text == "";
+      }
+    }
   }
 }
 

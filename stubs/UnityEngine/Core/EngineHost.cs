@@ -35,6 +35,13 @@ namespace UnityEngine {
     // Set once the game called Application.Quit.
     public static bool quitRequested => Application.quitCalled;
 
+    // The application closes (the game quit, or the player left it): OnApplicationQuit to every
+    // active and enabled MonoBehaviour, as the engine sends it before quitting.
+    public static void applicationQuit() {
+      foreach (var b in EngineLoop.behaviours.ToList())
+        if (b.enabledNow && !b.destroyed) EngineLoop.send(b, "OnApplicationQuit");
+    }
+
     // Calls the message (OnTriggerEnter2D, OnCollisionEnter2D, ...) with the argument on every
     // MonoBehaviour of the target, enabled or not, when the target is active, as the engine does.
     public static void send(GameObject target, string message, object argument) {

@@ -54,7 +54,7 @@ namespace Assets.Code.Endless {
       foreach (var part in parts.Concat(partsWithEvents).Concat(levels.SelectMany(a => a.parts))) {
         part.gameObject.SetActive(false);
       }
-      if(backgroundTerrainsPrefab) backgroundTerrains = backgroundTerrainsPrefab.clone(Vector3.zero, Quaternion.identity);
+      if(backgroundTerrainsPrefab) backgroundTerrains = backgroundTerrainsPrefab.clone(Vector3.zero, Quaternion.identity, transform);
     }
 
     Vector3 lastPos;
@@ -78,7 +78,7 @@ namespace Assets.Code.Endless {
 
       playerStartPos = activeParts.First.Value.playerStartPos.position;
       car.transform.position = playerStartPos;
-      Instantiate(finishPrefab, levelData.parts.Last().playerFinishPos.position, Quaternion.identity);
+      Instantiate(finishPrefab, levelData.parts.Last().playerFinishPos.position, Quaternion.identity).transform.SetParent(transform);
       ASync.EveryFrame(this, () => {
         recalculateCurrent();
         return true;
@@ -182,7 +182,7 @@ namespace Assets.Code.Endless {
       futureParts.RemoveAt(0);
       prepareNewFuturePart();
 
-      var newPart = Instantiate(futurePart);
+      var newPart = Instantiate(futurePart, transform);
       newPart.initRandomlyEnabledElements(gameMode);
       // Offset the copy so its startPos lands exactly on the previous part's end point.
       var newEndPos = futurePart.transform.position - futurePart.startPos.position + lastPos;

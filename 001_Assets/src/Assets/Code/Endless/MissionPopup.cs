@@ -31,6 +31,7 @@ namespace Assets.Code.Endless {
 
 		public IObservable<AE_RaceEndTap.ButtonTap> rewardTap => _rewardTap;
 		private readonly Subject<AE_RaceEndTap.ButtonTap> _rewardTap = new Subject<AE_RaceEndTap.ButtonTap>();
+		private ISubscription rewardSubscription = Subscription.empty;
 
 		public void initInfo(
 			string description,
@@ -70,7 +71,9 @@ namespace Assets.Code.Endless {
 			rewardState = RewardState.NotTaken;
 			rewardButtonAnim.DORestart();
 			rewardButton.gameObject.SetActive(true);
-			rewardButton.onClick.subscribe(_ => {
+			// One summary's reward at a time: an earlier summary's tap handler would pay its own reward.
+			rewardSubscription.unsubscribe();
+			rewardSubscription = rewardButton.onClick.subscribe(_ => {
 				// Repeated taps while the coins fly are ignored, so the reward is reported and
 				// granted once per summary; showCompleteSummary resets the state.
 				if (rewardState == RewardState.Taken) return;

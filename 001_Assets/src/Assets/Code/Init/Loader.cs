@@ -113,7 +113,8 @@ namespace Assets.Code.Init {
 
     void afterGeocoding(Option<GeocodeResult> deviceGeocoding) {
       var experimentNameF = Future<Option<string>>.async(out _);
-      var screenDataF = Future<Fn<CurrentScreenInfo>>.async(out _);
+      var screenDataF = Future<Fn<CurrentScreenInfo>>.async(out var screenDataP);
+      screenDataP.complete(() => new CurrentScreenInfo(LORVARELSettings.currentScreen, F.none<string>()));
       // Until screenDataF completes, analytics tag events with the loader as the current screen
       // and no sub-screen.
       Fn<CurrentScreenInfo> getCurrentScreenData = () => screenDataF.value.fold(

@@ -124,8 +124,7 @@ namespace Assets.Code.Init {
       });
 
       if (useParentalGate)
-        dialogFactory.createQuestion("Please ask a grown-up to make this purchase.", "Buy", "Cancel")
-          .onComplete(ok => { if (ok) purchase(); else p.complete(false); });
+        dialogFactory.parentalGate().onComplete(ok => { if (ok) purchase(); else p.complete(false); });
       else purchase();
     });
   }

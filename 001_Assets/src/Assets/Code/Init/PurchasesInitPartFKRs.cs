@@ -69,6 +69,13 @@ namespace Assets.Code.Init
         public override void init()
         {
             base.init();
+            screens.worldSelect.offerToBuy = world => {
+                var price = world.binding.coinsPrice;
+                if (price <= 0 || gameCoins.coins < price) return false;
+                screenInitPartFkr.selectedWorld.value = world;
+                buyWorld(world, price);
+                return true;
+            };
             this.gameEnergyView.onBuyEnergyClicked.subscribe(changeScreen =>
             {
                 var active = sc.active.value;

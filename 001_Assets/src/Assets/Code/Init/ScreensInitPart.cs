@@ -34,7 +34,7 @@ namespace Assets.Code.Init {
 
     public readonly ScreenController sc;
     protected readonly ScreensBinding screens;
-    protected readonly IRxRef<WorldModel> selectedWorld;
+    public readonly IRxRef<WorldModel> selectedWorld;
     protected readonly AdsInitPart adsPart;
     protected readonly LORVARELAnalytics analytics;
     protected readonly Option<ITLPIAB> iabOpt;
@@ -103,7 +103,15 @@ namespace Assets.Code.Init {
         sc.changeScreen(screens.levelSelect);
       });
 
-      screens.levelSelect.levelClick.subscribe(level => startLevel(new LevelNumber(level.value + 1)));
+      // A locked level's button shows its lock and starts nothing.
+      screens.levelSelect.levelClick.filter(level => selectedWorld.value.canPlayLevel(level))
+        .subscribe(level => startLevel(new LevelNumber(level.value + 1)));
+      // The puzzle is open once a part of it was collected (the button is unlocked then).
+      screens.levelSelect.puzzleClick.subscribe(_ => {
+        var b = selectedWorld.value.binding;
+        if (b.puzzleBox && PuzzleSolveScreen.countCollectedAndSlotted(b.puzzleBox, b.iapData.uniqueId) > 0)
+          sc.changeScreen(screens.puzzleSolveScreen);
+      });
       screens.play.levelCompleted.subscribe(levelCompleted);
       screens.levelFinished.showInterstitial.subscribe(_ => showInterstitial());
       screens.settings.init(iabOpt);
@@ -128,11 +136,12 @@ namespace Assets.Code.Init {
       selectedLevelNumber = level;
       ChhotaPrefs.instance.newRace();
       screens.revive.refresh();
-      screens.play.startLevel(selectedWorld.value, level, selectedCar.get);
+      // The play screen is shown first: its new play UI starts coroutines in init.
       var active = sc.active.value;
       if (active == screens.play || active == screens.levelFinished || active == screens.revive)
         sc.backTo(screens.play);
       else sc.changeScreen(screens.play);
+      screens.play.startLevel(selectedWorld.value, level, selectedCar.get);
     }
 
     void levelCompleted(LevelCompletedData data) {

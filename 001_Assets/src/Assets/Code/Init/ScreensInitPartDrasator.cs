@@ -92,6 +92,10 @@ namespace Assets.Code.Init {
       var highest = highestWorldLevelUnlocked();
       if (screen is WorldSelectScreen)
         screens.worldSelect.initMission(gameData.playerMissions.currentMission(highest, wModels), highest);
+      if (screen is LevelSelectScreenForwarder levelSelect)
+        levelSelect.currentScreen.initMission(
+          gameData.playerMissions.currentMission(highest, wModels), highest, (uint) wModels.IndexOf(selectedWorld.value) + 1
+        );
       // The mission is told when a race starts, not when it goes on after a revive.
       if (screen is PlayScreen && !(previousScreen is ReviveScreen))
         foreach (var m in missionForThisRace()) {

@@ -42,6 +42,8 @@ namespace Assets.Code {
     /// <summary>Key prefix of the world's saved progress.</summary>
     public string prefix;
     public WorldIapData iapData = new WorldIapData();
+    /// <summary>Coins that buy the world before it is won; 0: not for sale.</summary>
+    public int coinsPrice;
     public Level[] levels;
     public SpriteOrGameObject backgroundEither = new SpriteOrGameObject();
     public PuzzlePartsForLevel[] puzzlePartsForLevels = new PuzzlePartsForLevel[0];

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Code.Models;
 using Assets.Code.Screens.Factories;
 using Assets.Code.Screens.Forwarded;
@@ -41,14 +42,24 @@ namespace Assets.Code.Screens {
     protected override string screenName => "Level Select";
     protected override LevelSelectPanelBase getScreen(WorldModel world) => world.binding.levelSelectScreen;
 
+    readonly Subject<Unit> _puzzleClick = new Subject<Unit>();
+    /// <summary>The simple panel's puzzle-level button: it leads to the puzzle, not to a level.</summary>
+    public IObservable<Unit> puzzleClick => _puzzleClick;
+
     protected override ISubscription initScreen() {
-      // LevelSelectPanelSimple brings its own init, which subscribes its buttons.
-      if (currentScreen is LevelSelectPanelSimple simple) simple.init(selectedWorld.value);
+      // LevelSelectPanelSimple brings its own init, which subscribes its buttons but the puzzle one.
+      var puzzle = Subscription.empty;
+      if (currentScreen is LevelSelectPanelSimple simple) {
+        simple.init(selectedWorld.value);
+        foreach (var b in F.opt(simple.GetComponentsInChildren<LevelButton>(true).ElementAtOrDefault(Endless.EndlessLevel.PUZZLE_LEVEL.value)))
+          puzzle = b.onClick.subscribe(_ => _puzzleClick.push(F.unit));
+      }
       else {
         currentScreen.init(selectedWorld.value);
         currentScreen.subscribeButtons();
       }
-      return currentScreen.levelButtonClick.subscribe(_levelClick.push);
+      var levels = currentScreen.levelButtonClick.subscribe(_levelClick.push);
+      return new Subscription(() => { levels.unsubscribe(); puzzle.unsubscribe(); });
     }
 
     public override bool handleBack() =>

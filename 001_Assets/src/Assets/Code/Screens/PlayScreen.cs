@@ -82,6 +82,7 @@ namespace Assets.Code.Screens {
     int revives;
     bool controlsActive = true;
     GameObject levelInstance;
+    ChhotaEventForcer forcer;
     ChhotaAnimations gummyBear;
     Level level;
     Vector3 lastSafePosition;
@@ -104,7 +105,12 @@ namespace Assets.Code.Screens {
       instance = this.some();
       if (chhotaEventButton) {
         chhotaEventButton.gameObject.SetActive(false);
-        chhotaEventButton.onClick.subscribe(_ => { foreach (var ce in chhotaEvents) ce.activate(); });
+        // A forcer on the button slows the game and points at the button until it is tapped.
+        forcer = chhotaEventButton.GetComponent<ChhotaEventForcer>();
+        chhotaEventButton.onClick.subscribe(_ => {
+          if (forcer) forcer.clickEvent();
+          foreach (var ce in chhotaEvents) ce.activate();
+        });
       }
     }
 
@@ -239,7 +245,9 @@ namespace Assets.Code.Screens {
         var ev = ce.getChhotaEvent();
         return ev.isSome && (!ce.eventRunning || ev.get.canAdvance);
       });
-      if (chhotaEventButton.gameObject.activeSelf != show) chhotaEventButton.gameObject.SetActive(show);
+      if (chhotaEventButton.gameObject.activeSelf == show) return;
+      chhotaEventButton.gameObject.SetActive(show);
+      if (show && forcer) forcer.forceEvent();
     }
 
     void lose() {

@@ -28,6 +28,8 @@ namespace Assets.Code.Screens {
         private readonly Subject<WorldModel> _worldClick = new Subject<WorldModel>();
         public Observable<WorldModel> worldClick { get { return _worldClick; } }
         private ImmutableArray<WorldModel> worlds;
+        /// <summary>Offers a locked world for coins; false when it is not offered.</summary>
+        public Fn<WorldModel, bool> offerToBuy = _ => false;
 
         [SerializeField, NotNull] Carousel carousel;
         [SerializeField, NotNull] UIClickForwarder next, previous;
@@ -105,7 +107,7 @@ namespace Assets.Code.Screens {
             // relies on the world at index 0 being unlocked.
             if (worldModel.isUnlocked.value)
                 _worldClick.push(worlds[number]);
-            else
+            else if (!offerToBuy(worldModel))
                 dialogFactory.createShortInfo(
                     $"To unlock this world finish {worlds[number - 1].binding.iapData.defaultLanguageListing.title}",
                     "Close", ModalDialog.ButtonColor.ORANGE, 200, null);

@@ -86,9 +86,11 @@ namespace Assets.Code.Screens.Dialog {
 
     internal void show(
       string message, bool withInput, Pool pool, ButtonAction onBack,
-      Option<Tpl<ButtonCommonData, Fn<ButtonAction>>> first, Option<Tpl<ButtonCommonData, Fn<ButtonAction>>> second
+      Option<Tpl<ButtonCommonData, Fn<ButtonAction>>> first, Option<Tpl<ButtonCommonData, Fn<ButtonAction>>> second,
+      string placeholder = ""
     ) {
       ensureParts();
+      ((Text) input.placeholder).text = placeholder;
       this.pool = pool;
       this.onBack = onBack ?? BA_NoOp.instance;
       text.text = message;
@@ -127,6 +129,10 @@ namespace Assets.Code.Screens.Dialog {
     void ensureParts() {
       if (!text) text = child("Text").AddComponent<Text>();
       if (!input) input = child("Input").AddComponent<InputField>();
+      if (!input.placeholder) {
+        input.placeholder = new GameObject("Placeholder").AddComponent<Text>();
+        input.placeholder.transform.SetParent(input.transform, false);
+      }
       if (!button1) button1 = makeButton("Button1");
       if (!button2) button2 = makeButton("Button2");
     }
@@ -190,7 +196,7 @@ namespace Assets.Code.Screens.Dialog {
       var d = pool.borrow();
       Option<Tpl<ModalDialog.ButtonCommonData, Fn<ModalDialog.ButtonAction>>> conv(Option<ButtonData> b) =>
         b.map(bd => F.t(bd.common, (Fn<ModalDialog.ButtonAction>) (() => bd.action(d.inputText))));
-      d.show(title, true, pool, onBack, conv(buttons.thisValue), conv(buttons.thatValue));
+      d.show(title, true, pool, onBack, conv(buttons.thisValue), conv(buttons.thatValue), placeholder);
       return d;
     }
   }

@@ -8,10 +8,16 @@ namespace Assets.Code.Screens.Factories {
   /// <summary>Opens the game's modal dialogs on the foreground canvas.</summary>
   public class DialogFactory : GameEditorLORVARELAds.IDialogs {
     public readonly ModalDialog.Pool pool;
+    readonly Component canvasForeground;
 
     public DialogFactory(Component canvasForeground, ModalDialog dialogPrefab) {
+      this.canvasForeground = canvasForeground;
       pool = new ModalDialog.Pool(dialogPrefab, canvasForeground.transform);
     }
+
+    /// <summary>The parental gate kept (hidden) on the foreground canvas: true when a grown-up passed it.</summary>
+    public Future<bool> parentalGate() =>
+      canvasForeground.gameObject.GetComponentsInChildren<ParentalGate>(true)[0].ask();
 
     /// <summary>A message with one button; back does what the button does.</summary>
     public ModalDialog createShortInfo(

@@ -43,6 +43,7 @@ namespace Assets.Code.Screens.Forwarded {
     protected override void init() {
       base.init();
 
+      restartOnWin.onClick.subscribe(_ => AE_FirstRaceExts.report(analytics, AE_FirstRace.Action.ClearedRetry, true));
       // Restart the level easily from outside of the screen
       var restartHelper = 
         this.restartOnWin.onClick
@@ -65,7 +66,6 @@ namespace Assets.Code.Screens.Forwarded {
       // Analytics report home and retry only from the win variant, while navigation events fire
       // for both variants.
       homeOnWin.onClick.subscribe(_ => AE_FirstRaceExts.report(analytics, AE_FirstRace.Action.ClearedHome, true));
-      restartOnWin.onClick.subscribe(_ => AE_FirstRaceExts.report(analytics, AE_FirstRace.Action.ClearedRetry, true));
     }
 
     public virtual void refresh(

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Code.Endless;
 using Assets.Code.Models;
+using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 
 namespace Assets.Code.Screens.ScreenElements {
@@ -16,9 +18,23 @@ namespace Assets.Code.Screens.ScreenElements {
     public void init(WorldModel world) {
       this.world = world;
       buttons = GetComponentsInChildren<LevelButton>(true).ToList();
+      setLocks();
+    }
+
+    void setLocks() {
       for (var i = 0; i < buttons.Count; i++) {
         var level = new LevelId(i);
         buttons[i].setWorld(world, level, world.canPlayLevel(level));
+      }
+    }
+
+    /// <summary>The mission label shows on the level of this world the current mission asks for.</summary>
+    public void initMission(Option<MissionDataWithDesc> mission, PlayerMissions.WorldLevelId highest, uint worldNumber) {
+      for (var i = 0; i < buttons.Count; i++) {
+        var id = new PlayerMissions.WorldLevelId(worldNumber, new LevelId(i));
+        buttons[i].setMissionLabelActive(mission.exists(m => m.data.missionLevel.fold(
+          m.data.type == MissionType.CompleteHighestLevel && id.Equals(highest), l => l.Equals(id)
+        )));
       }
     }
 
@@ -27,7 +43,8 @@ namespace Assets.Code.Screens.ScreenElements {
       foreach (var b in buttons) b.onClick.subscribe(_levelButtonClick.push);
     }
 
-    protected virtual void OnEnable() { }
+    /// <summary>The locks follow the levels won since the panel was built.</summary>
+    protected virtual void OnEnable() { if (world != null) setLocks(); }
     protected virtual void OnRectTransformDimensionsChange() { }
   }
 }
