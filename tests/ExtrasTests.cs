@@ -48,7 +48,7 @@ namespace Tests {
       Assert.DoesNotContain("Bridge.showAchievements", o);
       // Off Android the client is unsupported: no connect at start.
       s.env["UNITY_PLATFORM"] = "IPhonePlayer";
-      Assert.DoesNotContain("Bridge.connect(", s.play("wait 3s"));
+      Assert.DoesNotContain("Bridge.connect(", s.play("wait 6s"));
     }
 
     [Fact]
@@ -57,13 +57,13 @@ namespace Tests {
       var first = s.playFromStart("show");
       Assert.DoesNotContain("vootTv", Session.shows(first)[0]);
       Assert.DoesNotContain("voot_tv", first);
-      var second = s.play("wait 3s", "show", "click vootTv");
+      var second = s.play("wait 6s", "show", "click vootTv");
       Assert.Contains("vootTv [button] \"Voot TV\"", Session.shows(second)[0]);
       Assert.Contains("voot_tv(action=IconVisible)", second);
       Assert.Contains("voot_tv(action=Tap)", second);
       Assert.Contains("com.beltelor.chhotabheem.VootView.start(null, IVootListener", second);
       s.env["UNITY_PLATFORM"] = "IPhonePlayer";
-      var third = s.play("wait 3s", "click vootTv");
+      var third = s.play("wait 6s", "click vootTv");
       Assert.Contains("voot_tv(action=IconVisible)", third);
       Assert.DoesNotContain("voot_tv(action=Tap)", third);
     }

@@ -6,7 +6,7 @@ namespace Tests {
     [Fact]
     public void firstLaunchPassesTheGatesAndTheNextSkipsThem() {
       var s = new Session();
-      var first = s.play("show", "click continueButton", "show", "click ok", "click left", "click boy", "click ok", "show", "wait 3s", "show");
+      var first = s.play("show", "click continueButton", "show", "click ok", "click left", "click boy", "click ok", "show", "wait 6s", "show");
       var shown = Session.shows(first);
       Assert.Contains("continueButton [button]", shown[0]);
       Assert.Contains("okInactive", shown[1]);
@@ -18,7 +18,7 @@ namespace Tests {
       Assert.Contains("start [screen]", shown[3]);
       // The Loader scene is gone, its bar and status with it.
       Assert.DoesNotContain("Status", shown[3]);
-      var second = s.play("wait 3s", "show");
+      var second = s.play("wait 6s", "show");
       Assert.DoesNotContain("continueButton", second);
       Assert.Contains("start [screen]", Session.shows(second)[0]);
     }

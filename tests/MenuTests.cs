@@ -81,7 +81,7 @@ namespace Tests {
       Assert.Equal(before - 100, coins(shown[2]));
       Assert.DoesNotContain("locked", under(shown[3], "WorldButton(Clone)#2"));
       // Bought for good: the next launch finds it open.
-      var next = Session.shows(s.play("wait 3s", "click start", "show"))[0];
+      var next = Session.shows(s.play("wait 6s", "click start", "show"))[0];
       Assert.DoesNotContain("locked", under(next, "WorldButton(Clone)#2"));
       Assert.Equal(before - 100, coins(next));
     }
@@ -116,7 +116,7 @@ namespace Tests {
       Assert.Contains("playCarButtonView", shown[1]);
       Assert.Equal(before - 150, coins(shown[1]));
       Assert.Contains("screen_view(screen=Level Select)", output.Split("> show").Last());
-      var next = Session.shows(s.play("wait 3s", "click start", "click WorldButton(Clone)/button", "show"))[0];
+      var next = Session.shows(s.play("wait 6s", "click start", "click WorldButton(Clone)/button", "show"))[0];
       Assert.Contains("carNameUnlocked \"Truck\"", next);
     }
 

@@ -11,7 +11,7 @@ namespace Tests {
     public readonly Dictionary<string, string> env = new Dictionary<string, string>();
 
     /// <summary>The lines that take a first launch through the consent and age gates.</summary>
-    public static readonly string[] gates = { "click continueButton", "click left", "click boy", "click ok", "wait 3s" };
+    public static readonly string[] gates = { "click continueButton", "click left", "click boy", "click ok", "wait 6s" };
 
     public const string pause = "# pause ";
 

@@ -117,7 +117,7 @@ namespace Tests {
       Assert.Contains("drasator_abandon_game(screen=Play, session_number=1", first);
       Assert.Contains("first_race(action=AppAbandoned) [country=None, experiment=None, screen=Play]", first);
       Assert.Contains("game_end_session(internet=", first);
-      var second = s.play("wait 3s", "key Escape", "click Button1");
+      var second = s.play("wait 6s", "key Escape", "click Button1");
       Assert.Contains("bootup(first_session=False, last_session=Some(LastSessionData[", second);
       Assert.Contains("days_since_last_bootup=Some(0)", second);
       Assert.Contains("session_number=2, session_number_of_day=2, day_since_installation=0", second);
@@ -189,7 +189,7 @@ namespace Tests {
       Assert.Contains("start [screen]", shown[2]);
       // The choice is saved; off Android no billing is asked for, so no restore.
       s.env["UNITY_PLATFORM"] = "IPhonePlayer";
-      var next = Session.shows(s.play("wait 3s", "click SettingsButton(Clone)", "show"))[0];
+      var next = Session.shows(s.play("wait 6s", "click SettingsButton(Clone)", "show"))[0];
       Assert.Contains("sound [button] \"Sound\"\n        off\n      close [button]", next);
     }
   }

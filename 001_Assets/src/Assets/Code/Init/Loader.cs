@@ -115,8 +115,8 @@ namespace Assets.Code.Init {
       var experimentNameF = Future<Option<string>>.async(out _);
       var screenDataF = Future<Fn<CurrentScreenInfo>>.async(out var screenDataP);
       screenDataP.complete(() => new CurrentScreenInfo(LORVARELSettings.currentScreen, F.none<string>()));
-      // Until screenDataF completes, analytics tag events with the loader as the current screen
-      // and no sub-screen.
+      // screenDataF reads the current screen, which is the loader until the first screen shows;
+      // events carry no sub-screen.
       Fn<CurrentScreenInfo> getCurrentScreenData = () => screenDataF.value.fold(
         new CurrentScreenInfo(nameof(Loader), F.none<string>()),
         fn => fn()

@@ -1,3 +1,6 @@
+// Stand-in for the Google Play games sign-in service as the game reaches it through its bridge
+// (com.beltelor.u3d_gps_bridge.Client): the service is not rebuilt, so sign-in always fails and
+// achievements and leaderboards only log their Java calls.
 using System;
 using UnityEngine;
 
