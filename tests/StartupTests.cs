@@ -24,7 +24,7 @@ namespace Tests {
       var s = new Session();
       var first = Session.shows(s.play("show", "click privacyPolicy", "click continueButton", "show"));
       Assert.Contains("continueButton [button]", first[0]);
-      Assert.Contains("Application.OpenURL: https://www.beltelor.com/privacy-policy", first[0]);
+      Assert.Contains("Application.OpenURL: https://example.com/privacy-policy", first[0]);
       Assert.Contains("AgeGate", first[1]);
       Assert.DoesNotContain("ConsentGate", first[1]);
       // Consent saved, age not answered: the next launch starts on the age gate.

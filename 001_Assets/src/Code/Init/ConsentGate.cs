@@ -8,7 +8,8 @@ using UnityEngine;
 namespace Code.Init {
   /// <summary>First-launch dialog asking the player to accept the privacy policy.</summary>
   public class ConsentGate : MonoBehaviour {
-    public const string PRIVACY_POLICY_LINK = "https://www.beltelor.com/privacy-policy";
+    // A placeholder: the policy's address is not in the code.
+    public const string PRIVACY_POLICY_LINK = "https://example.com/privacy-policy";
 
     [UsedImplicitly, SerializeField, NotNull] UIClickForwarder continueButton;
     [UsedImplicitly, SerializeField, NotNull] UIClickForwarder privacyPolicy;
