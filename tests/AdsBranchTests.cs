@@ -36,19 +36,9 @@ namespace Tests {
 
     [Fact]
     public void beltarixInterstitialPrecedesReviveItsVideoRevivesAndAnUnloadedAdIsSkipped() {
-      var prefsBefore = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
-      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", new Session().prefsDir);
-      var output = new StringWriter();
-      var (outBefore, errBefore) = (Console.Out, Console.Error);
-      Console.SetOut(output);
-      Console.SetError(output);
       var rec = new Recorder();
-      try {
-        void play(params string[] lines) { foreach (var l in lines) { Console.WriteLine("> " + l); Program.run(l); } }
-        Scenes.registerAll();
-        UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.LOADER);
-        Program.frames(60);
-        play(Session.gates);
+      var output = new Session().playInProcess(() => {
+        Session.run(Session.gates);
         // The started game's scenes make way for a main scene whose controller gets the beltarix API.
         UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.MAIN);
         var main = UnityEngine.Object.FindObjectOfType<Main>();
@@ -65,22 +55,15 @@ namespace Tests {
           new DelayedInitSubsystem<LORVARELConfig>(() => null)
         ));
         Program.frames(10);
-        play(
+        Session.run(
           "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1", "press goButton", "wait 1s",
           "move Car(Clone)/body 5 0 180", "wait 1s", "show", "click watchAdButton", "wait 2s", "show"
         );
         // The loaded interstitial used up elsewhere: the finish's one closes without being shown.
         AdSource.show(AdKind.Interstitial, "elsewhere", _ => { });
-        play("send Car(Clone)/body OnTriggerEnter2D Finish", "wait 5s");
-      }
-      finally {
-        Console.SetOut(outBefore);
-        Console.SetError(errBefore);
-        foreach (var go in EngineHost.roots) UnityEngine.Object.Destroy(go);
-        EngineHost.step(1 / 60f);
-        Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsBefore);
-      }
-      var shown = Session.shows(output.ToString());
+        Session.run("send Car(Clone)/body OnTriggerEnter2D Finish", "wait 5s");
+      });
+      var shown = Session.shows(output);
       var ev = rec.events;
       var ads = ev.Where(e => e.StartsWith("ad_shown(")).ToList();
       Assert.Equal(3, ads.Count);

@@ -150,39 +150,21 @@ namespace Tests {
   public class MoneyPaidPurchaseTests {
     [Fact]
     public void aPaidPackCreditsCoinsWithTheRewardScreenAndAPaidRefillFillsTheTank() {
-      var prefsBefore = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
-      var dir = new Session().prefsDir;
-      Directory.CreateDirectory(dir);
-      File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"fuel\":[\"int\",\"4\"]}");
-      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", dir);
-      var output = new StringWriter();
-      var (outBefore, errBefore) = (Console.Out, Console.Error);
-      Console.SetOut(output);
-      Console.SetError(output);
-      try {
-        // The store answers with prices for two products; the others keep their fallback price.
-        OpenIAB.testHookInventory(new Inventory().testHookPrice("coins_3", "EUR 7.49").testHookPrice("refill_fuel", "EUR 0.89"));
-        Scenes.registerAll();
-        UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.LOADER);
-        Program.frames(60);
-        void play(params string[] lines) { foreach (var l in lines) { Console.WriteLine("> " + l); Program.run(l); } }
-        play(Session.gates);
-        play("show");
+      var s = new Session();
+      Directory.CreateDirectory(s.prefsDir);
+      File.WriteAllText(Path.Combine(s.prefsDir, "PlayerPrefs.json"), "{\"fuel\":[\"int\",\"4\"]}");
+      // The store answers with prices for two products; the others keep their fallback price.
+      OpenIAB.testHookInventory(new Inventory().testHookPrice("coins_3", "EUR 7.49").testHookPrice("refill_fuel", "EUR 0.89"));
+      var o = s.playInProcess(() => {
+        Session.run(Session.gates);
+        Session.run("show");
         OpenIAB.testHookNextPurchaseSucceeds();
-        play("click noAds", "wait 3", "show", "click ShopButton(Clone)");
+        Session.run("click noAds", "wait 3", "show", "click ShopButton(Clone)");
         OpenIAB.testHookNextPurchaseSucceeds();
-        play("click pack3", "wait 3", "show", "click collect", "wait 3", "show", "click buyEnergy", "show");
+        Session.run("click pack3", "wait 3", "show", "click collect", "wait 3", "show", "click buyEnergy", "show");
         OpenIAB.testHookNextPurchaseSucceeds();
-        play("click refill", "wait 3", "show");
-      }
-      finally {
-        Console.SetOut(outBefore);
-        Console.SetError(errBefore);
-        foreach (var go in EngineHost.roots) UnityEngine.Object.Destroy(go);
-        EngineHost.step(1 / 60f);
-        Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsBefore);
-      }
-      var o = output.ToString();
+        Session.run("click refill", "wait 3", "show");
+      });
       var shown = Session.shows(o);
       Assert.Contains("buy_coins_pack(", o);
       Assert.Contains("action=BuySuccess, amount=Some(6500), price=Some(EUR 7.49)", o);

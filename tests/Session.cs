@@ -1,5 +1,6 @@
 // Plays the start program (player/) the way a player does: its own process, its own saved-data
-// folder (so a second play is a second launch), typed lines on standard input.
+// folder (so a second play is a second launch), typed lines on standard input; or, for tests in
+// the "engine" collection, inside the test process.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -39,6 +40,42 @@ namespace Tests {
       var all = new List<string>(gates);
       all.AddRange(lines);
       return play(all.ToArray());
+    }
+
+    /// <summary>
+    /// Starts the start program's scenes inside the test process with this saved-data folder, runs
+    /// the body (its lines through <see cref="run"/>), and returns the output; every object made
+    /// is destroyed after.
+    /// </summary>
+    public string playInProcess(Action body) {
+      var prefsBefore = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
+      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsDir);
+      var output = new StringWriter();
+      var (outBefore, errBefore) = (Console.Out, Console.Error);
+      Console.SetOut(output);
+      Console.SetError(output);
+      try {
+        Player.Scenes.registerAll();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Player.Scenes.LOADER);
+        Player.Program.frames(60);
+        body();
+      }
+      finally {
+        Console.SetOut(outBefore);
+        Console.SetError(errBefore);
+        foreach (var go in UnityEngine.EngineHost.roots) UnityEngine.Object.Destroy(go);
+        UnityEngine.EngineHost.step(1 / 60f);
+        Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsBefore);
+      }
+      return output.ToString();
+    }
+
+    /// <summary>Plays input lines in the test process (see <see cref="playInProcess"/>).</summary>
+    public static void run(params string[] lines) {
+      foreach (var l in lines) {
+        Console.WriteLine("> " + l);
+        Player.Program.run(l);
+      }
     }
 
     /// <summary>What each `show` line printed (and what followed it, up to the next `show`), in order.</summary>
