@@ -23,10 +23,9 @@ namespace DG.Tweening {
     void Awake() {
       switch (animationType) {
         case AnimationType.LocalMove:
-          tween = DOTween.add(new ValueTweener<Vector3>(
-            transform, () => transform.localPosition, v => transform.localPosition = v,
-            (a, b, f) => a + (b - a) * f, endValueV3, duration
-          ));
+          tween = ShortcutExtensions.vector(
+            transform, () => transform.localPosition, v => transform.localPosition = v, endValueV3, duration
+          );
           break;
         case AnimationType.Scale:
           tween = transform.DOScale(endValueV3, duration);

@@ -34,7 +34,7 @@ namespace DG.Tweening {
     static Vector3 round(Vector3 v) =>
       new Vector3((float) System.Math.Round(v.x), (float) System.Math.Round(v.y), (float) System.Math.Round(v.z));
 
-    static Tweener vector(object target, System.Func<Vector3> get, System.Action<Vector3> set, Vector3 end, float duration) =>
+    internal static Tweener vector(object target, System.Func<Vector3> get, System.Action<Vector3> set, Vector3 end, float duration) =>
       DOTween.add(new ValueTweener<Vector3>(target, get, set, (a, b, f) => a + (b - a) * f, end, duration));
 
     static Tweener alpha(object target, System.Func<Color> get, System.Action<Color> set, float end, float duration) =>

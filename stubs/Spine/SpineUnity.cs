@@ -30,16 +30,10 @@ namespace Spine.Unity {
     void Update() => state.Update(Time.deltaTime * timeScale);
   }
 
-  // Marks a string field as naming an animation of the skeleton in dataField; only kept.
+  // Marks a string field as naming an animation of the skeleton in dataField; a marker only.
   [AttributeUsage(AttributeTargets.Field)]
   public class SpineAnimation : Attribute {
-    public readonly string startsWith;
-    public readonly string dataField;
-
-    public SpineAnimation(string startsWith = "", string dataField = "") {
-      this.startsWith = startsWith;
-      this.dataField = dataField;
-    }
+    public SpineAnimation(string startsWith = "", string dataField = "") { }
   }
 
   public static class SkeletonExtensions {

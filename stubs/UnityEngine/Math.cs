@@ -146,12 +146,11 @@ namespace UnityEngine {
       return d < 0 ? d + 360 : d;
     }
 
-    public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-    public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) {
+    // Up is Vector3.up, as the engine's default.
+    public static Quaternion LookRotation(Vector3 forward) {
       var f = forward.normalized;
       if (f.magnitude < 1e-5f) return identity;
-      var r = Vector3.Cross(upwards, f).normalized;
+      var r = Vector3.Cross(Vector3.up, f).normalized;
       if (r.magnitude < 1e-5f) r = Vector3.Cross(Vector3.right, f).normalized;
       var u = Vector3.Cross(f, r);
       return fromAxes(r, u, f);

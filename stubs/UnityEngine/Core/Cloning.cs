@@ -59,11 +59,7 @@ namespace UnityEngine {
       dst.transform.copyFrom(src.transform);
       map[src.transform] = dst.transform;
       if (parent != null) dst.transform.SetParent(parent, false);
-      foreach (var c in src.components.Skip(1)) {
-        var copy = (Component) Activator.CreateInstance(c.GetType(), true);
-        dst.attach(copy);
-        map[c] = copy;
-      }
+      foreach (var c in src.components.Skip(1)) map[c] = dst.add(c.GetType());
       foreach (var child in src.transform.children.ToList()) cloneTree(child.gameObject, dst.transform, map);
       return dst;
     }
@@ -83,13 +79,13 @@ namespace UnityEngine {
 
     static bool isSystemType(Type t) => t.Namespace != null && t.Namespace.StartsWith("System");
 
-    // As the engine: values, objects, lists and arrays of those, the engine's structs (and the
-    // listeners of a UnityEvent), and [Serializable] classes and structs of the game.
+    // As the engine: values, objects, lists and arrays of those, the engine's structs, and
+    // [Serializable] classes and structs of the game.
     static bool serializable(Type t) =>
       t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) ||
       (t.IsArray ? serializable(t.GetElementType()) :
       t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? serializable(t.GetGenericArguments()[0]) :
-      isEngineType(t) && (t.IsValueType || t == typeof(Events.UnityAction)) ||
+      isEngineType(t) && t.IsValueType ||
       !isSystemType(t) && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false));
 
     static object copy(object value, Dictionary<Object, Object> map) {
@@ -100,8 +96,6 @@ namespace UnityEngine {
           return map.TryGetValue(o, out var clone) ? clone : o;
         case string _:
           return value;
-        case Delegate d:
-          return rebind(d, map);
         case Array a: {
           var r = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
           for (var i = 0; i < a.Length; i++) r.SetValue(copy(a.GetValue(i), map), i);
@@ -121,12 +115,5 @@ namespace UnityEngine {
       copyFields(value, result, map);
       return result;
     }
-
-    // A listener on an object of the cloned hierarchy is pointed at that object's clone.
-    static Delegate rebind(Delegate d, Dictionary<Object, Object> map) =>
-      Delegate.Combine(d.GetInvocationList().Select(one =>
-        one.Target is Object o && map.TryGetValue(o, out var clone)
-          ? Delegate.CreateDelegate(one.GetType(), clone, one.Method) : one
-      ).ToArray());
   }
 }

@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction): routines
-// of a MonoBehaviour resumed with the frames. A yielded IEnumerator runs nested; a yielded Coroutine
-// or AsyncOperation is waited for; null (or any other value) waits one frame. Routines stop with
-// StopCoroutine or when their object goes inactive or is destroyed.
+// WaitForFixedUpdate): routines of a MonoBehaviour resumed with the frames. A yielded IEnumerator
+// runs nested; a yielded Coroutine or AsyncOperation is waited for; null (or any other value) waits
+// one frame. Routines stop with StopCoroutine or when their object goes inactive or is destroyed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,35 +19,6 @@ namespace UnityEngine {
 
   // Resumed after the next FixedUpdate.
   public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-  // Resumed at the end of the frame, after LateUpdate.
-  public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-  // Waits, checked once a frame, while keepWaiting says so.
-  public abstract class CustomYieldInstruction : IEnumerator {
-    public abstract bool keepWaiting { get; }
-
-    public object Current => null;
-    public bool MoveNext() => keepWaiting;
-    public void Reset() { }
-  }
-
-  // Unscaled time (Time.realtimeSinceStartup), counted from the first check; reusable.
-  public class WaitForSecondsRealtime : CustomYieldInstruction {
-    readonly float time;
-    float? until;
-
-    public WaitForSecondsRealtime(float time) { this.time = time; }
-
-    public override bool keepWaiting {
-      get {
-        until ??= Time.realtimeSinceStartup + time;
-        if (Time.realtimeSinceStartup < until) return true;
-        until = null;
-        return false;
-      }
-    }
-  }
 
   public sealed class Coroutine : YieldInstruction {
     internal readonly MonoBehaviour owner;
@@ -102,7 +72,6 @@ namespace UnityEngine {
 
     internal bool ready(Coroutines.Stage stage) => waitingFor switch {
       WaitForFixedUpdate _ => stage == Coroutines.Stage.FixedUpdate && Time.fixedStepCount > yieldedFixedStep,
-      WaitForEndOfFrame _ => stage == Coroutines.Stage.EndOfFrame,
       WaitForSeconds _ => stage == Coroutines.Stage.Update && Time.frameCount > yieldedFrame && Time.time >= resumeAt,
       Coroutine c => stage == Coroutines.Stage.Update && c.done,
       AsyncOperation op => stage == Coroutines.Stage.Update && op.isDone,
@@ -111,7 +80,7 @@ namespace UnityEngine {
   }
 
   static class Coroutines {
-    internal enum Stage { FixedUpdate, Update, EndOfFrame }
+    internal enum Stage { FixedUpdate, Update }
 
     static readonly List<Coroutine> running = new List<Coroutine>();
 

@@ -86,7 +86,6 @@ namespace UnityEngine {
       sendAll("Update");
       Coroutines.resume(Coroutines.Stage.Update);
       sendAll("LateUpdate");
-      Coroutines.resume(Coroutines.Stage.EndOfFrame);
       destroyDue();
       Input.endFrame();
     }

@@ -70,7 +70,7 @@ namespace UnityEngine {
       return c;
     }
 
-    internal void attach(Component c) {
+    void attach(Component c) {
       c.gameObject = this;
       components.Add(c);
       if (c is MonoBehaviour mb) EngineLoop.behaviours.Add(mb);
@@ -97,6 +97,6 @@ namespace UnityEngine {
 
     // The first object with that name that is active in a loaded scene.
     public static GameObject Find(string name) =>
-      all.FirstOrDefault(go => go.name == name && go.activeInHierarchy && go.inLoadedScene);
+      all.FirstOrDefault(go => go.name == name && go.live);
   }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Object): the base of every engine object; a destroyed
 // object compares equal to null and is false as a bool; Instantiate clones (Cloning.cs), Destroy
-// waits for the end of the frame, DestroyImmediate acts at once.
+// waits for the end of the frame.
 using System.Linq;
 
 namespace UnityEngine {
@@ -43,8 +43,6 @@ namespace UnityEngine {
       if (alive(obj)) EngineLoop.destroyLater(obj, Time.time + t);
     }
 
-    public static void DestroyImmediate(Object obj) => EngineLoop.destroyNow(obj);
-
     // Moves the object's root to the scene that no scene load unloads.
     public static void DontDestroyOnLoad(Object target) {
       var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -54,7 +52,7 @@ namespace UnityEngine {
     // Components on GameObjects active in a loaded scene, in creation order.
     public static T FindObjectOfType<T>() where T : Object =>
       GameObject.all.ToList()
-        .Where(go => go.activeInHierarchy && go.inLoadedScene)
+        .Where(go => go.live)
         .SelectMany(go => go.components.OfType<T>())
         .FirstOrDefault();
   }

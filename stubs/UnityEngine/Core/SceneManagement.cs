@@ -35,7 +35,6 @@ namespace UnityEngine.SceneManagement {
     internal SceneData data;
 
     public string name => data?.name;
-    public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
   }
 
   public static class SceneManager {

@@ -53,7 +53,6 @@ namespace UnityEngine {
     Vector3 lossyScale => _parent == null ? _localScale : mul(_parent.lossyScale, _localScale);
 
     public Vector3 right => rotation * Vector3.right;
-    public Vector3 forward => rotation * Vector3.forward;
 
     public Transform parent {
       get => _parent;
