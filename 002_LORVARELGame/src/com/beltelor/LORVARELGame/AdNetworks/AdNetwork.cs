@@ -12,8 +12,6 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     public bool Equals(AdNetwork other) => string.Equals(name, other.name);
     public override bool Equals(object obj) => obj is AdNetwork && Equals((AdNetwork) obj);
     public override int GetHashCode() => name != null ? name.GetHashCode() : 0;
-    public static bool operator ==(AdNetwork left, AdNetwork right) => left.Equals(right);
-    public static bool operator !=(AdNetwork left, AdNetwork right) => !left.Equals(right);
     public override string ToString() => $"{nameof(AdNetwork)}({name})";
   }
 }

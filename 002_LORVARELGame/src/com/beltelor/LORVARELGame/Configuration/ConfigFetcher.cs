@@ -28,8 +28,6 @@ namespace com.beltelor.LORVARELGame.Configuration {
       public bool Equals(UrlWithContext other) => url.Equals(other.url) && urlWithContext.Equals(other.urlWithContext);
       public override bool Equals(object obj) => obj is UrlWithContext && Equals((UrlWithContext) obj);
       public override int GetHashCode() { unchecked { return (url.GetHashCode() * 397) ^ urlWithContext.GetHashCode(); } }
-      public static bool operator ==(UrlWithContext left, UrlWithContext right) => left.Equals(right);
-      public static bool operator !=(UrlWithContext left, UrlWithContext right) => !left.Equals(right);
 
       public override string ToString() =>
         $"{nameof(UrlWithContext)}[{nameof(url)}: {url.url}, {nameof(urlWithContext)}: {urlWithContext.url}]";

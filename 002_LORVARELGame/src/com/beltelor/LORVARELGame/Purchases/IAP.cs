@@ -21,11 +21,6 @@ namespace com.beltelor.LORVARELGame.Purchases {
     [Serializable]
     public struct VariantSku {
       public string variant, sku;
-
-      public VariantSku(string variant, string sku) {
-        this.variant = variant;
-        this.sku = sku;
-      }
     }
 
     /// <summary>

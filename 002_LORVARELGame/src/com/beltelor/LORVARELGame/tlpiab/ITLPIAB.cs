@@ -16,7 +16,6 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 
   public interface ITLPSupportedIAB : IAPStateProvider {
     IAP.Store store { get; }
-    void trackStoreView();
     void restorePurchases();
     /// <summary>None when the purchase did not happen (cancelled, failed, ...).</summary>
     Future<Option<PurchaseResult>> purchase(IAP iap);

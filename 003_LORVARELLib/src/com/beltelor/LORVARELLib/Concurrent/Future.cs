@@ -44,16 +44,11 @@ namespace com.beltelor.LORVARELLib.Concurrent {
 
     /// <summary>Like onComplete, but the handler can be dropped before the value arrives.</summary>
     public ISubscription onCompleteCancellable(Act<A> action) {
-      if (isCompleted) {
-        action(_value.get);
-        return Subscription.empty;
-      }
-      listeners.Add(action);
-      return new Subscription(() => listeners?.Remove(action));
+      onComplete(action);
+      return isCompleted ? Subscription.empty : new Subscription(() => listeners?.Remove(action));
     }
 
     public Future<B> map<B>(Fn<A, B> mapper) {
-      if (isCompleted) return new Future<B>(mapper(_value.get));
       var f = Future<B>.async(out var p);
       onComplete(a => p.complete(mapper(a)));
       return f;

@@ -58,17 +58,13 @@ namespace com.beltelor.LORVARELLib.Extensions {
   }
 
   public static class ImageExts {
-    /// <summary>Shows the whole texture as the image's sprite, pivot in the middle.</summary>
+    /// <summary>Shows the whole texture as the sprite, pivot in the middle.</summary>
     public static void replaceSpriteTexture(this Image image, Texture2D texture) =>
-      image.sprite = Sprite.Create(
-        texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)
-      );
-
-    /// <summary>Shows the whole texture as the renderer's sprite, pivot in the middle.</summary>
+      image.sprite = wholeSprite(texture);
     public static void replaceSpriteTexture(this SpriteRenderer renderer, Texture2D texture) =>
-      renderer.sprite = Sprite.Create(
-        texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)
-      );
+      renderer.sprite = wholeSprite(texture);
+
+    static Sprite wholeSprite(Texture2D t) => Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
   }
 
   public static class PointerEventDataExts {

@@ -33,7 +33,6 @@ namespace com.beltelor.LORVARELLib.Functional {
     public Either<C, D> map<C, D>(Fn<A, C> onLeft, Fn<B, D> onRight) =>
       isRight ? new Either<C, D>(onRight(_right)) : new Either<C, D>(onLeft(_left));
 
-    public static implicit operator Either<A, B>(A left) => new Either<A, B>(left);
     public static implicit operator Either<A, B>(B right) => new Either<A, B>(right);
 
     public override string ToString() => isRight ? $"Right({_right})" : $"Left({_left})";

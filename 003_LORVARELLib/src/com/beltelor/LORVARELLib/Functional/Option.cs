@@ -78,8 +78,6 @@ namespace com.beltelor.LORVARELLib.Functional {
       isSome == other.isSome && (isNone || EqualityComparer<A>.Default.Equals(value, other.value));
     public override bool Equals(object obj) => obj is Option<A> o && Equals(o);
     public override int GetHashCode() => isSome ? EqualityComparer<A>.Default.GetHashCode(value) : 0;
-    public static bool operator ==(Option<A> a, Option<A> b) => a.Equals(b);
-    public static bool operator !=(Option<A> a, Option<A> b) => !a.Equals(b);
 
     public override string ToString() => isSome ? $"Some({value})" : "None";
   }

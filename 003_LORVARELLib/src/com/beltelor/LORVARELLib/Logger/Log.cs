@@ -4,7 +4,7 @@ namespace com.beltelor.LORVARELLib.Logger {
   public enum LogLevel : byte { VERBOSE = 10, DEBUG = 20, INFO = 30, WARN = 40, ERROR = 50 }
 
   public interface ILog {
-    LogLevel level { get; set; }
+    LogLevel level { get; }
     void verbose(object o);
     void debug(object o);
     void info(object o);
@@ -27,7 +27,7 @@ namespace com.beltelor.LORVARELLib.Logger {
   /// LogWarning, error as LogError. Messages below level are dropped.
   /// </summary>
   public class UnityLog : ILog {
-    public LogLevel level { get; set; }
+    public LogLevel level { get; }
 
     public UnityLog(LogLevel level) { this.level = level; }
 
@@ -52,7 +52,7 @@ namespace com.beltelor.LORVARELLib.Logger {
   }
 
   public static class Log {
-    /// <summary>The default logger; starts at INFO, set its level to see more or less.</summary>
+    /// <summary>The default logger, at INFO.</summary>
     public static readonly ILog @default = new UnityLog(LogLevel.INFO);
 
     /// <summary>Short name for the default logger.</summary>

@@ -66,10 +66,10 @@ namespace com.beltelor.LORVARELLib.Reactive {
 
     public static IRxVal<Tpl<A, B, C>> zip<A, B, C>(this IRxVal<A> a, IRxVal<B> b, IRxVal<C> c) {
       var rx = new RxRef<Tpl<A, B, C>>(F.t(a.value, b.value, c.value));
-      Act<object> update = _ => rx.value = F.t(a.value, b.value, c.value);
-      a.subscribe(_ => update(null));
-      b.subscribe(_ => update(null));
-      c.subscribe(_ => update(null));
+      Act update = () => rx.value = F.t(a.value, b.value, c.value);
+      a.subscribe(_ => update());
+      b.subscribe(_ => update());
+      c.subscribe(_ => update());
       return rx;
     }
 
