@@ -113,8 +113,8 @@ namespace Assets.Code.Init {
 
     void afterGeocoding(Option<GeocodeResult> deviceGeocoding) {
       var experimentNameF = Future<Option<string>>.async(out _);
-      var screenDataF = Future<Fn<CurrentScreenInfo>>.async(out var screenDataP);
-      screenDataP.complete(() => new CurrentScreenInfo(LORVARELSettings.currentScreen, F.none<string>()));
+      var screenDataF = Future.successful<Fn<CurrentScreenInfo>>(
+        () => new CurrentScreenInfo(LORVARELSettings.currentScreen, F.none<string>()));
       // screenDataF reads the current screen, which is the loader until the first screen shows;
       // events carry no sub-screen.
       Fn<CurrentScreenInfo> getCurrentScreenData = () => screenDataF.value.fold(

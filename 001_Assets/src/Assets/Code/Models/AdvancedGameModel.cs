@@ -25,7 +25,6 @@ namespace Assets.Code.Models {
   /// </summary>
   public class AdvancedGameModel {
     public readonly AdvancedSettings settings;
-    readonly PrefVal<int> savedFuel;
     readonly PrefVal<DateTime> lastRefill;
     readonly IRxRef<int> _currentFuel;
     public IRxVal<int> currentFuel => _currentFuel;
@@ -33,15 +32,13 @@ namespace Assets.Code.Models {
 
     public AdvancedGameModel(AdvancedSettings settings) {
       this.settings = settings;
-      savedFuel = PrefVal.player.integer("fuel", settings.maxFuel);
       lastRefill = PrefVal.player.dateTime("fuel-last-refill", DateTime.UtcNow);
-      _currentFuel = RxRef.a(savedFuel.value);
+      _currentFuel = PrefVal.player.integer("fuel", settings.maxFuel).toRxRef();
       // The refill clock starts when the tank stops being full.
       var previous = _currentFuel.value;
       _currentFuel.subscribe(f => {
         if (previous >= maxFuel && f < maxFuel) lastRefill.value = DateTime.UtcNow;
         previous = f;
-        if (savedFuel.value != f) savedFuel.value = f;
       });
       refillByTime();
       if (settings.refillOverTime) ASync.EveryXSeconds(1, () => {

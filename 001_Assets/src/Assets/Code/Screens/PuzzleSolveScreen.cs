@@ -12,6 +12,7 @@ namespace Assets.Code.Screens {
   /// parts stay in place. The tutorial hand shows the first drag until a part is dragged once.
   /// </summary>
   public class PuzzleSolveScreen : Screen {
+    /// <summary>In order of progress.</summary>
     public enum PartState : byte { NotCollected, Collected, Slotted }
 
     [SerializeField] RectTransform slotsContainer, piecesContainer;
@@ -32,11 +33,14 @@ namespace Assets.Code.Screens {
 
     public static int partCount(PuzzleBox box) => box.width * box.height;
 
-    public static int countCollectedAndSlotted(PuzzleBox box, string worldSku) {
+    public static int countCollectedAndSlotted(PuzzleBox box, string worldSku) =>
+      countAtLeast(box, worldSku, PartState.Collected);
+
+    static int countAtLeast(PuzzleBox box, string worldSku, PartState state) {
       var count = 0;
       for (var x = 0; x < box.width; x++)
         for (var y = 0; y < box.height; y++)
-          if (playerPrefVal(worldSku, x, y).value != PartState.NotCollected) count++;
+          if (playerPrefVal(worldSku, x, y).value >= state) count++;
       return count;
     }
 
@@ -89,12 +93,7 @@ namespace Assets.Code.Screens {
     }
 
     void refreshCount(PuzzleBox box, string sku) {
-      if (!slottedCount) return;
-      var slotted = 0;
-      for (var x = 0; x < box.width; x++)
-        for (var y = 0; y < box.height; y++)
-          if (playerPrefVal(sku, x, y).value == PartState.Slotted) slotted++;
-      slottedCount.text = $"{slotted}/{partCount(box)}";
+      if (slottedCount) slottedCount.text = $"{countAtLeast(box, sku, PartState.Slotted)}/{partCount(box)}";
     }
 
     void finishTutorial() {

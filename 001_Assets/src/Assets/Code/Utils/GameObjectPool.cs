@@ -1,21 +1,21 @@
 using System.Collections.Generic;
+using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine;
 
 namespace Assets.Code.Utils {
   /// <summary>
-  /// Keeps released copies of a prefab under a hidden root and hands them out again before
-  /// cloning new ones. T is GameObject or a component on the prefab's root.
+  /// Keeps released copies of a prefab (under parent, else under a hidden root) and hands them out
+  /// again, under parent, before cloning new ones. T is GameObject or a component on the prefab's root.
   /// </summary>
   public class GameObjectPool<T> where T : Object {
     readonly T prefab;
     readonly Stack<T> free = new Stack<T>();
-    readonly Transform root;
+    readonly Transform parent, root;
 
-    public GameObjectPool(string name, T prefab) {
+    public GameObjectPool(string name, T prefab, Transform parent = null) {
       this.prefab = prefab;
-      var go = new GameObject(name);
-      Object.DontDestroyOnLoad(go);
-      root = go.transform;
+      this.parent = parent;
+      root = parent ? parent : new GameObject(name).dontDestroyOnLoad().transform;
     }
 
     static GameObject goOf(T t) => t is GameObject go ? go : ((Component) (Object) t).gameObject;
@@ -25,11 +25,11 @@ namespace Assets.Code.Utils {
         var t = free.Pop();
         if (!t) continue;
         var go = goOf(t);
-        go.transform.SetParent(null, false);
+        go.transform.SetParent(parent, false);
         go.SetActive(true);
         return t;
       }
-      return Object.Instantiate(prefab);
+      return prefab.clone(parent: parent);
     }
 
     public void release(T t) {

@@ -27,11 +27,8 @@ namespace Assets.Code.Ads.GreedyGame {
     public GreedyGameInstance(RealGreedyGameAgent agent) { this.agent = agent; }
 
     /// <summary>Completes with the unit's campaign texture; never when the campaign has none.</summary>
-    public Future<Texture2D> texture(string unitId) {
-      var f = Future<Texture2D>.async(out var promise);
-      foreach (var tex in agent.nativeUnitTexture(unitId)) promise.complete(tex);
-      return f;
-    }
+    public Future<Texture2D> texture(string unitId) =>
+      agent.nativeUnitTexture(unitId).fold(Future.unfulfilled<Texture2D>(), Future.successful);
   }
 
   public class GreedyGameLORVARELManager {

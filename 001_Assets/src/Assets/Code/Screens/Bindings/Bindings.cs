@@ -15,7 +15,7 @@ namespace Assets.Code.Screens.Bindings {
   public class ToggleBinding : MonoBehaviour {
     [SerializeField] GameObject on, off;
 
-    public IObservable<Unit> uiClick => gameObject.EnsureComponent<UIClickForwarder>().onClick;
+    public IObservable<Unit> uiClick => gameObject.uiClick();
 
     public void setEnabled(bool enabled) {
       if (on) on.SetActive(enabled);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
@@ -59,7 +60,7 @@ namespace Assets.Code.Screens.Dialog {
     static readonly List<ModalDialog> open = new List<ModalDialog>();
 
     ButtonAction onBack;
-    Pool pool;
+    GameObjectPool<ModalDialog> pool;
     ISubscription sub1 = Subscription.empty, sub2 = Subscription.empty;
 
     public string inputText => input.text;
@@ -73,7 +74,7 @@ namespace Assets.Code.Screens.Dialog {
     }
 
     public static ModalDialog run(
-      string message, These<ButtonData, ButtonData> buttons, Pool pool, ButtonAction onBack
+      string message, These<ButtonData, ButtonData> buttons, GameObjectPool<ModalDialog> pool, ButtonAction onBack
     ) {
       var d = pool.borrow();
       d.show(message, false, pool, onBack,
@@ -85,11 +86,12 @@ namespace Assets.Code.Screens.Dialog {
     static Tpl<ButtonCommonData, Fn<ButtonAction>> t(ButtonCommonData c, Fn<ButtonAction> a) => F.t(c, a);
 
     internal void show(
-      string message, bool withInput, Pool pool, ButtonAction onBack,
+      string message, bool withInput, GameObjectPool<ModalDialog> pool, ButtonAction onBack,
       Option<Tpl<ButtonCommonData, Fn<ButtonAction>>> first, Option<Tpl<ButtonCommonData, Fn<ButtonAction>>> second,
       string placeholder = ""
     ) {
       ensureParts();
+      name = "Dialog";
       ((Text) input.placeholder).text = placeholder;
       this.pool = pool;
       this.onBack = onBack ?? BA_NoOp.instance;
@@ -152,30 +154,6 @@ namespace Assets.Code.Screens.Dialog {
       label.transform.SetParent(go.transform, false);
       return go.AddComponent<UIClickForwarder>();
     }
-
-    /// <summary>Dialog instances under the foreground canvas, reused once closed.</summary>
-    public class Pool {
-      readonly ModalDialog prefab;
-      readonly Transform parent;
-      readonly Stack<ModalDialog> free = new Stack<ModalDialog>();
-
-      public Pool(ModalDialog prefab, Transform parent) {
-        this.prefab = prefab;
-        this.parent = parent;
-      }
-
-      public ModalDialog borrow() {
-        while (free.Count > 0) {
-          var d = free.Pop();
-          if (d) return d;
-        }
-        var inst = prefab.clone(parent: parent);
-        inst.name = "Dialog";
-        return inst;
-      }
-
-      public void release(ModalDialog d) => free.Push(d);
-    }
   }
 
   public static class ModalInputDialog {
@@ -191,7 +169,7 @@ namespace Assets.Code.Screens.Dialog {
     /// <summary>A dialog with an input field; a button's action gets the text typed at its click.</summary>
     public static ModalDialog runInput(
       string title, string placeholder, These<ButtonData, ButtonData> buttons,
-      ModalDialog.Pool pool, ModalDialog.ButtonAction onBack
+      GameObjectPool<ModalDialog> pool, ModalDialog.ButtonAction onBack
     ) {
       var d = pool.borrow();
       Option<Tpl<ModalDialog.ButtonCommonData, Fn<ModalDialog.ButtonAction>>> conv(Option<ButtonData> b) =>

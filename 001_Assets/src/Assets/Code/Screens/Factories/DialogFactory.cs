@@ -1,4 +1,5 @@
 using Assets.Code.Screens.Dialog;
+using Assets.Code.Utils;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Functional;
@@ -7,12 +8,12 @@ using UnityEngine;
 namespace Assets.Code.Screens.Factories {
   /// <summary>Opens the game's modal dialogs on the foreground canvas.</summary>
   public class DialogFactory : GameEditorLORVARELAds.IDialogs {
-    public readonly ModalDialog.Pool pool;
+    public readonly GameObjectPool<ModalDialog> pool;
     readonly Component canvasForeground;
 
     public DialogFactory(Component canvasForeground, ModalDialog dialogPrefab) {
       this.canvasForeground = canvasForeground;
-      pool = new ModalDialog.Pool(dialogPrefab, canvasForeground.transform);
+      pool = new GameObjectPool<ModalDialog>("Dialogs", dialogPrefab, canvasForeground.transform);
     }
 
     /// <summary>The parental gate kept (hidden) on the foreground canvas: true when a grown-up passed it.</summary>
