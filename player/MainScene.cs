@@ -57,9 +57,9 @@ namespace Player {
 
     static IAP.StoreData store(string sku, int cents) => new IAP.StoreData(sku, cents, new string[0], new IAP.VariantSku[0]);
 
-    static Transform tr(object o) => o is GameObject g ? g.transform : ((Component) o).transform;
+    public static Transform tr(object o) => o is GameObject g ? g.transform : ((Component) o).transform;
 
-    static GameObject child(Component parent, string name, float x = 0) {
+    public static GameObject child(Component parent, string name, float x = 0) {
       var go = new GameObject(name);
       go.transform.SetParent(parent.transform, false);
       go.transform.localPosition = new Vector3(x, 0, 0);

@@ -19,12 +19,19 @@ namespace Player {
       for (var i = 0; i < n && !EngineHost.quitRequested; i++) EngineHost.step(FRAME);
     }
 
-    public static int Main(string[] args) {
-      // The engine's log (and with it analytics, URLs and stand-in calls) goes with the output.
-      Console.SetError(Console.Out);
+    public static void wait(float seconds) => frames(Mathf.CeilToInt(seconds / FRAME));
+
+    // The Loader scene loaded and its first second run.
+    public static void start() {
       Scenes.registerAll();
       SceneManager.LoadScene(Scenes.LOADER);
       frames(60);
+    }
+
+    public static int Main(string[] args) {
+      // The engine's log (and with it analytics, URLs and stand-in calls) goes with the output.
+      Console.SetError(Console.Out);
+      start();
       string line;
       while (!EngineHost.quitRequested && (line = Console.ReadLine()) != null) {
         line = line.Trim();
@@ -51,7 +58,7 @@ namespace Player {
         case "quit": return false;
         case "show": show(); return true;
         case "wait":
-          if (w[1].EndsWith("s")) frames(Mathf.CeilToInt(num(w[1].TrimEnd('s')) / FRAME));
+          if (w[1].EndsWith("s")) wait(num(w[1].TrimEnd('s')));
           else frames(int.Parse(w[1]));
           return true;
         case "key": {
@@ -146,16 +153,10 @@ namespace Player {
     // The active object with that path from its root, else the first whose path ends with it (one
     // that takes pointer events first).
     public static GameObject find(string p) {
-      var all = EngineHost.roots.SelectMany(tree).Where(g => g.activeInHierarchy).ToList();
-      var ends = all.Where(g => path(g).EndsWith("/" + p)).ToList();
-      return all.FirstOrDefault(g => path(g) == p) ?? ends.FirstOrDefault(handles) ?? ends.FirstOrDefault()
+      var all = EngineHost.roots.SelectMany(tree).Where(g => g.activeInHierarchy).Select(g => (g, path: path(g))).ToList();
+      var ends = all.Where(o => o.path.EndsWith("/" + p)).Select(o => o.g).ToList();
+      return all.FirstOrDefault(o => o.path == p).g ?? ends.FirstOrDefault(handles) ?? ends.FirstOrDefault()
         ?? throw new ArgumentException("no active object at " + p);
-    }
-
-    static bool isScreen(Component c) {
-      for (var t = c.GetType(); t != null; t = t.BaseType)
-        if (t.Name == "Screen") return true;
-      return false;
     }
 
     // The active UI objects (on a canvas) of every scene, as an indented tree:
@@ -172,7 +173,7 @@ namespace Player {
         // A canvas inside the world (a level's text bubble) is shown with its whole path.
         var s = new string(' ', depth * 2) + (top ? path(go) : seg(go));
         var cs = go.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go).ToList();
-        if (cs.Any(isScreen)) s += " [screen]";
+        if (cs.Any(c => c is Assets.Code.Screens.Screen)) s += " [screen]";
         if (cs.Any(c => c is IPointerClickHandler || c is IPointerDownHandler || c is IBeginDragHandler)) s += " [button]";
         foreach (var t in cs.OfType<Text>().Where(t => t.enabled && t.text != "")) s += $" \"{t.text.Replace("\n", "\\n")}\"";
         foreach (var sl in cs.OfType<Slider>()) s += $" ={sl.value:0.00}";

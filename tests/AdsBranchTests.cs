@@ -10,8 +10,6 @@ using Assets.Code.Screens.Factories;
 using Assets.Code.Utils;
 using AdSdk;
 using com.beltelor.LORVARELGame.AdNetworks;
-using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.Analytics.events;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Init;
 using com.beltelor.LORVARELGame.beltarix;
@@ -29,14 +27,9 @@ namespace Tests {
   // beltarix source): the start program's main scene, its controller built with the beltarix API.
   [Collection("engine")]
   public class AdsBranchTests {
-    class Recorder : LORVARELAnalytics {
-      public readonly List<string> events = new List<string>();
-      public void report(AnalyticsEvent evt) => events.Add(evt.ToString());
-    }
-
     [Fact]
     public void beltarixInterstitialPrecedesReviveItsVideoRevivesAndAnUnloadedAdIsSkipped() {
-      var rec = new Recorder();
+      var rec = new Session.Recorder();
       var output = new Session().playInProcess(() => {
         Session.run(Session.gates);
         // The started game's scenes make way for a main scene whose controller gets the beltarix API.
@@ -55,16 +48,15 @@ namespace Tests {
           new DelayedInitSubsystem<LORVARELConfig>(() => null)
         ));
         Program.frames(10);
-        Session.run(
-          "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1", "press goButton", "wait 1s",
-          "move Car(Clone)/body 5 0 180", "wait 1s", "show", "click watchAdButton", "wait 2s", "show"
-        );
+        Session.run(Session.lines(
+          Session.toWorld1, "press goButton", "wait 1s", Session.FLIP, "wait 1s", "show", "click watchAdButton", "wait 2s", "show"
+        ));
         // The loaded interstitial used up elsewhere: the finish's one closes without being shown.
         AdSource.show(AdKind.Interstitial, "elsewhere", _ => { });
-        Session.run("send Car(Clone)/body OnTriggerEnter2D Finish", "wait 5s");
+        Session.run(Session.FINISH, "wait 5s");
       });
       var shown = Session.shows(output);
-      var ev = rec.events;
+      var ev = rec.events.Select(e => e.ToString()).ToList();
       var ads = ev.Where(e => e.StartsWith("ad_shown(")).ToList();
       Assert.Equal(3, ads.Count);
       // The crash's interstitial, reported from the play screen; then the revive screen opens.

@@ -18,8 +18,6 @@ using Xunit;
 
 namespace Tests {
   public class ExtrasJobTests {
-    static int count(string s, string part) => s.Split(part).Length - 1;
-
     [Fact]
     public void debugConsoleShowsInfoAndChainsFiveDialogs() {
       var o = new Session().playFromStart(
@@ -44,7 +42,7 @@ namespace Tests {
       var s = new Session();
       var o = s.playFromStart("click AchievementsButton(Clone)", "click AchievementsButton(Clone)");
       // Once at start (not declined), once per tap; never signed in, so achievements never open.
-      Assert.Equal(3, count(o, "u3d_gps_bridge.Bridge.connect("));
+      Assert.Equal(3, Session.count(o, "u3d_gps_bridge.Bridge.connect("));
       Assert.DoesNotContain("Bridge.showAchievements", o);
       // Off Android the client is unsupported: no connect at start.
       s.env["UNITY_PLATFORM"] = "IPhonePlayer";
@@ -75,7 +73,7 @@ namespace Tests {
       var o = s.playFromStart("click ShopButton(Clone)", "click pack1", "show", "click cancel", "show");
       var shown = Session.shows(o);
       var gate = shown[0].Substring(shown[0].IndexOf("parentalGate"));
-      Assert.Equal(4, count(gate, "label \""));
+      Assert.Equal(4, Session.count(gate, "label \""));
       Assert.Matches("question \"Ask a grown-up to tap [a-z]+, [a-z]+, [a-z]+\"", gate);
       Assert.Contains("buy_failed(levels_completed=0, coins=500)", o);
       Assert.DoesNotContain("tlpiab_purchase", o);
@@ -91,8 +89,6 @@ namespace Tests {
   // Game classes run in-process on the engine stand-in.
   [Collection("engine")]
   public class ExtrasInProcessTests {
-    static void frames(int n) { for (var i = 0; i < n; i++) EngineHost.step(1f / 60); }
-
     // An inactive object: its components get Awake/OnEnable when it is turned on.
     static GameObject off(string name = "o") {
       var go = new GameObject(name);
@@ -114,14 +110,13 @@ namespace Tests {
     [Fact]
     public void gpsSignInFailsAndADeclineSkipsTheAutoConnect() {
       var err = Console.Error;
-      var prefsDir = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
-      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", Path.Combine(Path.GetTempPath(), "j6-gps-" + Guid.NewGuid().ToString("N")));
+      using var prefs = new Session().usePrefs();
       var log = new StringWriter();
       Console.SetError(log);
       string take() { var t = log.ToString(); log.GetStringBuilder().Clear(); return t; }
       try {
         var gps = new GpsAchievements();
-        frames(1);
+        Program.frames(1);
         Assert.True(gps.onSignInFailed.isCompleted);
         Assert.False(gps.onConnected.isCompleted || gps.onSignIn.isCompleted);
         gps.submitScore(1, 12.9f); gps.submitWorldCompletedAchievement(1); gps.submitPuzzleCompletedAchievement(2); gps.showLeaderboard(1, false);
@@ -131,11 +126,11 @@ namespace Tests {
 
         PrefVal.player.boolean("declined_gps").value = true;
         var later = new GpsAchievements();
-        frames(1);
+        Program.frames(1);
         Assert.DoesNotContain("Bridge.connect(", take());
         Assert.False(later.onSignInFailed.isCompleted);
         later.showAchievements();
-        frames(1);
+        Program.frames(1);
         Assert.Contains("Bridge.connect(", take());
         Assert.True(later.onSignInFailed.isCompleted);
         Assert.False(PrefVal.player.boolean("declined_gps").value);
@@ -143,7 +138,6 @@ namespace Tests {
       }
       finally {
         Console.SetError(err);
-        Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsDir);
       }
     }
 
@@ -279,9 +273,9 @@ namespace Tests {
       var rto = holder.AddComponent<RandomToggleObject>();
       rto.duringTime = 0.5f; rto.gameObj = target;
       holder.SetActive(true);
-      frames(45);
+      Program.frames(45);
       Assert.False(target.activeSelf);
-      frames(60);
+      Program.frames(60);
       Assert.False(target.activeSelf);
 
     }
@@ -295,16 +289,16 @@ namespace Tests {
       var lt = l.AddComponent<Lightening>();
       lt.lighteningStartTime = 100; lt.lighteningEndTime = 50;
       l.SetActive(true);
-      frames(1);
+      Program.frames(1);
       Assert.Equal(0f, ls.color.a);
       lt.DoLightening();
-      frames(5);
+      Program.frames(5);
       Assert.Equal(0.5f, ls.color.a, 3);
       var max = 0f;
-      for (var i = 0; i < 40; i++) { frames(1); max = Mathf.Max(max, ls.color.a); }
+      for (var i = 0; i < 40; i++) { Program.frames(1); max = Mathf.Max(max, ls.color.a); }
       Assert.True(max >= 1);
       Assert.True(ls.color.a < max);
-      frames(20);
+      Program.frames(20);
       Assert.True(ls.color.a <= 0);
       Assert.Equal(new Color(1, 1, 0, ls.color.a), ls.color);
 
@@ -316,7 +310,7 @@ namespace Tests {
       a.AddComponent<SpriteAToOtherSprites>().sprites = new[] { other };
       a.SetActive(true);
       src.color = new Color(1, 0, 0, 0.25f);
-      frames(1);
+      Program.frames(1);
       Assert.Equal(new Color(0, 0, 1, 0.25f), other.color);
 
       // SpineSpriteColor: only the alpha, or the whole colour.
@@ -327,7 +321,7 @@ namespace Tests {
         var ssc = s.AddComponent<SpineSpriteColor>();
         ssc.set("spriteToGetColorFrom", src).set("onlyAlpha", onlyAlpha);
         s.SetActive(true);
-        frames(1);
+        Program.frames(1);
         Assert.Equal(onlyAlpha ? new Color(0, 1, 0, 0.25f) : src.color, skel.skeleton.GetColor());
       }
 
@@ -340,11 +334,11 @@ namespace Tests {
       var tf = add(tw, "Assets.MiniScripts.Util.TweenFerColor");
       tf.set("targetColor", Color.white).set("duration", 1f).set("loop", false);
       tw.SetActive(true);
-      frames(30);
+      Program.frames(30);
       Assert.Equal(0.5f, mr.material.color.r, 1);
-      frames(30);
+      Program.frames(30);
       Assert.Equal(1f, mr.material.color.r, 1);
-      frames(65);
+      Program.frames(65);
       Assert.Equal(new Color(0, 0, 0, 1), mr.material.color);
     }
 
@@ -358,11 +352,11 @@ namespace Tests {
       var mpa = m.AddComponent<MovePathAnimation>();
       mpa.Path = pts; mpa.speed = 6;
       m.SetActive(true);
-      frames(5);
+      Program.frames(5);
       Assert.Equal(0.5f, m.transform.position.x, 3);
-      frames(5);
+      Program.frames(5);
       Assert.Equal(1f, m.transform.position.x, 3);
-      frames(1);
+      Program.frames(1);
       Assert.Equal(0.9f, m.transform.position.x, 3);
 
       // ScreenDirt: a mud splash spawns dirt, at most once a second; water without mud none.
@@ -384,7 +378,7 @@ namespace Tests {
       EngineHost.send(wheel, "OnTriggerEnter2D", water("mud"));
       EngineHost.send(wheel, "OnTriggerEnter2D", water("mud"));
       Assert.Equal(before + 1, DirtMade.made);
-      frames(70);
+      Program.frames(70);
       EngineHost.send(wheel, "OnTriggerEnter2D", water("mud"));
       Assert.Equal(before + 2, DirtMade.made);
     }

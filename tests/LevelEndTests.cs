@@ -15,17 +15,12 @@ using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Session;
 using LinearTweenData = Assets.Code.Screens.Forwarded.LevelFinishedScreen.LinearTweenData;
 using Object = UnityEngine.Object;
 
 namespace Tests {
   public class LevelEndTests {
-    static readonly string[] toWorld1 = { "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1" };
-    const string FINISH = "send Car(Clone)/body OnTriggerEnter2D Finish", FLIP = "move Car(Clone)/body 5 0 180";
-
-    static string[] lines(params object[] parts) =>
-      parts.SelectMany(p => p is string s ? new[] { s } : (IEnumerable<string>) p).ToArray();
-
     // The level-finished screen's part of a `show`.
     static string finished(string show) => show.Substring(0, show.IndexOf("missionPopup"));
 
@@ -33,7 +28,7 @@ namespace Tests {
     public void riderEventRunsTheCameraChaseAndEngineAudioCodeEvents() {
       // Jobs 20 and 21 in the start program: level 1-2's rider event switches the Jeep's engine
       // audio off and chases the rider with the camera, then resets both; the level goes on.
-      var output = new Session().playFromStart(lines(toWorld1, FINISH, "wait 2s", "click next", "press goButton",
+      var output = new Session().playFromStart(lines(toWorld1, win(1), "click next", "press goButton",
         "send Car(Clone)/body OnTriggerEnter2D RiderEvent", "wait 1s", "click chhotaEventButton", "wait 6s",
         "release goButton", FINISH, "wait 1s", "show"));
       Assert.DoesNotContain("[Exception]", output);
@@ -42,7 +37,7 @@ namespace Tests {
 
     [Fact]
     public void textBubbleTypesItsTextFasterAfterATapAndClosesOnTap() {
-      var output = new Session().playFromStart(lines(toWorld1, FINISH, "wait 2s", "click next", FINISH, "wait 2s", "click next",
+      var output = new Session().playFromStart(lines(toWorld1, win(2), "click next",
         "send BubbleTrigger OnTriggerEnter2D Car(Clone)/body", "wait 0.5s", "show", "click goButton", "wait 0.2s", "show",
         "wait 0.3s", "show", "click goButton", "wait 1s", "show"));
       var shown = Session.shows(output).Select(s => s.Split('\n').FirstOrDefault(l => l.StartsWith("  text "))).ToArray();
@@ -55,7 +50,7 @@ namespace Tests {
 
     [Fact]
     public void textBubbleWaitsForTheBrakingAndClosesByItselfAfterTheDelay() {
-      var output = new Session().playFromStart(lines(toWorld1, FINISH, "wait 2s", "click next", FINISH, "wait 2s", "click next",
+      var output = new Session().playFromStart(lines(toWorld1, win(2), "click next",
         "send BubbleTrigger OnTriggerEnter2D Car(Clone)/body", "wait 0.1s", "show", "wait 3.3s", "show", "wait 3s", "show"));
       var shown = Session.shows(output);
       Assert.Contains("BubbleTrigger/bubble\n  text\n", shown[0]);
@@ -65,7 +60,7 @@ namespace Tests {
 
     [Fact]
     public void levelFinishedCountsTheCoinsTriplesThemByAdAndGoesToTheNextLevel() {
-      var output = new Session().playFromStart(lines(toWorld1, "send Car(Clone)/body OnTriggerEnter2D Coin", FINISH,
+      var output = new Session().playFromStart(lines(toWorld1, COIN, FINISH,
         "show", "wait 3s", "show", "click doubleCoins", "wait 3s", "show", "click next", "show"));
       var shown = Session.shows(output);
       Assert.Contains("coinsText \"0\"", finished(shown[0]));
@@ -85,9 +80,8 @@ namespace Tests {
 
     [Fact]
     public void retryingTheFirstRaceIsReportedAndWinningLevel5AnnouncesTheNewWorld() {
-      var win = new[] { FINISH, "wait 2s" };
-      var output = new Session().playFromStart(lines(toWorld1, win, "click restartOnWin",
-        Enumerable.Range(0, 4).SelectMany(_ => win.Append("click next")), win, "show", "click Button1", "wait 1s", "show"));
+      var output = new Session().playFromStart(lines(toWorld1, win(1), "click restartOnWin", win(5),
+        "show", "click Button1", "wait 1s", "show"));
       var shown = Session.shows(output);
       // Only the first race's taps are first-race events.
       Assert.Contains("first_race(action=ClearedRetry)", output);
@@ -118,14 +112,6 @@ namespace Tests {
     }
 
     [Fact]
-    public void reviveByRewardedAd() {
-      var output = new Session().playFromStart(lines(toWorld1, FLIP, "wait 1s", "click watchAdButton", "wait 1s", "show"));
-      Assert.Contains("ad shown: RewardedVideo at Revive", output);
-      Assert.Contains("revive_by_ad(race=[world=World 1, level=1", output);
-      Assert.Contains("play [screen]", Session.shows(output)[0]);
-    }
-
-    [Fact]
     public void coinsCountUpInAStraightLine() {
       var value = RxRef.a(10);
       var done = 0;
@@ -142,15 +128,6 @@ namespace Tests {
 
   [Collection("engine")]
   public class LevelEndEngineTests {
-    static void frames(float seconds) {
-      for (var t = 0f; t < seconds; t += Program.FRAME) EngineHost.step(Program.FRAME);
-    }
-
-    static void destroy(params Component[] cs) {
-      foreach (var c in cs) Object.Destroy(c.gameObject);
-      EngineHost.step(Program.FRAME);
-    }
-
     // Made inactive, filled, initialised, then shown, as the scene's screens are.
     static T screen<T>(Subject<ScreenEvent> events, bool fill) where T : Assets.Code.Screens.Screen {
       var s = B.ui(typeof(T).Name, null, false).AddComponent<T>();
@@ -184,7 +161,7 @@ namespace Tests {
         revive.gameObject.SetActive(true);
         paid.Add(int.Parse(price.text));
         EngineHost.click(button);
-        frames(0.5f);
+        Program.wait(0.5f);
       }
       Assert.Equal(new[] { 48, 96, 192, 408, 840, 1800, 1500, 1500 }, paid);
       Assert.Equal(100, coins.coins);
@@ -200,7 +177,7 @@ namespace Tests {
       revive.showIncentivized.subscribe(p => p.complete(Future.successful(watched.Dequeue()).some()));
       for (var i = 0; i < 2; i++) {
         EngineHost.click(ad);
-        frames(0.5f);
+        Program.wait(0.5f);
       }
       Assert.Equal(1, revive.revivedForAdCount);
       Assert.Equal(ScreenEventRevive.ReviveType.AD, ((ScreenEventRevive) got.Last()).type);
@@ -281,11 +258,11 @@ namespace Tests {
       }
       zoom.set("start", new Vector3(0, 1, -10)).set("end", new Vector3(0, 3, -30)).set("cameraResetDuration", 2f)
         .set("startPoint", point(0, 0)).set("endPoint", point(20, 10));
-      frames(0.05f);
+      Program.wait(0.05f);
       Vector3 offsetAt(float x, float y, bool lookY = false) {
         c.body.transform.position = new Vector3(x, y, 0);
         type.GetMethod(lookY ? "startZoomY" : "startZoom").Invoke(zoom, null);
-        frames(0.05f);
+        Program.wait(0.05f);
         return play.get<Vector3>("offsetTo");
       }
       Assert.Equal(new Vector3(0, 1, -10), offsetAt(-5, 0));
@@ -299,9 +276,9 @@ namespace Tests {
       var rotate = (MonoBehaviour) B.add(new GameObject("rotate"), type.Assembly.GetType("Assets.MiniScripts.CodeEvents.CameraRotationOffsetOverTime"));
       rotate.set("rotation", new Vector3(0, 0, 30)).set("duration", 0.5f);
       ((Assets.modules.code_events.Events.CodeEvent) rotate).onEvent();
-      frames(0.25f);
+      Program.wait(0.25f);
       Assert.InRange(camera.eulerAngles.z, 10, 20);
-      frames(0.5f);
+      Program.wait(0.5f);
       Assert.Equal(30, camera.eulerAngles.z, 3);
       typeof(PlayScreen).GetProperty(nameof(PlayScreen.carInstance)).SetValue(null, F.none<BaseCar>());
       destroy(zoom, rotate, play, c, c.body, camera);
@@ -323,11 +300,11 @@ namespace Tests {
       Assert.Equal(10, pos.x, 1);
       Assert.Equal(-40, pos.z, 1);
       chase.resetChase(1, new Vector3(10, 0, -40));
-      frames(0.5f);
+      Program.wait(0.5f);
       var half = chase.getCameraPos(pos, new Vector3(0, 0, -30));
       Assert.InRange(half.x, 4, 6);
       Assert.Equal(CameraChaseController.ChaseState.Returning, chase.state);
-      frames(0.6f);
+      Program.wait(0.6f);
       Assert.Equal(new Vector3(0, 0, -30), chase.getCameraPos(pos, new Vector3(0, 0, -30)));
       Assert.Equal(CameraChaseController.ChaseState.None, chase.state);
       destroy(target);

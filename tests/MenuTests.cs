@@ -9,24 +9,21 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.Factories;
 using Assets.Code.Screens.PlayUI.DrasatorPlayUI;
-using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.Analytics.events;
 using com.beltelor.LORVARELLib.Reactive;
 using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Session;
 using State = Assets.Code.Bindings.BlockBarElementWithGradientAndState.State;
 
 namespace Tests {
   // World select, world buying, car select, boosts, the advanced car select and level select,
   // played from the start program.
   public class MenuTests {
-    const string FINISH = "send Car(Clone)/body OnTriggerEnter2D Finish", COIN = "send Car(Clone)/body OnTriggerEnter2D Coin";
-
     // World 1's levels won in a row from the start screen, taking the mission rewards; ends home.
     static string[] winLevels(int n) {
-      var lines = new List<string> { "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1" };
+      var lines = new List<string>(toWorld1);
       for (var i = 1; i <= n; i++) {
         lines.AddRange(new[] { COIN, FINISH, "wait 3s", "click rewardButton", "wait 3s" });
         lines.Add(i < n ? "click next" : "click homeOnWin");
@@ -34,7 +31,6 @@ namespace Tests {
       return lines.ToArray();
     }
 
-    static string[] join(params string[][] parts) => parts.SelectMany(p => p).ToArray();
     static int coins(string shown) => int.Parse(Regex.Match(shown, "coins \"(\\d+)\"").Groups[1].Value);
     // What show printed under the object, up to the next line at its indent.
     static string under(string shown, string name) {
@@ -66,7 +62,7 @@ namespace Tests {
     [Fact]
     public void aWorldBoughtWithCoinsIsUnlockedAndOpensItsCarSelect() {
       var s = new Session();
-      var output = s.playFromStart(join(winLevels(3), new[] {
+      var output = s.playFromStart(lines(winLevels(3), new[] {
         "click start", "show", "click WorldButton(Clone)#2/button", "show", "click Button2",
         "click WorldButton(Clone)#2/button", "click Button1", "show", "key Escape", "show"
       }));
@@ -105,7 +101,7 @@ namespace Tests {
     [Fact]
     public void aCarBoughtWithCoinsIsPlayedAndRememberedForItsWorld() {
       var s = new Session();
-      var output = s.playFromStart(join(winLevels(4), new[] {
+      var output = s.playFromStart(lines(winLevels(4), new[] {
         "click start", "click WorldButton(Clone)/button", "click nextButton", "show", "click playButton", "click Button1",
         "show", "click playButton"
       }));
@@ -122,7 +118,7 @@ namespace Tests {
 
     [Fact]
     public void aBoostIsUpgradedForCoinsOnCarSelect() {
-      var output = new Session().playFromStart(join(winLevels(3), new[] {
+      var output = new Session().playFromStart(lines(winLevels(3), new[] {
         "click start", "click WorldButton(Clone)/button", "show", "click boostBindingPrefab(Clone)", "show"
       }));
       var shown = Session.shows(output);
@@ -135,7 +131,7 @@ namespace Tests {
 
     [Fact]
     public void advancedCarSelectScalesStatsAndLocksCarsBehindStars() {
-      var output = new Session().playFromStart(join(winLevels(3), new[] {
+      var output = new Session().playFromStart(lines(winLevels(3), new[] {
         "click start", "click WorldButton(Clone)#2/button", "click Button1", "show", "click nextButton", "show",
         "click centerButton", "click prevButton", "click playButton"
       }));
@@ -175,7 +171,7 @@ namespace Tests {
     [Fact]
     public void simpleLevelPanelMarksPuzzleLevelsAndFliesAPickedUpPiece() {
       const string END = "send Car(Clone)/body OnTriggerEnter2D Finish(Clone)";
-      var output = new Session().playFromStart(join(winLevels(3), new[] {
+      var output = new Session().playFromStart(lines(winLevels(3), new[] {
         "click start", "click WorldButton(Clone)#2/button", "click Button1", "click playButton", "show",
         "click Level1", END, "wait 3s", "click next", END, "wait 3s", "click next",
         "send Car(Clone)/body OnTriggerEnter2D PuzzlePiece", "wait 3s", END, "wait 3s", "key Escape", "key Escape",
@@ -198,7 +194,7 @@ namespace Tests {
   // The car select screens built from the start program's game data, in-process.
   [Collection("engine")]
   public class MenuCarSelectTests : IDisposable {
-    readonly string prefsBefore = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
+    readonly IDisposable prefs = new Session().usePrefs();
     readonly List<ScreenEvent> events = new List<ScreenEvent>();
     readonly Main main;
     readonly DialogFactory dialogs;
@@ -206,10 +202,7 @@ namespace Tests {
     readonly Dictionary<BoostType, ChhotaBoostModel> boosts;
     readonly GameCoinsModel coins;
 
-    class NoAnalytics : LORVARELAnalytics { public void report(AnalyticsEvent evt) { } }
-
     public MenuCarSelectTests() {
-      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lorvarel-test-" + Guid.NewGuid().ToString("N")));
       main = MainScene.build();
       dialogs = new DialogFactory(main.canvasForeground, main.gameData.gamePrefabs.dialogPrefab);
       worlds = WorldModel.createAll(main.gameData, CarsSkinModel.createAll(main.gameData));
@@ -218,10 +211,8 @@ namespace Tests {
     }
 
     public void Dispose() {
-      UnityEngine.Object.Destroy(main.gameObject);
-      UnityEngine.Object.Destroy(main.screens.transform.parent.gameObject);
-      EngineHost.step(1 / 60f);
-      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsBefore);
+      destroy(main, main.screens.transform.parent);
+      prefs.Dispose();
     }
 
     T screen<T>(int world) where T : CarSelectScreenBase {
@@ -229,7 +220,7 @@ namespace Tests {
       s.transform.SetParent(main.screens.transform, false);
       var stream = new Subject<ScreenEvent>();
       stream.subscribe(events.Add);
-      s.init(worlds[world], stream, new NoAnalytics(), RxRef.a(BoostType.BOOST), dialogs);
+      s.init(worlds[world], stream, new Recorder(), RxRef.a(BoostType.BOOST), dialogs);
       return s;
     }
 

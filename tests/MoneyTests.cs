@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using Assets.Code.Configuration;
 using com.beltelor.LORVARELGame.AdNetworks;
-using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.Analytics.events;
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.LORVARELGame.sweet_pricing;
 using com.beltelor.LORVARELGame.tlpiab;
@@ -24,31 +22,19 @@ namespace Tests {
   [Collection("engine")]
   public class MoneyBillingTests : IDisposable {
     // Purchased flags are saved data: each test keeps its own.
-    readonly string prefsBefore = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
-    public MoneyBillingTests() =>
-      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", new Session().prefsDir);
-    public void Dispose() => Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsBefore);
-
-    class Recorder : LORVARELAnalytics {
-      public readonly List<AnalyticsEvent> events = new List<AnalyticsEvent>();
-      public void report(AnalyticsEvent evt) => events.Add(evt);
-      public List<AnalyticsEvent> named(string name) => events.Where(e => e.name == name).ToList();
-    }
+    readonly IDisposable prefs = new Session().usePrefs();
+    public void Dispose() => prefs.Dispose();
 
     static IAP.StoreData sd(string sku, params string[] admin) => new IAP.StoreData(sku, 99, admin, new IAP.VariantSku[0]);
     static readonly IAP coins = new ConsumableIAP(sd("coins", "coins_admin"), sd("coins"));
     static readonly IAP noAds = new NonConsumableIAP(sd("no_ads"), sd("no_ads"));
-    readonly Recorder rec = new Recorder();
-
-    static void step(float seconds) {
-      for (var t = 0f; t < seconds; t += 1 / 60f) EngineHost.step(1 / 60f);
-    }
+    readonly Session.Recorder rec = new Session.Recorder();
 
     // Billing as the game starts it; the inventory query (and its retries) is under way.
     ITLPSupportedIAB start() {
-      step(0.05f);
+      Program.wait(0.05f);
       foreach (var go in EngineHost.roots.Where(g => g.name == typeof(OpenIABEventManager).ToString())) UnityEngine.Object.Destroy(go);
-      step(0.02f);
+      Program.wait(0.02f);
       var initial = TLPIAB.create(
         rec, new TLPIAB.InitData(F.right<TLPIAB.InitData.IOS, TLPIAB.InitData.Android>(new TLPIAB.InitData.Android(F.some("key")))),
         ImmutableArray.Create(coins, noAds), Option<SweetPricingInitialized>.None, IAP.Store.GooglePlay
@@ -63,23 +49,23 @@ namespace Tests {
       // Four retryable failures, then the answer: its first price of an IAP is kept, the second dropped.
       OpenIAB.testHookInventory(new Inventory().testHookPrice("coins", "$1").testHookPrice("coins_admin", "$2"), e6, e1001, e6, e1001);
       var iab = start();
-      step(7.5f);
+      Program.wait(7.5f);
       Assert.False(iab.getState(coins).storePrice.isCompleted);
-      step(1);
+      Program.wait(1);
       Assert.Equal("$1", iab.getState(coins).storePrice.value.get.price);
       Assert.Empty(rec.named("tlpiab_query_skus_error"));
 
       // Five retryable failures: given up, reported, no prices.
       OpenIAB.testHookInventory(new Inventory().testHookPrice("coins", "$1"), e6, e6, e6, e6, e6);
       iab = start();
-      step(12);
+      Program.wait(12);
       Assert.False(iab.getState(coins).storePrice.isCompleted);
       Assert.Single(rec.named("tlpiab_query_skus_error"));
 
       // Any other error is not retried.
       OpenIAB.testHookInventory(new Inventory().testHookPrice("coins", "$1"), "z (response: 3:Billing unavailable)");
       iab = start();
-      step(5);
+      Program.wait(5);
       Assert.False(iab.getState(coins).storePrice.isCompleted);
       OpenIAB.testHookInventory(null);
     }
@@ -88,7 +74,7 @@ namespace Tests {
     public void purchaseErrorsEndWithNoneButSevenLooksInTheInventory() {
       OpenIAB.testHookInventory(new Inventory().testHookPurchase("no_ads"));
       var iab = start();
-      step(0.1f);
+      Program.wait(0.1f);
       Assert.True(iab.getState(noAds).isPurchasedBool().value);
       var errBefore = Console.Error;
       try {
@@ -97,7 +83,7 @@ namespace Tests {
           Console.SetError(log);
           OpenIAB.testHookNextPurchaseFails(code);
           var f = iab.purchase(coins);
-          step(0.1f);
+          Program.wait(0.1f);
           Assert.True(f.value.get.isNone, $"code {code}");
           // Only an unexpected code is logged as an error.
           Assert.Equal(code == 42, log.ToString().Contains("[Error]"));
@@ -110,7 +96,7 @@ namespace Tests {
       var owned = iab.purchase(noAds);
       OpenIAB.testHookNextPurchaseFails(7);
       var notOwned = iab.purchase(coins);
-      step(0.1f);
+      Program.wait(0.1f);
       Assert.True(owned.value.get.isSome);
       Assert.True(notOwned.value.get.isNone);
     }
@@ -118,12 +104,12 @@ namespace Tests {
     [Fact]
     public void purchasesAndConsumesGoOneAtATimeAndRestoreMarksPurchased() {
       var iab = start();
-      step(0.1f);
+      Program.wait(0.1f);
       OpenIAB.testHookNextPurchaseSucceeds();
       var first = iab.purchase(coins);
       var second = iab.purchase(coins);
       // The second waits for the first's answer, so the success hook serves only the first.
-      step(0.1f);
+      Program.wait(0.1f);
       var result = first.value.get.get;
       Assert.True(second.value.get.isNone);
       Assert.True(iab.getState(coins).isPurchasedBool().value);
@@ -138,7 +124,7 @@ namespace Tests {
       Assert.False(iab.getState(noAds).isPurchasedBool().value);
       OpenIAB.testHookRestores("no_ads", "unknown");
       iab.restorePurchases();
-      step(0.1f);
+      Program.wait(0.1f);
       Assert.True(iab.getState(noAds).isPurchasedBool().value);
       Assert.True(SubscriptionHandler.factory.isSome);
     }
@@ -186,7 +172,6 @@ namespace Tests {
   // Jobs 25-29 the way a player runs them (the stand-in store answers unpaid).
   public class MoneyJobTests {
     static string price(int cents) => (cents / 100.0).ToString("C");
-    static int count(string o, string s) => o.Split(s).Length - 1;
 
     [Fact]
     public void shopShowsFallbackPricesAndAnUnpaidPackFails() {
@@ -211,18 +196,17 @@ namespace Tests {
       var o = new Session().playFromStart("click noAds", "click noAds", "wait 3", "show");
       Assert.Contains("[TLPIAB] Billing is supported.", o);
       Assert.Contains("Billing supported, store: GooglePlay", o);
-      Assert.Equal(2, count(o, "[Analytics crunchy] tlpiab_purchase(sku=no_ads, success=False, error_no=Some(-1005)"));
+      Assert.Equal(2, Session.count(o, "[Analytics crunchy] tlpiab_purchase(sku=no_ads, success=False, error_no=Some(-1005)"));
       // Unpaid: the no-ads offer stays.
       Assert.Contains("noAds [button] \"No ads\"", Session.shows(o)[0]);
     }
 
     [Fact]
     public void rewardedVideoRevivesAndAnInterstitialFollowsTheFinish() {
-      var o = new Session().playFromStart(
-        "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1", "press goButton", "wait 1s",
-        "move Car(Clone)/body 5 0 180", "wait 1s", "show", "click watchAdButton", "wait 2s", "show",
-        "send Car(Clone)/body OnTriggerEnter2D Finish", "wait 5s"
-      );
+      var o = new Session().playFromStart(Session.lines(
+        Session.toWorld1, "press goButton", "wait 1s", Session.FLIP, "wait 1s", "show", "click watchAdButton", "wait 2s", "show",
+        Session.FINISH, "wait 5s"
+      ));
       var shown = Session.shows(o);
       Assert.Contains("watchAdButton [button]", shown[0]);
       Assert.Contains("ad shown: RewardedVideo at Revive", o);
@@ -281,8 +265,7 @@ namespace Tests {
       Assert.Equal(75, pos.localPosition.y);
       banner.value = false;
       Assert.Equal(0, pos.localPosition.y);
-      UnityEngine.Object.Destroy(ui.gameObject);
-      EngineHost.step(1 / 60f);
+      Session.destroy(ui);
     }
 
     [Fact]
@@ -312,8 +295,7 @@ namespace Tests {
       screen.disableNoAds();
       Assert.True(enable.activeSelf);
       Assert.False(disable.activeSelf);
-      UnityEngine.Object.Destroy(screen.gameObject);
-      EngineHost.step(1 / 60f);
+      Session.destroy(screen);
     }
   }
 }

@@ -12,19 +12,12 @@ using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Session;
 using Object = UnityEngine.Object;
 
 namespace Tests {
   public class PlayTests {
-    const string FINISH = "send Car(Clone)/body OnTriggerEnter2D Finish", FINISH2 = FINISH + "(Clone)";
-    static readonly string[] toWorld1 = { "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1" };
-
-    static string[] lines(params object[] parts) =>
-      parts.SelectMany(p => p is string s ? new[] { s } : (IEnumerable<string>) p).ToArray();
-
-    // Wins n levels in a row from the first, ending on the n-th level's finished screen.
-    static string[] win(int n, string finish = FINISH) =>
-      Enumerable.Range(0, n).SelectMany(i => (i == 0 ? new string[0] : new[] { "click next" }).Concat(new[] { finish, "wait 2s" })).ToArray();
+    const string FINISH2 = FINISH + "(Clone)";
 
     // World 1's five levels won: world 2 opens (its dialog leads to world select).
     static readonly string[] world1Won = lines(toWorld1, win(5), "click Button1");
@@ -44,7 +37,7 @@ namespace Tests {
     public void driveALevelToTheFinishAndLoseWithAFlippedCar() {
       var output = new Session().playFromStart(lines("click start", "click WorldButton(Clone)/button", "click playButton",
         "click Level2", "show", "click Level1", "show", "press goButton", "keydown RightArrow", "wait 1s", "keyup RightArrow",
-        "release goButton", "key Space", FINISH, "wait 2s", "show", "click restartOnWin", "move Car(Clone)/body 5 0 180",
+        "release goButton", "key Space", FINISH, "wait 2s", "show", "click restartOnWin", FLIP,
         "wait 1s", "show"));
       var shown = Session.shows(output);
       Assert.Contains("levelSelect [screen]", shown[0]);
@@ -79,7 +72,7 @@ namespace Tests {
     [Fact]
     public void missionsAndTheEndlessLevel() {
       var output = new Session().playFromStart(lines("click start", "show", toWorld1.Skip(1), "show", FINISH, "wait 2s", "show", "click rewardButton",
-        "click rewardButton", "wait 5s", "show", "click next", FINISH, "wait 2s", "click next", "move Car(Clone)/body 5 0 180", "wait 6s", "click cancelButton", "wait 1s",
+        "click rewardButton", "wait 5s", "show", "click next", FINISH, "wait 2s", "click next", FLIP, "wait 6s", "click cancelButton", "wait 1s",
         "show", "click restartOnLose", FINISH, "wait 2s", "click next", win(2), "click Button1",
         toWorld2, win(5, FINISH2), "click next", "wait 10", "move Car(Clone)/body 100 -100", "wait 1s", "show"));
       var shown = Session.shows(output);
@@ -142,28 +135,12 @@ namespace Tests {
 
   [Collection("engine")]
   public class PlayEngineTests {
-    static void frames(float seconds) {
-      for (var t = 0f; t < seconds - 1e-4f; t += Program.FRAME) EngineHost.step(Program.FRAME);
-    }
-
-    static void destroy(params Component[] cs) {
-      foreach (var c in cs) Object.Destroy(c.gameObject);
-      EngineHost.step(Program.FRAME);
-    }
-
-    static GameObject child(Component parent, string name, float x = 0) {
-      var go = new GameObject(name);
-      go.transform.SetParent(parent.transform, false);
-      go.transform.localPosition = new Vector3(x, 0, 0);
-      return go;
-    }
-
     // A car: its body (with the wheels' joint) and two wheels.
     static Car car() {
       var c = new GameObject("car").AddComponent<Car>();
-      foreach (var part in new[] { "body", "leftWheel", "rightWheel" }) c.set(part, child(c, part).AddComponent<Rigidbody2D>());
+      foreach (var part in new[] { "body", "leftWheel", "rightWheel" }) c.set(part, MainScene.child(c, part).AddComponent<Rigidbody2D>());
       c.body.gameObject.AddComponent<WheelJoint2D>();
-      c.set("centerOfMass", child(c, "centerOfMass").transform);
+      c.set("centerOfMass", MainScene.child(c, "centerOfMass").transform);
       c.init();
       return c;
     }
@@ -221,7 +198,7 @@ namespace Tests {
       Assert.Equal(30, c.calculatedMaxSpeed);
       c.body.velocity = new Vector2(15, 0);
       Assert.Equal(0.5f, c.getCurrentSpeedRatio());
-      frames(1.1f);
+      Program.wait(1.1f);
       Assert.Equal(20, c.calculatedMaxSpeed);
 
       c.body.transform.eulerAngles = new Vector3(0, 0, 180);
@@ -255,14 +232,14 @@ namespace Tests {
       var gauge = ui.get<Image>("turboImage");
       EngineHost.click(turbo);
       Assert.Equal(3000, c.wheelSpeed);
-      frames(1);
+      Program.wait(1);
       Assert.Equal(0.25f, gauge.fillAmount, 1);
-      frames(1.1f);
+      Program.wait(1.1f);
       Assert.Equal(1500, c.wheelSpeed);
       // Still cooling down: a tap does nothing.
       EngineHost.click(turbo);
       Assert.Equal(1500, c.wheelSpeed);
-      frames(2);
+      Program.wait(2);
       Assert.Equal(1, gauge.fillAmount);
       EngineHost.click(turbo);
       Assert.Equal(3000, c.wheelSpeed);
@@ -286,9 +263,9 @@ namespace Tests {
         var l = new GameObject("Level").AddComponent<Level>();
         var e = l.gameObject.AddComponent<EndlessLevel>();
         var parts = Enumerable.Range(0, 2).Select(i => {
-          var p = child(l, "Part" + (i + 1), 30 * i).AddComponent<EndlessPartBinding>();
+          var p = MainScene.child(l, "Part" + (i + 1), 30 * i).AddComponent<EndlessPartBinding>();
           foreach (var (f, x) in new[] { ("startPos", 0), ("playerStartPos", 2), ("playerFinishPos", 28), ("endPos", 30) })
-            p.set(f, child(p, f, x).transform);
+            p.set(f, MainScene.child(p, f, x).transform);
           return p;
         }).ToArray();
         var bg = EngineHost.prefab(() => new GameObject("Background").AddComponent<EndlessLevelBackgroundTerrains>()
@@ -308,7 +285,7 @@ namespace Tests {
       endless.startEndless(c);
       Assert.Equal(EndlessLevel.GameMode.Endless, endless.gameMode);
       Assert.Equal(2, c.transform.position.x);
-      frames(0.5f);
+      Program.wait(0.5f);
       // Parts follow each other end to start, up to 200 m ahead of the car.
       var ps = spawned().OrderBy(p => p.startPos.position.x).ToList();
       Assert.Equal(7, ps.Count);
@@ -316,19 +293,19 @@ namespace Tests {
       Assert.Equal(210, ps.Last().endPos.position.x, 3);
       // Further on, more parts ahead and the old ones behind gone; the death line follows the part.
       c.body.transform.position = new Vector3(155, 0, 0);
-      frames(0.5f);
+      Program.wait(0.5f);
       ps = spawned().OrderBy(p => p.startPos.position.x).ToList();
       Assert.True(ps.Last().endPos.position.x >= 355);
       Assert.True(ps.First().startPos.position.x >= 90);
       Assert.Equal(-30, level.bottomLineZ);
       Object.Destroy(level.gameObject);
-      frames(0.1f);
+      Program.wait(0.1f);
 
       // A normal level: its parts only, the car on the first, the finish at the end of the last.
       level = Object.Instantiate(prefab).GetComponent<Level>();
       endless = level.GetComponent<EndlessLevel>();
       endless.startLevel(0, c);
-      frames(0.1f);
+      Program.wait(0.1f);
       Assert.Equal(EndlessLevel.GameMode.Normal, endless.gameMode);
       Assert.Empty(spawned());
       Assert.Equal(32, c.transform.position.x);
@@ -346,14 +323,14 @@ namespace Tests {
       var ui = B.ui("pickUp", null).AddComponent<PuzzlePickUpUI>();
       B.fill(ui, 2);
       ui.partPickedUp(box, null, null, 0.5f, sku);
-      frames(0.4f);
+      Program.wait(0.4f);
       Assert.False(ui.gameObject.activeSelf);
-      frames(0.2f);
+      Program.wait(0.2f);
       Assert.True(ui.gameObject.activeSelf);
       Assert.Equal(0.1f, Time.timeScale, 3);
       Assert.Equal("/6", ui.get<Text>("allParts").text);
       Assert.Equal("0", ui.get<Text>("currentlyCollectedParts").text);
-      frames(3);
+      Program.wait(3);
       Assert.False(ui.gameObject.activeSelf);
       Assert.Equal(1, Time.timeScale, 3);
       Assert.Equal("1", ui.get<Text>("currentlyCollectedParts").text);

@@ -5,6 +5,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.Analytics.events;
+using com.beltelor.LORVARELLib.Reactive;
 
 namespace Tests {
   public sealed class Session {
@@ -15,6 +19,22 @@ namespace Tests {
     public static readonly string[] gates = { "click continueButton", "click left", "click boy", "click ok", "wait 6s" };
 
     public const string pause = "# pause ";
+
+    /// <summary>From the start screen to world 1's first level.</summary>
+    public static readonly string[] toWorld1 = { "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1" };
+
+    public const string FINISH = "send Car(Clone)/body OnTriggerEnter2D Finish", COIN = "send Car(Clone)/body OnTriggerEnter2D Coin",
+      FLIP = "move Car(Clone)/body 5 0 180";
+
+    /// <summary>Lines and arrays of lines, as one array.</summary>
+    public static string[] lines(params object[] parts) =>
+      parts.SelectMany(p => p is string s ? new[] { s } : (IEnumerable<string>) p).ToArray();
+
+    /// <summary>Wins n levels in a row from the first, ending on the n-th level's finished screen.</summary>
+    public static string[] win(int n, string finish = FINISH) =>
+      Enumerable.Range(0, n).SelectMany(i => (i == 0 ? new string[0] : new[] { "click next" }).Concat(new[] { finish, "wait 2s" })).ToArray();
+
+    public static int count(string s, string part) => s.Split(part).Length - 1;
 
     public string play(params string[] lines) {
       var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"") {
@@ -48,26 +68,42 @@ namespace Tests {
     /// is destroyed after.
     /// </summary>
     public string playInProcess(Action body) {
-      var prefsBefore = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
-      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsDir);
+      using var prefs = usePrefs();
       var output = new StringWriter();
       var (outBefore, errBefore) = (Console.Out, Console.Error);
       Console.SetOut(output);
       Console.SetError(output);
       try {
-        Player.Scenes.registerAll();
-        UnityEngine.SceneManagement.SceneManager.LoadScene(Player.Scenes.LOADER);
-        Player.Program.frames(60);
+        Player.Program.start();
         body();
       }
       finally {
         Console.SetOut(outBefore);
         Console.SetError(errBefore);
         foreach (var go in UnityEngine.EngineHost.roots) UnityEngine.Object.Destroy(go);
-        UnityEngine.EngineHost.step(1 / 60f);
-        Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsBefore);
+        UnityEngine.EngineHost.step(Player.Program.FRAME);
       }
       return output.ToString();
+    }
+
+    /// <summary>Saved data in the test process goes to this session's folder until disposed.</summary>
+    public IDisposable usePrefs() {
+      var before = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
+      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefsDir);
+      return new Subscription(() => Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", before));
+    }
+
+    /// <summary>Destroys the objects (at the end of the frame it runs).</summary>
+    public static void destroy(params UnityEngine.Component[] cs) {
+      foreach (var c in cs) UnityEngine.Object.Destroy(c.gameObject);
+      UnityEngine.EngineHost.step(Player.Program.FRAME);
+    }
+
+    /// <summary>Keeps the analytics events reported.</summary>
+    public sealed class Recorder : LORVARELAnalytics {
+      public readonly List<AnalyticsEvent> events = new List<AnalyticsEvent>();
+      public void report(AnalyticsEvent evt) => events.Add(evt);
+      public List<AnalyticsEvent> named(string name) => events.Where(e => e.name == name).ToList();
     }
 
     /// <summary>Plays input lines in the test process (see <see cref="playInProcess"/>).</summary>

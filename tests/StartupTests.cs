@@ -106,7 +106,7 @@ namespace Tests {
     [Fact]
     public void sessionsAreCountedAndEventsNameTheScreen() {
       var s = new Session();
-      var first = s.playFromStart("click start", "click WorldButton(Clone)/button", "click playButton", "click Level1");
+      var first = s.playFromStart(Session.toWorld1);
       Assert.Contains("retention(days_since_first_bootup=0, days_since_last_bootup=None)", first);
       Assert.Contains("session_number=1, session_number_of_day=1, day_since_installation=0, paying_user=False)", first);
       Assert.Contains("game_start_session(internet=", first);
@@ -205,12 +205,7 @@ namespace Tests {
 
     static string years(AgeGate g) => string.Join(" ", new[] { "text1", "text2", "text3" }.Select(t => g.get<Text>(t).text));
     static void click(AgeGate g, string button) => EngineHost.click(g.get<Component>(button).gameObject);
-    static float scale(AgeGate g, string part) =>
-      (g.get(part) is GameObject go ? go.transform : ((Component) g.get(part)).transform).localScale.x;
-
-    static void frames(int n) {
-      for (var i = 0; i < n; i++) EngineHost.step(1f / 60);
-    }
+    static float scale(AgeGate g, string part) => MainScene.tr(g.get(part)).localScale.x;
 
     [Fact]
     public void ageGateYearsWrapAroundTheEmptySlot() {
@@ -243,16 +238,16 @@ namespace Tests {
       var g = gate();
       var init = new AgeGate.Init(g, F.none<DateTime>());
       click(g, "ok");
-      frames(3);
+      Program.frames(3);
       Assert.True(scale(g, "left") > 1.05f && scale(g, "boyInactive") > 1.05f);
-      frames(20);
+      Program.frames(20);
       click(g, "boy");
       Assert.False(g.get<GameObject>("okActive").activeSelf);
       click(g, "ok");
-      frames(3);
+      Program.frames(3);
       Assert.True(scale(g, "right") > 1.05f);
       Assert.True(init.dateAndGenderSelected.value.isNone);
-      frames(20);
+      Program.frames(20);
       click(g, "right");
       Assert.True(g.get<GameObject>("okActive").activeSelf);
       Assert.False(g.get<GameObject>("okInactive").activeSelf);
@@ -263,7 +258,7 @@ namespace Tests {
       var y = gate();
       var yInit = new AgeGate.Init(y, F.some(new DateTime(1990, 1, 1)));
       click(y, "ok");
-      frames(3);
+      Program.frames(3);
       Assert.Equal(1f, scale(y, "left"));
       Assert.True(scale(y, "girlInactive") > 1.05f);
       Assert.True(yInit.dateAndGenderSelected.value.isNone);
@@ -291,9 +286,7 @@ namespace Tests {
 
     [Fact]
     public void sessionsCountPerDayAndSinceInstalling() {
-      var old = Environment.GetEnvironmentVariable("UNITY_PREFS_DIR");
-      Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", Path.Combine(Path.GetTempPath(), "lorvarel-test-" + Guid.NewGuid().ToString("N")));
-      try {
+      using (new Session().usePrefs()) {
         var first = newSession();
         Assert.True(first.isFirstSession);
         Assert.Equal((1, 1, 0), (first.sessionNumber, first.sessionNumberOfDay, first.daySinceInstallation));
@@ -308,9 +301,6 @@ namespace Tests {
         Assert.True(first.enteredIntoHomeScreenForFirstTime);
         later.firstHomeExited();
         Assert.False(newSession().enteredIntoHomeScreenForFirstTime);
-      }
-      finally {
-        Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", old);
       }
     }
   }
