@@ -214,15 +214,17 @@ namespace Player {
       if (w == 2) wb.coinsPrice = 100;
       var endless = w == 2 ? endlessLevel() : null;
       if (w == 2) {
-        // A 3x2 picture puzzle: levels 3, 4, 5 and the puzzle level each hide one piece.
+        // A 3x1 picture puzzle: levels 3, 4 and 5 each hide one piece (the puzzle level's button
+        // opens the puzzle, so that level is not played).
         wb.puzzleBox = EngineHost.prefab(() => new GameObject("PuzzleBox")).AddComponent<PuzzleBox>();
+        wb.puzzleBox.height = 1;
         // The picture: a blank material.
         var picture = (Material) System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Material));
         picture.name = "Picture";
         picture.color = Color.white;
         wb.puzzleBox.material = picture;
         wb.puzzlePartsForLevels = Enumerable.Range(0, EndlessLevel.LEVEL_COUNT).Select(i => new PuzzlePartsForLevel {
-          parts = new[] { 2, 3, 4, 6 }.Contains(i) ? new[] { new PuzzlePartsForLevel.Part { x = i % 3, y = i / 4 } } : new PuzzlePartsForLevel.Part[0]
+          parts = i >= 2 && i <= 4 ? new[] { new PuzzlePartsForLevel.Part { x = i - 2 } } : new PuzzlePartsForLevel.Part[0]
         }).ToArray();
       }
       wb.levels = Enumerable.Range(1, EndlessLevel.LEVEL_COUNT).Select(n => endless ?? level(w, n)).ToArray();
@@ -233,6 +235,11 @@ namespace Player {
         : (CarSelectScreenBase) prefab<CarSelectScreen>("CarSelectScreen", s => s.set("boostList", new List<BoostIconBinding> {
           prefab<BoostIconBinding>("BoostIcon", b => b.boostName = "Boost")
         }));
+      if (w == 1) {
+        // The boost's price shows and hides with its container.
+        var boost = wb.carSelectScreen.get<BoostBinding>("boostBindingPrefab");
+        boost.priceText.transform.SetParent(boost.priceTextContainer, false);
+      }
       wb.levelSelectScreen = w == 1 ? levelPanel<LevelSelectPanelGrid>() : levelPanel<LevelSelectPanelSimple>();
       var finished = prefab<LevelFinishedScreenDrasator>("LevelFinishedScreen",
         s => s.set("stars", Enumerable.Range(1, 3).Select(i => B.ui("star" + i, s.transform)).ToArray()));
@@ -385,6 +392,8 @@ namespace Player {
       Scenes.label(sound, "Sound");
       foreach (var f in new[] { "on", "off" }) sound.set(f, B.ui(f, sound.transform));
       B.fill(screens.settings);
+      // The redeem field shows and hides with its line.
+      tr(screens.settings.redeemField).SetParent(screens.settings.get<GameObject>("redeemCodeLine").transform, false);
       B.fill(screens);
       // The popup's parts show with its animated panel.
       var popup = screens.missionPopup.get<Component>("popupAnimation");

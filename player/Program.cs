@@ -2,8 +2,10 @@
 // Loader scene, runs frames at a fixed step and plays typed lines from standard input (README).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
@@ -15,8 +17,16 @@ namespace Player {
   public static class Program {
     public const float FRAME = 1f / 60;
 
+    // While the Loader scene is loaded, each frame waits out the rest of its 1/60 s, as on a
+    // device, so the loading timeouts (counted in game time) leave servers time to answer; after
+    // that frames run at full speed.
     public static void frames(int n) {
-      for (var i = 0; i < n && !EngineHost.quitRequested; i++) EngineHost.step(FRAME);
+      for (var i = 0; i < n && !EngineHost.quitRequested; i++) {
+        var frameTime = Stopwatch.StartNew();
+        EngineHost.step(FRAME);
+        var rest = TimeSpan.FromSeconds(FRAME) - frameTime.Elapsed;
+        if (SceneManager.GetSceneByName(Scenes.LOADER).isLoaded && rest > TimeSpan.Zero) Thread.Sleep(rest);
+      }
     }
 
     public static void wait(float seconds) => frames(Mathf.CeilToInt(seconds / FRAME));

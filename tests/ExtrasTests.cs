@@ -70,7 +70,8 @@ namespace Tests {
     public void parentalGateAsksForNumbersBeforeAnIPhonePurchase() {
       var s = new Session();
       s.env["UNITY_PLATFORM"] = "IPhonePlayer";
-      var o = s.playFromStart("click ShopButton(Clone)", "click pack1", "show", "click cancel", "show");
+      var o = s.playFromStart("click ShopButton(Clone)", "click pack1", "show", "click cancel", "show",
+        "click pack1", "key Escape", "show");
       var shown = Session.shows(o);
       var gate = shown[0].Substring(shown[0].IndexOf("parentalGate"));
       Assert.Equal(4, Session.count(gate, "label \""));
@@ -78,6 +79,10 @@ namespace Tests {
       Assert.Contains("buy_failed(levels_completed=0, coins=500)", o);
       Assert.DoesNotContain("tlpiab_purchase", o);
       Assert.DoesNotContain("parentalGate", shown[1]);
+      // Escape ends the gate as its cancel does, and the shop stays.
+      Assert.Equal(2, Session.count(o, "buy_failed(levels_completed=0, coins=500) ["));
+      Assert.DoesNotContain("parentalGate", shown[2]);
+      Assert.Contains("coinsTab", shown[2]);
     }
   }
 

@@ -273,6 +273,7 @@ namespace Tests {
       Assert.All(states(bar), st => Assert.Equal(State.FilledSecondTime, st));
       Assert.False(bar.plusIconActive.gameObject.activeSelf);
       Assert.False(bar.priceTextContainer.gameObject.activeSelf);
+      Assert.False(bar.priceText.gameObject.activeInHierarchy);
 
       // The forced upgrade: the hand points at the boost and the rest of the screen is blocked.
       var hand = s.get<Component>("forcingHand");

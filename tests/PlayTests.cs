@@ -50,7 +50,7 @@ namespace Tests {
     [Fact]
     public void rcTurboAndFirefighterWaterAndMonkeys() {
       var output = new Session().playFromStart(lines(world1Won, "click WorldButton(Clone)/button", "click playButton",
-        "click Level6", "show", "click turbo", FINISH, "wait 1s", "show", "click next", "click Level7",
+        "click Level6", "show", "click turbo", FINISH, "wait 1s", "show", "click next",
         "send Car(Clone)/body OnTriggerEnter2D Fire", "click monkey", "click monkey", "move Monkey(Clone)#2 0 0",
         "wait 1s", "click monkey", "move Monkey(Clone)#2 0 0",
         "press water", "wait 1s", "release water", "move Fire 30 0", "press water", "wait 2s", "release water", "move Fire 30 0",
@@ -66,6 +66,7 @@ namespace Tests {
       // The water puts the fire out after 1.5 s of spraying while held.
       Assert.DoesNotContain(MISSING, after(output, "move Fire 30 0", 1));
       Assert.StartsWith(MISSING, after(output, "move Fire 30 0", 2));
+      // Next after level 6 opened world 1's level 7, not the level select.
       Assert.Contains("level  <color=grey>7</color>  finished", shown[2]);
     }
 
@@ -113,23 +114,27 @@ namespace Tests {
     }
 
     [Fact]
-    public void puzzlePiecePickedUpThenSlottedOnTheSolveScreen() {
+    public void everyPuzzlePieceFoundThenEveryPartSlottedOnTheSolveScreen() {
+      const string PIECE = "send Car(Clone)/body OnTriggerEnter2D PuzzlePiece";
       var output = new Session().playFromStart(lines(world1Won, "click WorldButton(Clone)#2/button", "click playButton",
         "click Level7", "show", "click Level1", FINISH2, "wait 1s", "click next", FINISH2, "wait 1s", "click next",
-        "send Car(Clone)/body OnTriggerEnter2D PuzzlePiece", "wait 1.8s", "show", "wait 3s", FINISH2, "wait 1s",
+        PIECE, "wait 4s", FINISH2, "wait 1s", "click next", PIECE, "wait 4s", FINISH2, "wait 1s", "click next",
+        PIECE, "wait 1.8s", "show", "wait 3s", FINISH2, "wait 1s",
         "click homeOnWin", "click start", "click WorldButton(Clone)#2/button", "click playButton", "wait 2s", "show",
-        "click Level7", "show", "drag Part2_0 -10 100", "show", "drag Part2_0 110 -150", "show"));
+        "click Level7", "show", "drag Part0_0 -10 100", "show", "drag Part0_0 -90 -100", "drag Part1_0 -120 0",
+        "drag Part2_0 -140 0", "show"));
       var shown = Session.shows(output);
       // No piece yet: the puzzle stays closed.
       Assert.Contains("levelSelect [screen]", shown[0]);
-      Assert.Contains("allParts \"/6\"", shown[1]);
-      Assert.Contains("currentPlacedPuzzleParts \"1\"", shown[2]);
+      Assert.Contains("allParts \"/3\"", shown[1]);
+      // Levels 3, 4 and 5 held the puzzle's three pieces.
+      Assert.Contains("currentPlacedPuzzleParts \"3\"\n        maxPuzzlePartCount \"3\"", shown[2]);
       Assert.Contains("handTransform", shown[3]);
-      Assert.Contains("slottedCount \"0/6\"", shown[3]);
+      Assert.Contains("slottedCount \"0/3\"", shown[3]);
       // Dropped off its slot it stays loose (the tutorial hand is gone); on its slot it snaps in.
       Assert.DoesNotContain("handTransform", shown[4]);
-      Assert.Contains("slottedCount \"0/6\"", shown[4]);
-      Assert.Contains("slottedCount \"1/6\"", shown[5]);
+      Assert.Contains("slottedCount \"0/3\"", shown[4]);
+      Assert.Contains("slottedCount \"3/3\"", shown[5]);
     }
   }
 

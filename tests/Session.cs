@@ -18,8 +18,6 @@ namespace Tests {
     /// <summary>The lines that take a first launch through the consent and age gates.</summary>
     public static readonly string[] gates = { "click continueButton", "click left", "click boy", "click ok", "wait 6s" };
 
-    public const string pause = "# pause ";
-
     /// <summary>From the start screen to world 1's first level.</summary>
     public static readonly string[] toWorld1 = { "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1" };
 
@@ -44,12 +42,7 @@ namespace Tests {
       foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
       using var p = Process.Start(psi);
       var output = p.StandardOutput.ReadToEndAsync();
-      foreach (var line in lines) {
-        // "# pause 2": the player gets no line (so runs no frame) for 2 real seconds, e.g. while a
-        // server answers.
-        if (line.StartsWith(pause)) System.Threading.Thread.Sleep(int.Parse(line.Substring(pause.Length)) * 1000);
-        p.StandardInput.WriteLine(line);
-      }
+      foreach (var line in lines) p.StandardInput.WriteLine(line);
       p.StandardInput.Close();
       if (!p.WaitForExit(120_000)) { p.Kill(); throw new TimeoutException(output.Result); }
       return output.Result;

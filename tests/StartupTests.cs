@@ -82,8 +82,7 @@ namespace Tests {
           catch (Exception) { }
         }) { IsBackground = true };
         server.Start();
-        // The fetches start while loading; the pause lets the server answer before the loader stops waiting.
-        var fetched = s.play(Session.gates.Take(4).Concat(new[] { "wait 2s", Session.pause + "2", "wait 5s" }).ToArray());
+        var fetched = s.playFromStart();
         Assert.Contains("configs: game-common-config=fetched, game-config=fetched, lorvarel-game-config=fetched", fetched);
         Assert.Contains("LORVARELConfig[adNetworks: Some([AdNetwork(AdSdk), AdNetwork(Other)])]", fetched);
         Assert.Contains("/lorvarel.json?bundle=", served);

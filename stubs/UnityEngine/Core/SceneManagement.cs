@@ -34,7 +34,7 @@ namespace UnityEngine.SceneManagement {
   public struct Scene {
     internal SceneData data;
 
-    public string name => data?.name;
+    public bool isLoaded => data?.isLoaded == true;
   }
 
   public static class SceneManager {

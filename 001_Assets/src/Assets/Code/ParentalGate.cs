@@ -17,6 +17,16 @@ namespace Assets.Code {
     [SerializeField] ParentalButton[] buttons;
     [SerializeField] UIClickForwarder cancel;
 
+    // Ends the open gate as its cancel does; null while no gate is open.
+    static System.Action cancelOpen;
+
+    /// <summary>Back ends the open gate as its cancel does. False when none is open.</summary>
+    public static bool handleBack() {
+      if (cancelOpen == null) return false;
+      cancelOpen();
+      return true;
+    }
+
     /// <summary>Completes with true once the asked numbers are tapped in order, false at a wrong tap or cancel.</summary>
     public Future<bool> ask() {
       var f = Future<bool>.async(out var p);
@@ -30,6 +40,7 @@ namespace Assets.Code {
       var subs = new List<ISubscription>();
       void done(bool passed) {
         foreach (var s in subs) s.unsubscribe();
+        cancelOpen = null;
         gameObject.SetActive(false);
         p.complete(passed);
       }
@@ -39,6 +50,7 @@ namespace Assets.Code {
           else if (++tapped == code.Length) done(true);
         }));
       subs.Add(cancel.onClick.subscribe(_ => done(false)));
+      cancelOpen = () => done(false);
       return f;
     }
   }

@@ -109,6 +109,7 @@ namespace Assets.Code.Init {
         ((ITryInitSubsystem<LORVARELAds>) ads).tryInit();
         // This replaces the caller's adsSystem with the ads subsystem created here.
         adsSystem = new Either<IDelayedInitSubsystem<LORVARELAds>, Option<IBeltarixApi>>(ads);
+        stageReporting.finish(InitStageName.LORVARELAdsInit);
       }
 
       // This future has already completed, so whatever waits on it continues at once.

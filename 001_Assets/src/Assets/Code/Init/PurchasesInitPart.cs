@@ -47,6 +47,8 @@ namespace Assets.Code.Init {
       this.screens = screens;
       lorvarelIabOpt = iabOpt;
       sc = screensPart.sc;
+      // Back ends an open parental gate before it reaches the screens.
+      sc.subscribeBackCheck(ParentalGate.handleBack);
       this.noAds = noAds;
       this.unlockedAll = unlockedAll;
       this.unlockScreens = unlockScreens;

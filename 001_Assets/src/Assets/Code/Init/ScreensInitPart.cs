@@ -210,12 +210,14 @@ namespace Assets.Code.Init {
       ));
 
     /// <summary>
-    /// Levels played in order: up to the endless one (the puzzle level has its own way in). A world
-    /// with a single level prefab plays it for every level.
+    /// Levels played in order: in a world of endless levels (or of a single level prefab, played for
+    /// every level), up to the endless one, since the puzzle level has its own way in; in another
+    /// world, all of them.
     /// </summary>
     static int levelCount(WorldModel world) {
-      var n = world.binding.levels.Length;
-      return n == 1 || n > EndlessLevel.ENDLESS_LVL.value ? EndlessLevel.ENDLESS_LVL.value + 1 : n;
+      var levels = world.binding.levels;
+      return levels.Length == 1 || levels[0].GetComponentInChildren<EndlessLevel>()
+        ? EndlessLevel.ENDLESS_LVL.value + 1 : levels.Length;
     }
 
     /// <summary>The last unlocked world and the first level in it not completed yet.</summary>
