@@ -253,19 +253,28 @@ namespace Player {
       return wb;
     }
 
-    // The level buttons are in the panel, one per level.
+    // A level button: its lock, mission label and (for the simple panel) puzzle part icon.
+    static LevelButton levelButton(Transform parent, string name) {
+      var b = B.add<LevelButton>(parent, name);
+      b.set("uiClickForwarder", b.gameObject.AddComponent<UIClickForwarder>());
+      return B.fill(b);
+    }
+
+    // The simple panel holds its level buttons, one per level; the grid panel gets the page and
+    // button templates and lays out four levels to a page.
     static T levelPanel<T>() where T : LevelSelectPanelBase => prefab<T>("LevelSelectScreen", s => {
-      for (var i = 1; i <= EndlessLevel.LEVEL_COUNT; i++) {
-        var b = B.add<LevelButton>(s.transform, "Level" + i);
-        b.set("uiClickForwarder", b.gameObject.AddComponent<UIClickForwarder>());
-        Scenes.label(b, "Level " + i);
-        B.fill(b);
-        // The simple panel marks the levels with a puzzle part still to find.
-        if (s is LevelSelectPanelSimple)
-          b.set("puzzlePartIcon", new com.beltelor.LORVARELLib.unity_serialization.UnityOptionGameObject()
-            .set("_isSome", true).set("_value", B.ui("puzzlePart", b.transform)));
+      if (s is LevelSelectPanelGrid) {
+        s.set("grid", EngineHost.prefab(() => B.ui("Page", null))).set("levelsPerScreen", 4)
+          .set("button", EngineHost.prefab(() => levelButton(null, "Level").gameObject).GetComponent<LevelButton>());
+        return;
       }
-      if (s is LevelSelectPanelGrid) s.set("button", s.GetComponentInChildren<LevelButton>());
+      for (var i = 1; i <= EndlessLevel.LEVEL_COUNT; i++) {
+        var b = levelButton(s.transform, "Level" + i);
+        Scenes.label(b, "Level " + i);
+        // The simple panel marks the levels with a puzzle part still to find.
+        b.set("puzzlePartIcon", new com.beltelor.LORVARELLib.unity_serialization.UnityOptionGameObject()
+          .set("_isSome", true).set("_value", B.ui("puzzlePart", b.transform)));
+      }
     });
 
     static CarSprites car(int i, WorldBinding w) {

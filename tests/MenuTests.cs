@@ -9,6 +9,7 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.Factories;
 using Assets.Code.Screens.PlayUI.DrasatorPlayUI;
+using Assets.Code.Screens.ScreenElements;
 using com.beltelor.LORVARELLib.Reactive;
 using Player;
 using UnityEngine;
@@ -33,7 +34,7 @@ namespace Tests {
 
     static int coins(string shown) => int.Parse(Regex.Match(shown, "coins \"(\\d+)\"").Groups[1].Value);
     // What show printed under the object, up to the next line at its indent.
-    static string under(string shown, string name) {
+    internal static string under(string shown, string name) {
       var m = Regex.Match(shown, "^( *)" + Regex.Escape(name) + "(?: .*)?$", RegexOptions.Multiline);
       Assert.True(m.Success, name);
       var rest = shown.Substring(m.Index + m.Length);
@@ -192,6 +193,43 @@ namespace Tests {
   }
 
   // The car select screens built from the start program's game data, in-process.
+  // World 1's grid level select, four levels to a page, played in-process to see its carousel.
+  [Collection("engine")]
+  public class MenuLevelPagesTests {
+    [Fact]
+    public void gridLevelSelectPagesItsLevelsAndFollowsWithThePagination() {
+      LevelSelectPanelGrid panel = null;
+      var pages = new List<(int page, int pagination, float firstPageX)>();
+      void seen() {
+        var carousel = panel.get<com.beltelor.LORVARELLib.Components.ui.Carousel>("carousel");
+        pages.Add((carousel.page.value, panel.get<Assets.modules.legacy_block_bar.BlockBar>("pagination").activeActions,
+          carousel.elements[0].gameObject.transform.localPosition.x));
+      }
+      var output = new Session().playInProcess(() => {
+        run(lines(gates, "click start", "click WorldButton(Clone)/button", "click playButton", "show"));
+        panel = UnityEngine.Object.FindObjectOfType<LevelSelectPanelGrid>();
+        seen();
+        run("click nextPage", "wait 1s", "click Level6", "show");
+        seen();
+        run("click prevPage", "wait 1s");
+        seen();
+        run("click elementPrefab(Clone)#2", "wait 1s");
+        seen();
+      });
+      var shown = shows(output);
+      var page1 = MenuTests.under(shown[0], "Page(Clone)");
+      Assert.Equal(new[] { "Level1", "Level2", "Level3", "Level4" }, Regex.Matches(page1, "Level\\d").Select(m => m.Value));
+      Assert.DoesNotContain("lockImage", MenuTests.under(page1, "Level1"));
+      var page2 = MenuTests.under(shown[1], "Page(Clone)#2");
+      Assert.Equal(new[] { "Level5", "Level6", "Level7" }, Regex.Matches(page2, "Level\\d").Select(m => m.Value));
+      Assert.Equal(3, count(page2, "lockImage"));
+      // Next, previous and the pagination's second page move the carousel; the pagination follows.
+      Assert.Equal(new[] { (0, 1, 0f), (1, 2, -300f), (0, 1, 0f), (1, 2, -300f) }, pages);
+      // The locked level on page 2 starts nothing.
+      Assert.DoesNotContain("screen_view(screen=Play)", output);
+    }
+  }
+
   [Collection("engine")]
   public class MenuCarSelectTests : IDisposable {
     readonly IDisposable prefs = new Session().usePrefs();

@@ -26,6 +26,37 @@ namespace Assets.Code.Screens.ScreenElements {
       get { return this.carousel.elements.Count; }
     }
 
+    /// <summary>
+    /// Lays the world's levels out levelsPerScreen to a page: a grid clone per page in the
+    /// carousel and a button clone per level in it, in level order, so that
+    /// LevelSelectPanelBase.init takes them as the level buttons.
+    /// </summary>
+    protected override void init() {
+      GameObject page = null;
+      for (var i = 0; i < world.binding.levels.Length; i++) {
+        if (i % levelsPerScreen == 0) {
+          page = Instantiate(grid);
+          page.SetActive(true);
+          page.transform.SetParent(carousel.transform, false);
+          carousel.elements.Add((CarouselGameObject) page);
+        }
+        var levelButton = Instantiate(button);
+        levelButton.name = "Level" + (i + 1);
+        levelButton.gameObject.SetActive(true);
+        levelButton.transform.SetParent(page.transform, false);
+      }
+      carousel.setPageInstantly(0);
+      if (prevPage) prevPage.uiClick().subscribe(onPrevPageClicked);
+      if (nextPage) nextPage.uiClick().subscribe(onNextPageClicked);
+      if (pagination) {
+        pagination.maxActions = totalPages;
+        pagination.withEachIndAndElement((index, element) =>
+          element.gameObject.uiClick().subscribe(_ => onPageNumberSelected(index + 1))
+        );
+        carousel.page.subscribeWhileAlive(gameObject, onPageChanged);
+      }
+    }
+
     protected override void OnRectTransformDimensionsChange() {
       var trans = (RectTransform) transform;
       // Spacing is half the panel width plus the offset, never below the minimum. For example,
