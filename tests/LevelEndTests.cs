@@ -16,7 +16,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Session;
-using LinearTweenData = Assets.Code.Screens.Forwarded.LevelFinishedScreen.LinearTweenData;
 using Object = UnityEngine.Object;
 
 namespace Tests {
@@ -109,20 +108,6 @@ namespace Tests {
       Assert.DoesNotContain("star1", shown[4]);
       Assert.Contains("coins \"2\"", shown[4]);
       Assert.Contains("play [screen]", shown[5]);
-    }
-
-    [Fact]
-    public void coinsCountUpInAStraightLine() {
-      var value = RxRef.a(10);
-      var done = 0;
-      var tween = new LinearTweenData(value, 30, () => done++, 2);
-      Assert.False(tween.tick(0.5f));
-      Assert.Equal(15, value.value);
-      Assert.False(tween.tick(1f));
-      Assert.Equal(25, value.value);
-      Assert.True(tween.tick(1f));
-      Assert.Equal(30, value.value);
-      Assert.Equal(1, done);
     }
   }
 

@@ -219,7 +219,6 @@ namespace UnityEngine {
     public const float Rad2Deg = (float) (180 / Math.PI);
 
     public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int i) => Math.Abs(i);
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;

@@ -3,7 +3,6 @@
 // draws nothing.
 namespace UnityEngine {
   public class Renderer : Component {
-    public bool enabled { get; set; } = true;
     public int sortingOrder;
     public string sortingLayerName = "Default";
     Material _sharedMaterial, _material;

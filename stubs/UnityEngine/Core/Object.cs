@@ -30,9 +30,6 @@ namespace UnityEngine {
     public static T Instantiate<T>(T original, Transform parent) where T : Object =>
       (T) Cloning.instantiate(original, parent, false, null, null);
 
-    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-      (T) Cloning.instantiate(original, parent, worldPositionStays, null, null);
-
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
       (T) Cloning.instantiate(original, null, false, position, rotation);
 

@@ -54,7 +54,7 @@ namespace Assets.Code {
       daySinceInstallation =
                 Mathf.FloorToInt((float)DateTime.UtcNow.Subtract(launchDate.value).TotalDays);
       
-      PrefVal<int> lastSessionDayNumber = PrefVal.player.integer("last-session-day-number", daySinceInstallation, saveDefault: true);
+      PrefVal<int> lastSessionDayNumber = PrefVal.player.integer("last-session-day-number", daySinceInstallation);
       PrefVal<int> sessionsNumberToday = PrefVal.player.integer("sessions-number-today");
       
       // A higher day number means a new day has started, so the per-day count starts again from

@@ -2,7 +2,5 @@ using UnityEngine;
 
 namespace Assets.Code {
   /// <summary>Rider effects a car skin brings along; the car places a copy on its sprites.</summary>
-  public class ChhotaCarParticles : MonoBehaviour {
-    public ParticleSystem[] particles = new ParticleSystem[0];
-  }
+  public class ChhotaCarParticles : MonoBehaviour { }
 }

@@ -5,10 +5,9 @@ using GreedyGame.Runtime;
 using UnityEngine;
 
 namespace Assets.Code.Ads.GreedyGame {
-  /// <summary>GreedyGame ids of this game: the game and the native unit that replaces the main logo.</summary>
+  /// <summary>GreedyGame ids of this game: the native unit that replaces the main logo.</summary>
   [Serializable]
   public class GreedyGameValues {
-    public string gameId;
     public string mainLogoUnitId;
   }
 

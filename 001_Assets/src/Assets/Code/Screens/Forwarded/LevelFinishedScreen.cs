@@ -58,30 +58,27 @@ namespace Assets.Code.Screens.Forwarded {
     }
 
     /// <summary>
-    /// Counts value from where it is to target in a straight line over duration seconds, then
-    /// runs onDone (when set).
+    /// Counts value from where it is to target in a straight line over a second, then runs onDone
+    /// (when set).
     /// </summary>
     public class LinearTweenData {
-      public const float DEFAULT_DURATION = 1f;
       readonly IRxRef<int> value;
       readonly int from, target;
       readonly Action onDone;
-      readonly float duration;
       float elapsed;
 
-      public LinearTweenData(IRxRef<int> value, int target, Action onDone, float duration = DEFAULT_DURATION) {
+      public LinearTweenData(IRxRef<int> value, int target, Action onDone) {
         this.value = value;
         this.target = target;
         this.onDone = onDone;
-        this.duration = duration;
         from = value.value;
       }
 
       /// <summary>True once the target is reached.</summary>
       public bool tick(float dt) {
         elapsed += dt;
-        var done = elapsed >= duration;
-        value.value = done ? target : (int) Mathf.Lerp(from, target, elapsed / duration);
+        var done = elapsed >= 1;
+        value.value = done ? target : (int) Mathf.Lerp(from, target, elapsed);
         if (done) onDone?.Invoke();
         return done;
       }

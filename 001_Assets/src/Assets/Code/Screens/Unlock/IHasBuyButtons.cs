@@ -1,12 +1,6 @@
-using com.beltelor.LORVARELLib.Components;
-using tlpiab = com.beltelor.LORVARELGame.tlpiab;
-
 namespace Assets.Code.Screens.Unlock {
   /// <summary>A screen offering to buy all of the game's content.</summary>
-  public interface IHasBuyWholeGameButton {
-    UIClickForwarder buyAllContent { get; }
-    void setAllContentPrice(tlpiab.IAPState purchase);
-  }
+  public interface IHasBuyWholeGameButton { }
 }
 
 namespace Assets.Code.Screens {

@@ -49,11 +49,12 @@ namespace com.beltelor.LORVARELLib.Data {
   }
 
   public class PrefValStorage {
-    public PrefVal<bool> boolean(string key, bool defaultValue = false, bool saveDefault = false) =>
-      new PrefVal<bool>(key, defaultValue, k => PlayerPrefs.GetInt(k) != 0, (k, v) => PlayerPrefs.SetInt(k, v ? 1 : 0), saveDefault);
+    public PrefVal<bool> boolean(string key, bool defaultValue = false) =>
+      new PrefVal<bool>(key, defaultValue, k => PlayerPrefs.GetInt(k) != 0, (k, v) => PlayerPrefs.SetInt(k, v ? 1 : 0), false);
 
-    public PrefVal<int> integer(string key, int defaultValue = 0, bool saveDefault = false) =>
-      new PrefVal<int>(key, defaultValue, k => PlayerPrefs.GetInt(k), PlayerPrefs.SetInt, saveDefault);
+    /// <summary>The default is stored at the first read, so it stays fixed on later runs.</summary>
+    public PrefVal<int> integer(string key, int defaultValue = 0) =>
+      new PrefVal<int>(key, defaultValue, k => PlayerPrefs.GetInt(k), PlayerPrefs.SetInt, saveDefault: true);
 
     public PrefVal<string> str(string key, string defaultValue, bool saveDefault = false) =>
       new PrefVal<string>(key, defaultValue, k => PlayerPrefs.GetString(k), PlayerPrefs.SetString, saveDefault);
