@@ -113,26 +113,21 @@ namespace Tests {
       Enumerable.Range(0, n).Select(i => under<Transform>(parent, "c" + i).gameObject).ToArray();
 
     [Fact]
-    public void gpsSignInFailsAndADeclineSkipsTheAutoConnect() {
+    public void aDeclineSkipsTheAutoConnectAndNothingIsSentBeforeSignIn() {
       var err = Console.Error;
       using var prefs = new Session().usePrefs();
       var log = new StringWriter();
       Console.SetError(log);
       string take() { var t = log.ToString(); log.GetStringBuilder().Clear(); return t; }
       try {
-        var gps = new GpsAchievements();
-        Program.frames(1);
-        Assert.True(gps.onSignInFailed.isCompleted);
-        Assert.False(gps.onConnected.isCompleted || gps.onSignIn.isCompleted);
-        gps.submitScore(1, 12.9f); gps.submitWorldCompletedAchievement(1); gps.submitPuzzleCompletedAchievement(2); gps.showLeaderboard(1, false);
-        var t = take();
-        Assert.Contains("u3d_gps_bridge.Bridge.connect(", t);
-        foreach (var call in new[] { "submitScore", "unlockAchievement", "showLeaderboard" }) Assert.DoesNotContain(call, t);
-
         PrefVal.player.boolean("declined_gps").value = true;
         var later = new GpsAchievements();
         Program.frames(1);
-        Assert.DoesNotContain("Bridge.connect(", take());
+        // Declined before: no connect at start, and nothing is sent while not signed in.
+        later.submitScore(1, 12.9f); later.submitWorldCompletedAchievement(1); later.submitPuzzleCompletedAchievement(2); later.showLeaderboard(1, false);
+        var t = take();
+        Assert.DoesNotContain("Bridge.connect(", t);
+        foreach (var call in new[] { "submitScore", "unlockAchievement", "showLeaderboard" }) Assert.DoesNotContain(call, t);
         Assert.False(later.onSignInFailed.isCompleted);
         later.showAchievements();
         Program.frames(1);

@@ -24,17 +24,6 @@ namespace Tests {
     static string finished(string show) => show.Substring(0, show.IndexOf("missionPopup"));
 
     [Fact]
-    public void riderEventRunsTheCameraChaseAndEngineAudioCodeEvents() {
-      // Jobs 20 and 21 in the start program: level 1-2's rider event switches the Jeep's engine
-      // audio off and chases the rider with the camera, then resets both; the level goes on.
-      var output = new Session().playFromStart(lines(toWorld1, win(1), "click next", "press goButton",
-        "send Car(Clone)/body OnTriggerEnter2D RiderEvent", "wait 1s", "click chhotaEventButton", "wait 6s",
-        "release goButton", FINISH, "wait 1s", "show"));
-      Assert.DoesNotContain("[Exception]", output);
-      Assert.Contains("level  <color=grey>2</color>  finished", Session.shows(output)[0]);
-    }
-
-    [Fact]
     public void textBubbleTypesItsTextFasterAfterATapAndClosesOnTap() {
       var output = new Session().playFromStart(lines(toWorld1, win(2), "click next",
         "send BubbleTrigger OnTriggerEnter2D Car(Clone)/body", "wait 0.5s", "show", "click goButton", "wait 0.2s", "show",
@@ -127,6 +116,33 @@ namespace Tests {
       foreach (var part in new[] { "body", "leftWheel", "rightWheel" })
         car.set(part, new GameObject(part).AddComponent<Rigidbody2D>());
       return car;
+    }
+
+    [Fact]
+    public void riderEventRunsTheCameraChaseAndEngineAudioCodeEvents() {
+      // Jobs 20 and 21 as the game joins them: level 1-2's rider event chases the rider with the
+      // camera and switches the Jeep's engine audio off, then resets both; the level goes on.
+      var seen = new List<(bool engineOn, float cameraZ)>();
+      void see() {
+        var play = PlayScreen.instance.get;
+        var engine = PlayScreen.carInstance.get.carSprites.GetComponent<CarAudio>().get<AudioSource>("audio");
+        seen.Add((engine.isPlaying, play.get<Transform>("cameraTransform").position.z));
+      }
+      var output = new Session().playInProcess(() => {
+        run(lines(gates, toWorld1, win(1), "click next", "press goButton", "wait 1s"));
+        see();
+        run("send Car(Clone)/body OnTriggerEnter2D RiderEvent", "wait 1s", "click chhotaEventButton", "wait 3s");
+        see();
+        run("wait 3s");
+        see();
+        run("release goButton", FINISH, "wait 1s", "show");
+      });
+      // Before the jump the engine goes quiet and the camera closes in on the rider; both come back.
+      Assert.Equal((true, -30f), seen[0]);
+      Assert.False(seen[1].engineOn);
+      Assert.InRange(seen[1].cameraZ, -40, -33);
+      Assert.Equal((true, -30f), seen[2]);
+      Assert.Contains("level  <color=grey>2</color>  finished", shows(output)[0]);
     }
 
     [Fact]

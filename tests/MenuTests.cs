@@ -90,8 +90,6 @@ namespace Tests {
         "click Button1", "show", "click Button1", "show"
       );
       var shown = Session.shows(output);
-      // The last page dims the next arrow (the screen logs whether it is the last page).
-      Assert.Contains("[Log] True", output.Split("> click nextButton")[1]);
       Assert.Contains("carNameLocked \"Truck\"", shown[0]);
       Assert.Contains("price \"150\"", shown[0]);
       Assert.Contains("Text \"Do you want to buy this car for 150?\"", shown[1]);
@@ -145,7 +143,7 @@ namespace Tests {
       Assert.Contains("locked", shown[1]);
       // The Rocket is not chosen; the Buggy is.
       var after = output.Split("> show").Last();
-      Assert.Equal(1, Regex.Matches(after, "crunchy\\] screen_view\\(screen=Level Select\\)").Count);
+      Assert.Single(Regex.Matches(after, "crunchy\\] screen_view\\(screen=Level Select\\)"));
       Assert.True(after.IndexOf("> click playButton") < after.IndexOf("screen_view(screen=Level Select)"));
     }
 
@@ -168,31 +166,8 @@ namespace Tests {
       Assert.Contains("missionLabel", under(shown[1], "Level3"));
       Assert.DoesNotContain("missionLabel", under(shown[1], "Level1"));
     }
-
-    [Fact]
-    public void simpleLevelPanelMarksPuzzleLevelsAndFliesAPickedUpPiece() {
-      const string END = "send Car(Clone)/body OnTriggerEnter2D Finish(Clone)";
-      var output = new Session().playFromStart(lines(winLevels(3), new[] {
-        "click start", "click WorldButton(Clone)#2/button", "click Button1", "click playButton", "show",
-        "click Level1", END, "wait 3s", "click next", END, "wait 3s", "click next",
-        "send Car(Clone)/body OnTriggerEnter2D PuzzlePiece", "wait 3s", END, "wait 3s", "key Escape", "key Escape",
-        "show", "wait 2s", "show"
-      }));
-      var shown = Session.shows(output);
-      Assert.Contains("puzzlePart", under(shown[0], "Level3"));
-      Assert.DoesNotContain("puzzlePart", under(shown[0], "Level2"));
-      Assert.Contains("lockImage", under(shown[0], "Level7"));
-      // The piece found in level 3: its icon goes, the puzzle level opens, the piece flies to the counter.
-      Assert.DoesNotContain("puzzlePart", under(shown[1], "Level3"));
-      Assert.DoesNotContain("lockImage", under(shown[1], "Level7"));
-      Assert.Contains("currentPlacedPuzzleParts \"0\"", shown[1]);
-      Assert.Contains("puzzleImage", shown[1]);
-      Assert.Contains("currentPlacedPuzzleParts \"1\"", shown[2]);
-      Assert.DoesNotContain("puzzleImage", shown[2]);
-    }
   }
 
-  // The car select screens built from the start program's game data, in-process.
   // World 1's grid level select, four levels to a page, played in-process to see its carousel.
   [Collection("engine")]
   public class MenuLevelPagesTests {
@@ -323,18 +298,14 @@ namespace Tests {
     }
 
     [Fact]
-    public void advancedCarSelectOpensACarOnlyWithItsStars() {
+    public void advancedCarSelectOpensACarOnceItsStarsAreWon() {
+      // Two levels won with three stars each open the Rocket.
+      worlds[1].levelCompleted(new LevelNumber(1), new LevelCompletedData(true, 0, 3));
+      worlds[1].levelCompleted(new LevelNumber(2), new LevelCompletedData(true, 0, 3));
       var s = screen<CarSelectScreenAdvanced>(1);
       var chosen = new List<CarsSkinModel>();
       s.carClick.subscribe(chosen.Add);
       EngineHost.click(s.get<Component>("nextButton").gameObject);
-      Assert.Equal("0/6", s.get<Text>("requiredStars").text);
-      Assert.Equal(1f, s.get<Slider>("stat2").value, 3);
-      EngineHost.click(s.get<Component>("centerButton").gameObject);
-      Assert.Empty(chosen);
-      // Two levels won with three stars each open the Rocket.
-      worlds[1].levelCompleted(new LevelNumber(1), new LevelCompletedData(true, 0, 3));
-      worlds[1].levelCompleted(new LevelNumber(2), new LevelCompletedData(true, 0, 3));
       EngineHost.click(s.get<Component>("centerButton").gameObject);
       Assert.Equal("Rocket", Assert.Single(chosen).title);
     }

@@ -17,10 +17,10 @@ using Object = UnityEngine.Object;
 
 namespace Tests {
   public class PlayTests {
-    const string FINISH2 = FINISH + "(Clone)";
+    internal const string FINISH2 = FINISH + "(Clone)";
 
     // World 1's five levels won: world 2 opens (its dialog leads to world select).
-    static readonly string[] world1Won = lines(toWorld1, win(5), "click Button1");
+    internal static readonly string[] world1Won = lines(toWorld1, win(5), "click Button1");
     static readonly string[] toWorld2 = { "click WorldButton(Clone)#2/button", "click playButton", "click Level1" };
 
     // What the game printed after the n-th (from 1) time the line was played, up to the next line.
@@ -32,20 +32,6 @@ namespace Tests {
     }
 
     const string MISSING = "! no active object";
-
-    [Fact]
-    public void driveALevelToTheFinishAndLoseWithAFlippedCar() {
-      var output = new Session().playFromStart(lines("click start", "click WorldButton(Clone)/button", "click playButton",
-        "click Level2", "show", "click Level1", "show", "press goButton", "keydown RightArrow", "wait 1s", "keyup RightArrow",
-        "release goButton", "key Space", FINISH, "wait 2s", "show", "click restartOnWin", FLIP,
-        "wait 1s", "show"));
-      var shown = Session.shows(output);
-      Assert.Contains("levelSelect [screen]", shown[0]);
-      Assert.Contains("goButton [button] \"Go\"", shown[1]);
-      Assert.Contains("level  <color=grey>1</color>  finished", shown[2]);
-      // Flipped and not moving (for more than 4 s since it last moved): the car is lost.
-      Assert.Contains("revive [screen]", shown[3]);
-    }
 
     [Fact]
     public void rcTurboAndFirefighterWaterAndMonkeys() {
@@ -112,34 +98,44 @@ namespace Tests {
         "click chhotaEventButton", "wait 15s", "move Coin(Clone) 0 0"));
       Assert.StartsWith(MISSING, after(timedOut, "move Coin(Clone) 0 0"));
     }
-
-    [Fact]
-    public void everyPuzzlePieceFoundThenEveryPartSlottedOnTheSolveScreen() {
-      const string PIECE = "send Car(Clone)/body OnTriggerEnter2D PuzzlePiece";
-      var output = new Session().playFromStart(lines(world1Won, "click WorldButton(Clone)#2/button", "click playButton",
-        "click Level7", "show", "click Level1", FINISH2, "wait 1s", "click next", FINISH2, "wait 1s", "click next",
-        PIECE, "wait 4s", FINISH2, "wait 1s", "click next", PIECE, "wait 4s", FINISH2, "wait 1s", "click next",
-        PIECE, "wait 1.8s", "show", "wait 3s", FINISH2, "wait 1s",
-        "click homeOnWin", "click start", "click WorldButton(Clone)#2/button", "click playButton", "wait 2s", "show",
-        "click Level7", "show", "drag Part0_0 -10 100", "show", "drag Part0_0 -90 -100", "drag Part1_0 -120 0",
-        "drag Part2_0 -140 0", "show"));
-      var shown = Session.shows(output);
-      // No piece yet: the puzzle stays closed.
-      Assert.Contains("levelSelect [screen]", shown[0]);
-      Assert.Contains("allParts \"/3\"", shown[1]);
-      // Levels 3, 4 and 5 held the puzzle's three pieces.
-      Assert.Contains("currentPlacedPuzzleParts \"3\"\n        maxPuzzlePartCount \"3\"", shown[2]);
-      Assert.Contains("handTransform", shown[3]);
-      Assert.Contains("slottedCount \"0/3\"", shown[3]);
-      // Dropped off its slot it stays loose (the tutorial hand is gone); on its slot it snaps in.
-      Assert.DoesNotContain("handTransform", shown[4]);
-      Assert.Contains("slottedCount \"0/3\"", shown[4]);
-      Assert.Contains("slottedCount \"3/3\"", shown[5]);
-    }
   }
 
   [Collection("engine")]
   public class PlayEngineTests {
+    [Fact]
+    public void driveALevelToTheFinishAndLoseWithAFlippedCar() {
+      // Played in-process to see what the controls do to the car: Go or Space runs the motor, an
+      // arrow key tilts the car.
+      var seen = new List<(float motorSpeed, float torque)>();
+      void see() {
+        var body = PlayScreen.carInstance.get.body;
+        seen.Add((body.GetComponent<WheelJoint2D>().motor.motorSpeed, body.totalTorque));
+        body.totalTorque = 0;
+      }
+      var output = new Session().playInProcess(() => {
+        run(lines(gates, "click start", "click WorldButton(Clone)/button", "click playButton", "click Level2", "show",
+          "click Level1", "show"));
+        foreach (var input in new[] {
+          new[] { "press goButton" }, new[] { "release goButton" }, new[] { "keydown Space" }, new[] { "keyup Space", "keydown RightArrow" }
+        }) {
+          run(input);
+          run("wait 0.2s");
+          see();
+        }
+        run("keyup RightArrow", FINISH, "wait 2s", "show", "click restartOnWin", FLIP, "wait 1s", "show");
+      });
+      // The motor runs while Go is held, stops when it is released, runs on Space; right tilts back.
+      Assert.Equal(new[] { -1500f, 0, -1500, 0 }, seen.Select(x => x.motorSpeed));
+      Assert.True(seen[3].torque < 0);
+      Assert.Equal(0, seen[2].torque);
+      var shown = Session.shows(output);
+      Assert.Contains("levelSelect [screen]", shown[0]);
+      Assert.Contains("goButton [button] \"Go\"", shown[1]);
+      Assert.Contains("level  <color=grey>1</color>  finished", shown[2]);
+      // Flipped and not moving (for more than 4 s since it last moved): the car is lost.
+      Assert.Contains("revive [screen]", shown[3]);
+    }
+
     // A car: its body (with the wheels' joint) and two wheels.
     static Car car() {
       var c = new GameObject("car").AddComponent<Car>();
@@ -248,16 +244,6 @@ namespace Tests {
       Assert.Equal(1, gauge.fillAmount);
       EngineHost.click(turbo);
       Assert.Equal(3000, c.wheelSpeed);
-
-      // Two racers finished before the player: third place.
-      var counter = ui.get<FinishPlaceCounter>("finishCounter");
-      counter.racerFinished();
-      counter.racerFinished();
-      var places = new List<FinishPlace>();
-      ui.onRCFinished.subscribe(places.Add);
-      ui.completedLevel(10);
-      Assert.Equal(new[] { FinishPlace.Third }, places);
-      Assert.Equal("3", counter.get<Text>("placeText").text);
       destroy(c, ui);
     }
 
@@ -320,27 +306,44 @@ namespace Tests {
     }
 
     [Fact]
-    public void puzzlePickUpSlowsTheGameWhileItCelebrates() {
-      Time.timeScale = 1;
-      var sku = "test" + Guid.NewGuid().ToString("N");
-      var box = new GameObject("box").AddComponent<PuzzleBox>();
-      PuzzleSolveScreen.playerPrefVal(sku, 1, 1).value = PuzzleSolveScreen.PartState.Collected;
-      var ui = B.ui("pickUp", null).AddComponent<PuzzlePickUpUI>();
-      B.fill(ui, 2);
-      ui.partPickedUp(box, null, null, 0.5f, sku);
-      Program.wait(0.4f);
-      Assert.False(ui.gameObject.activeSelf);
-      Program.wait(0.2f);
-      Assert.True(ui.gameObject.activeSelf);
-      Assert.Equal(0.1f, Time.timeScale, 3);
-      Assert.Equal("/6", ui.get<Text>("allParts").text);
-      Assert.Equal("0", ui.get<Text>("currentlyCollectedParts").text);
-      Program.wait(3);
-      Assert.False(ui.gameObject.activeSelf);
-      Assert.Equal(1, Time.timeScale, 3);
-      Assert.Equal("1", ui.get<Text>("currentlyCollectedParts").text);
-
-      destroy(box, ui);
+    public void everyPuzzlePieceFoundSlowsTheGameFliesToThePanelAndEveryPartIsSlotted() {
+      // Played in-process to see the game's time scale while a pick-up is celebrated.
+      const string PIECE = "send Car(Clone)/body OnTriggerEnter2D PuzzlePiece";
+      var timeScales = new List<float>();
+      var output = new Session().playInProcess(() => {
+        run(lines(gates, PlayTests.world1Won, "click WorldButton(Clone)#2/button", "click playButton",
+          "show", "click Level7", "click Level1", PlayTests.FINISH2, "wait 1s", "click next", PlayTests.FINISH2, "wait 1s", "click next",
+          PIECE, "wait 4s", PlayTests.FINISH2, "wait 1s", "click next", PIECE, "wait 4s", PlayTests.FINISH2, "wait 1s", "click next",
+          PIECE, "wait 1.8s", "show"));
+        timeScales.Add(Time.timeScale);
+        run("wait 3s");
+        timeScales.Add(Time.timeScale);
+        run(PlayTests.FINISH2, "wait 1s", "click homeOnWin", "click start", "click WorldButton(Clone)#2/button", "click playButton",
+          "show", "wait 2s", "show", "click Level7", "show", "drag Part0_0 -10 100", "show", "drag Part0_0 -90 -100",
+          "drag Part1_0 -120 0", "drag Part2_0 -140 0", "show");
+      });
+      var shown = Session.shows(output);
+      // No piece yet: levels 3-5 show a part to find, and the puzzle stays closed.
+      Assert.Contains("puzzlePart", MenuTests.under(shown[0], "Level3"));
+      Assert.DoesNotContain("puzzlePart", MenuTests.under(shown[0], "Level2"));
+      Assert.Contains("lockImage", MenuTests.under(shown[0], "Level7"));
+      Assert.DoesNotContain("screen_view(screen=Puzzle Solve)", output.Split("> click Level1")[0]);
+      // The third piece: celebrated with the game slowed to a tenth, then normal time again.
+      Assert.Contains("allParts \"/3\"", shown[1]);
+      Assert.Equal(new[] { 0.1f, 1f }, timeScales);
+      // Back on the panel the last piece flies to the counter; the puzzle opens.
+      Assert.DoesNotContain("puzzlePart", MenuTests.under(shown[2], "Level5"));
+      Assert.DoesNotContain("lockImage", MenuTests.under(shown[2], "Level7"));
+      Assert.Contains("currentPlacedPuzzleParts \"2\"", shown[2]);
+      Assert.Contains("puzzleImage", shown[2]);
+      Assert.Contains("currentPlacedPuzzleParts \"3\"\n        maxPuzzlePartCount \"3\"", shown[3]);
+      Assert.DoesNotContain("puzzleImage", shown[3]);
+      Assert.Contains("handTransform", shown[4]);
+      Assert.Contains("slottedCount \"0/3\"", shown[4]);
+      // Dropped off its slot it stays loose (the tutorial hand is gone); on their slots all snap in.
+      Assert.DoesNotContain("handTransform", shown[5]);
+      Assert.Contains("slottedCount \"0/3\"", shown[5]);
+      Assert.Contains("slottedCount \"3/3\"", shown[6]);
     }
   }
 }

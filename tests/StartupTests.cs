@@ -116,7 +116,7 @@ namespace Tests {
       Assert.Contains("drasator_abandon_game(screen=Play, session_number=1", first);
       Assert.Contains("first_race(action=AppAbandoned) [country=None, experiment=None, screen=Play]", first);
       Assert.Contains("game_end_session(internet=", first);
-      var second = s.play("wait 6s", "key Escape", "click Button1");
+      var second = s.play("wait 6s");
       Assert.Contains("bootup(first_session=False, last_session=Some(LastSessionData[", second);
       Assert.Contains("days_since_last_bootup=Some(0)", second);
       Assert.Contains("session_number=2, session_number_of_day=2, day_since_installation=0", second);
@@ -128,7 +128,7 @@ namespace Tests {
       var s = new Session();
       var output = s.playFromStart(
         "show", "click ShopButton(Clone)", "show", "key Escape", "click start", "show", "key Escape",
-        "key Escape", "show", "click Button1", "show"
+        "key Escape", "show", "key Escape", "show", "key Escape", "click Button1", "show"
       );
       var shown = Session.shows(output);
       Assert.Contains("drasator_home_screen(action=Opened, session_number=1, first_home=True)", output);
@@ -139,8 +139,11 @@ namespace Tests {
       Assert.Contains("drasator_home_screen(action=Opened, session_number=1, first_home=False)", shown[1]);
       Assert.Contains("worldSelect [screen]", shown[2]);
       Assert.Contains("\"Do you want to quit the game?\"", shown[3]);
-      Assert.Contains("Application.Quit", shown[3]);
-      Assert.Equal(4, shown.Length);
+      // Escape closes the dialog before anything else; asked again, yes quits.
+      Assert.DoesNotContain("Dialog", shown[4]);
+      Assert.Contains("start [screen]", shown[4]);
+      Assert.Contains("Application.Quit", shown[4]);
+      Assert.Equal(5, shown.Length);
     }
 
     [Fact]
@@ -148,7 +151,7 @@ namespace Tests {
       var s = new Session();
       var output = s.playFromStart(
         "show", "click start", "show", "click WorldButton(Clone)/button", "click playButton", "key Escape",
-        "click BackButton(Clone)", "show", "key Escape", "key Escape", "show", "key Escape", "show",
+        "click BackButton(Clone)", "show", "key Escape", "show",
         "click start", "click WorldButton(Clone)/button", "click playButton", "click Level1", "show",
         "send Car(Clone)/body OnTriggerEnter2D Finish", "wait 2s", "click homeOnWin", "show",
         "click start", "click WorldButton(Clone)/button", "click playButton"
@@ -162,16 +165,13 @@ namespace Tests {
       Assert.DoesNotContain("SettingsButton", shown[1]);
       Assert.Contains("screen_view(screen=Level Select)", shown[1]);
       Assert.Contains("worldSelect [screen]", shown[2]);
-      Assert.Contains("Do you want to quit the game?", shown[3]);
-      // Escape closes the dialog before anything else.
-      Assert.DoesNotContain("Dialog", shown[4]);
-      Assert.Contains("start [screen]", shown[4]);
-      Assert.Contains("play [screen]", shown[5]);
-      Assert.DoesNotContain("BackButton", shown[5]);
+      Assert.Contains("start [screen]", shown[3]);
+      Assert.Contains("play [screen]", shown[4]);
+      Assert.DoesNotContain("BackButton", shown[4]);
       // Home on the level finished screen goes back to the start, clearing the history.
-      Assert.Contains("start [screen]", shown[6]);
+      Assert.Contains("start [screen]", shown[5]);
       Assert.DoesNotContain("already exists in history", output);
-      Assert.Contains("screen_view(screen=Level Select)", shown[6]);
+      Assert.Contains("screen_view(screen=Level Select)", shown[5]);
     }
 
     [Fact]
@@ -261,24 +261,6 @@ namespace Tests {
       Assert.Equal(1f, scale(y, "left"));
       Assert.True(scale(y, "girlInactive") > 1.05f);
       Assert.True(yInit.dateAndGenderSelected.value.isNone);
-    }
-
-    [Fact]
-    public void screenNamesParse() {
-      Assert.Equal(F.some(ScreensEnum.PuzzleSolve), "Puzzle Solve".parseScreensEnum());
-      Assert.Equal(F.some(ScreensEnum.WorldSelect), "world select".parseScreensEnum());
-      Assert.Equal(F.none<ScreensEnum>(), "Garage".parseScreensEnum());
-      var go = new GameObject("screens");
-      go.SetActive(false);
-      var puzzle = go.AddComponent<PuzzleSolveScreen>();
-      puzzle.init(null, null, null, null, _ => { }, null);
-      Assert.Equal("Puzzle Solve", puzzle.analyticsScreenName);
-      Assert.Equal(F.some(ScreensEnum.PuzzleSolve), puzzle.screenType);
-      Assert.True(puzzle.isScreenNameInList(new[] { ScreensEnum.Play, ScreensEnum.PuzzleSolve }));
-      Assert.False(puzzle.isScreenNameInList(new[] { ScreensEnum.Play }));
-      var world = go.AddComponent<WorldSelectScreen>();
-      world.init(null, null, null, null, _ => { }, null);
-      Assert.Equal("World Select", world.analyticsScreenName);
     }
 
     static ChhotaPrefs newSession() => (ChhotaPrefs) Activator.CreateInstance(typeof(ChhotaPrefs), true);

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's 2D physics (Rigidbody2D, Collider2D, Collision2D, joints):
 // keeps the values code sets and simulates nothing; forces are not integrated and bodies move
-// only where code moves them. Collisions are made by the host or a test and sent as messages.
+// only where code moves them. The host or a test sends trigger and collision messages; nothing
+// here makes a Collision2D.
 namespace UnityEngine {
   public enum ForceMode2D { Force, Impulse }
 
@@ -48,19 +49,12 @@ namespace UnityEngine {
 
   public struct ContactPoint2D {
     public Vector2 point, normal;
-
-    public ContactPoint2D(Vector2 point, Vector2 normal) { this.point = point; this.normal = normal; }
   }
 
-  // One contact with another collider, as the host or a test reports it.
+  // One contact with another collider, as the engine reports it.
   public class Collision2D {
     public readonly Collider2D collider;
     public readonly ContactPoint2D[] contacts;
-
-    public Collision2D(Collider2D collider, ContactPoint2D[] contacts) {
-      this.collider = collider;
-      this.contacts = contacts;
-    }
 
     public GameObject gameObject => collider.gameObject;
   }

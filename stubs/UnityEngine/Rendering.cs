@@ -66,7 +66,7 @@ namespace UnityEngine {
 
   public class Camera : Behaviour { }
 
-  public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+  public enum FogMode { }
 
   public static class RenderSettings {
     public static Color fogColor;

@@ -7,7 +7,7 @@ namespace UnityEngine.EventSystems {
   public class BaseEventData { }
 
   public class PointerEventData : BaseEventData {
-    public enum InputButton { Left, Right, Middle }
+    public enum InputButton { Left }
 
     public Vector2 position;
     // None: the host's pointer is on an overlay canvas.

@@ -90,11 +90,17 @@ namespace Assets.Code.Endless {
       this.description = description;
     }
 
-    /// <summary>A level mission is for its world; a highest-level mission for the world of the highest level.</summary>
+    /// <summary>
+    /// A level mission is for its level; a highest-level mission for the highest level. matches
+    /// tells whether a level is the one asked about.
+    /// </summary>
+    bool isMissionFor(Fn<PlayerMissions.WorldLevelId, bool> matches, PlayerMissions.WorldLevelId highestLevel) =>
+      data.missionLevel.fold(data.type == MissionType.CompleteHighestLevel && matches(highestLevel), matches);
+
     public bool isMissionForWorld(uint world, PlayerMissions.WorldLevelId highestLevel) =>
-      data.missionLevel.fold(
-        data.type == MissionType.CompleteHighestLevel && highestLevel.world == world,
-        l => l.world == world
-      );
+      isMissionFor(l => l.world == world, highestLevel);
+
+    public bool isMissionForLevel(PlayerMissions.WorldLevelId level, PlayerMissions.WorldLevelId highestLevel) =>
+      isMissionFor(level.Equals, highestLevel);
   }
 }

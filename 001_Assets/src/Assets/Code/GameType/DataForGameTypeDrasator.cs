@@ -15,8 +15,8 @@ namespace Assets.Code.GameType {
         public GummyBearAnims drasatorAnimsPrefab;
 
         public override IEnumerable<UnvalidatedIAP> allIAPs() {
-            // The local shadows the field on purpose: nameof(refillFuel) yields the ID
-            // "DataForGameTypeDrasator.refillFuel", and this.refillFuel reads the field.
+            // The local shadows the field on purpose: the ID is "DataForGameTypeDrasator.refillFuel",
+            // and this.refillFuel reads the field.
             var refillFuel = new UnvalidatedIAP($"{nameof(DataForGameTypeDrasator)}.{nameof(DataForGameTypeDrasator.refillFuel)}", this.refillFuel);
             return base.allIAPs().Concat(refillFuel);
         }

@@ -28,8 +28,10 @@ namespace Assets.Code.Init {
 
     /// <summary>Starts the LORVARELAds subsystem if it has not started yet.</summary>
     public virtual void init() {
-      foreach (var delayed in adsSystem.leftValue)
-        if (delayed is ITryInitSubsystem<LORVARELAds> tryInit) tryInit.tryInit();
+      foreach (var delayed in adsSystem.leftValue) {
+        var tryInit = delayed as ITryInitSubsystem<LORVARELAds>;
+        if (tryInit != null) tryInit.tryInit();
+      }
       if (Log.d.isInfo()) Log.d.info($"{GetType().Name}: beltarix={beltarixAds}, lorvarelAds={lorvarelAds}");
     }
   }

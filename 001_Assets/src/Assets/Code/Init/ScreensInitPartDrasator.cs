@@ -92,7 +92,8 @@ namespace Assets.Code.Init {
       var highest = highestWorldLevelUnlocked();
       if (screen is WorldSelectScreen)
         screens.worldSelect.initMission(gameData.playerMissions.currentMission(highest, wModels), highest);
-      if (screen is LevelSelectScreenForwarder levelSelect)
+      var levelSelect = screen as LevelSelectScreenForwarder;
+      if (levelSelect)
         levelSelect.currentScreen.initMission(
           gameData.playerMissions.currentMission(highest, wModels), highest, (uint) wModels.IndexOf(selectedWorld.value) + 1
         );
@@ -109,9 +110,7 @@ namespace Assets.Code.Init {
     Option<MissionDataWithDesc> missionForThisRace() {
       var highest = highestWorldLevelUnlocked();
       var played = new PlayerMissions.WorldLevelId((uint) wModels.IndexOf(selectedWorld.value) + 1, selectedLevelNumber);
-      return gameData.playerMissions.currentMission(highest, wModels).filter(m => m.data.missionLevel.fold(
-        m.data.type == MissionType.CompleteHighestLevel && played.Equals(highest), l => l.Equals(played)
-      ));
+      return gameData.playerMissions.currentMission(highest, wModels).filter(m => m.isMissionForLevel(played, highest));
     }
   }
 }

@@ -26,11 +26,13 @@ namespace Assets.Code.Screens {
       GameCoinsModel gameCoins, string[] worldTitles, IRxVal<bool> canBoost
     ) {
       boosts = F.some<Action<CarSelectScreen>>(s => s.boostInit(boostModels, dialogFactory, gameCoins, worldTitles, canBoost));
-      if (currentScreen is CarSelectScreen cs) boosts.get(cs);
+      var cs = currentScreen as CarSelectScreen;
+      if (cs) boosts.get(cs);
     }
 
     protected override ISubscription initScreen() {
-      if (currentScreen is CarSelectScreen cs) foreach (var b in boosts) b(cs);
+      var cs = currentScreen as CarSelectScreen;
+      if (cs) foreach (var b in boosts) b(cs);
       return currentScreen.carClick.subscribe(_carClick.push);
     }
   }
@@ -49,7 +51,8 @@ namespace Assets.Code.Screens {
     protected override ISubscription initScreen() {
       // LevelSelectPanelSimple brings its own init, which subscribes its buttons but the puzzle one.
       var puzzle = Subscription.empty;
-      if (currentScreen is LevelSelectPanelSimple simple) {
+      var simple = currentScreen as LevelSelectPanelSimple;
+      if (simple) {
         simple.init(selectedWorld.value);
         foreach (var b in F.opt(simple.GetComponentsInChildren<LevelButton>(true).ElementAtOrDefault(Endless.EndlessLevel.PUZZLE_LEVEL.value)))
           puzzle = b.onClick.subscribe(_ => _puzzleClick.push(F.unit));
@@ -63,7 +66,7 @@ namespace Assets.Code.Screens {
     }
 
     public override bool handleBack() =>
-      currentScreen is IScreenElement e ? e.handleBack() : base.handleBack();
+      currentScreen is IScreenElement ? ((IScreenElement) currentScreen).handleBack() : base.handleBack();
   }
 
   public class LevelFinishedScreenForwarder : ScreenForwarder<LevelFinishedScreenBase> {
@@ -81,7 +84,8 @@ namespace Assets.Code.Screens {
     protected override ISubscription initScreen() {
       var s1 = currentScreen.showIncentivized.subscribe(_showIncentivized.push);
       var s2 = currentScreen.showInterstitial.subscribe(_showInterstitial.push);
-      var s3 = currentScreen is LevelFinishedScreenDrasator d
+      var d = currentScreen as LevelFinishedScreenDrasator;
+      var s3 = d
         ? d.buttonTapped.subscribe(_buttonTapped.push) : Subscription.empty;
       return new Subscription(() => { s1.unsubscribe(); s2.unsubscribe(); s3.unsubscribe(); });
     }

@@ -22,7 +22,7 @@ namespace Assets.Code.Screens {
   /// the finish trigger and asks for the revive screen when the car is lost.
   /// </summary>
   public class PlayScreen : Screen, IMB_FixedUpdate {
-    public readonly struct CarInput {
+    public struct CarInput {
       public readonly bool forward, back;
       public readonly float tilt;
 
@@ -167,7 +167,8 @@ namespace Assets.Code.Screens {
       var ff = ui as FirefighterPlayUI;
       if (ff) ff.init(car);
       var rc = ui as RCPlayUI;
-      if (rc && car is Car rcCar) rc.init(rcCar);
+      var rcCar = car as Car;
+      if (rc && rcCar) rc.init(rcCar);
       playUI = ui.some();
 
       var riderSprites = car.carSprites ? car.carSprites.GetComponentInChildren<ChhotaCarSpritesBinding>() : null;

@@ -18,7 +18,7 @@ namespace Assets.Code.Utils {
       root = parent ? parent : new GameObject(name).dontDestroyOnLoad().transform;
     }
 
-    static GameObject goOf(T t) => t is GameObject go ? go : ((Component) (Object) t).gameObject;
+    static GameObject goOf(T t) => t is GameObject ? (GameObject) (Object) t : ((Component) (Object) t).gameObject;
 
     public T borrow() {
       while (free.Count > 0) {

@@ -53,12 +53,16 @@ namespace Assets.modules.legacy_block_bar {
       withEachIndAndElement((_, e) => act(e));
 
     public void withEachIndAndElement(Act<int, BlockBarElementWithGradientAndState> act) {
-      for (var i = 0; i < elements.Count; i++)
-        if (elements[i] is BlockBarElementWithGradientAndState e) act(i, e);
+      for (var i = 0; i < elements.Count; i++) {
+        var e = elements[i] as BlockBarElementWithGradientAndState;
+        if (e) act(i, e);
+      }
     }
 
     public void withIndElement(int index, Act<BlockBarElementWithGradientAndState> act) {
-      if (index >= 0 && index < elements.Count && elements[index] is BlockBarElementWithGradientAndState e) act(e);
+      if (index < 0 || index >= elements.Count) return;
+      var e = elements[index] as BlockBarElementWithGradientAndState;
+      if (e) act(e);
     }
   }
 }

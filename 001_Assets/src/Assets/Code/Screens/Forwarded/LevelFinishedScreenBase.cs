@@ -43,6 +43,8 @@ namespace Assets.Code.Screens.Forwarded {
     protected override void init() {
       base.init();
 
+      // Analytics report retry and home only from the win variant, while navigation events fire
+      // for both variants. Retry is reported before the restart it leads to.
       restartOnWin.onClick.subscribe(_ => AE_FirstRaceExts.report(analytics, AE_FirstRace.Action.ClearedRetry, true));
       // Restart the level easily from outside of the screen
       var restartHelper = 
@@ -63,8 +65,6 @@ namespace Assets.Code.Screens.Forwarded {
         .join(homeOnLose.onClick)
         .subscribe(_ => eventStream.push(onHomeClicked));
 
-      // Analytics report home and retry only from the win variant, while navigation events fire
-      // for both variants.
       homeOnWin.onClick.subscribe(_ => AE_FirstRaceExts.report(analytics, AE_FirstRace.Action.ClearedHome, true));
     }
 

@@ -5,17 +5,14 @@ namespace Assets.Code.Screens.PlayUI {
   public enum FinishPlace : byte { First = 1, Second = 2, Third = 3, Fourth = 4 }
 
   /// <summary>
-  /// Counts the racers that crossed the finish line; the player's place is one more than that
-  /// count, shown in placeText.
+  /// The player's place at the finish, shown in placeText: no other racer crosses the finish line
+  /// in this game, so it is first.
   /// </summary>
   public class FinishPlaceCounter : MonoBehaviour {
     [SerializeField] Text placeText;
-    public int finishedBefore { get; private set; }
-
-    public void racerFinished() => finishedBefore++;
 
     public FinishPlace playerFinished() {
-      var place = (FinishPlace) Mathf.Clamp(finishedBefore + 1, 1, 4);
+      const FinishPlace place = FinishPlace.First;
       if (placeText) placeText.text = ((int) place).ToString();
       return place;
     }

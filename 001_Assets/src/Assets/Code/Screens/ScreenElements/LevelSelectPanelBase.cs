@@ -32,9 +32,7 @@ namespace Assets.Code.Screens.ScreenElements {
     public void initMission(Option<MissionDataWithDesc> mission, PlayerMissions.WorldLevelId highest, uint worldNumber) {
       for (var i = 0; i < buttons.Count; i++) {
         var id = new PlayerMissions.WorldLevelId(worldNumber, new LevelId(i));
-        buttons[i].setMissionLabelActive(mission.exists(m => m.data.missionLevel.fold(
-          m.data.type == MissionType.CompleteHighestLevel && id.Equals(highest), l => l.Equals(id)
-        )));
+        buttons[i].setMissionLabelActive(mission.exists(m => m.isMissionForLevel(id, highest)));
       }
     }
 
