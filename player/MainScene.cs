@@ -253,7 +253,7 @@ namespace Player {
       return wb;
     }
 
-    // A level button: its lock, mission label and (for the simple panel) puzzle part icon.
+    // A level button with its click forwarder, filled (lock image, mission label).
     static LevelButton levelButton(Transform parent, string name) {
       var b = B.add<LevelButton>(parent, name);
       b.set("uiClickForwarder", b.gameObject.AddComponent<UIClickForwarder>());

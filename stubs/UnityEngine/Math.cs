@@ -193,7 +193,7 @@ namespace UnityEngine {
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
   }
 
-  // A 4x4 matrix, row-major fields mRC as the engine names them.
+  // A 4x4 matrix, row-major fields mRC as the engine names them (m30-m32, always 0 here, left out).
   public struct Matrix4x4 {
     public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m33;
 
