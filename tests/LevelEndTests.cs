@@ -222,6 +222,11 @@ namespace Tests {
       sounds.value = true;
       audio.Update();
       Assert.Equal(0.5f, source.volume, 4);
+      // Only on touch: with both wheels in the air the engine fades out over the frames.
+      audio.onlyOnTouch = true;
+      Program.wait(1);
+      Assert.InRange(source.volume, 0.1f, 0.25f);
+      audio.onlyOnTouch = false;
       audio.stopAudio();
       Assert.False(source.isPlaying);
       audio.playAudio();
@@ -236,6 +241,7 @@ namespace Tests {
       var sickSource = sick.GetComponent<AudioSource>();
       c.materialChanged = true;
       sick.fixedUpdate(true);
+      sick.Update();
       Assert.Same(sick.sickAudio, sickSource.clip);
       Assert.Equal(0.3f, sickSource.volume, 4);
       Assert.Equal(1f, sickSource.pitch);

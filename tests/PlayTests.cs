@@ -60,7 +60,7 @@ namespace Tests {
     public void missionsAndTheEndlessLevel() {
       var output = new Session().playFromStart(lines("click start", "show", toWorld1.Skip(1), "show", FINISH, "wait 2s", "show", "click rewardButton",
         "click rewardButton", "wait 5s", "show", "click next", FINISH, "wait 2s", "click next", FLIP, "wait 6s", "click cancelButton", "wait 1s",
-        "show", "click restartOnLose", FINISH, "wait 2s", "click next", win(2), "click Button1",
+        "show", "click restartOnLose", FINISH, "wait 2s", "click rewardButton", "wait 5s", "show", "click next", win(2), "click Button1",
         toWorld2, win(5, FINISH2), "click next", "wait 10", "move Car(Clone)/body 100 -100", "wait 1s", "show"));
       var shown = Session.shows(output);
       // The current mission is world 1's.
@@ -74,9 +74,11 @@ namespace Tests {
       // Level 3's mission failed with the level.
       Assert.Contains("descriptionText \"Finish level 3\"", shown[4]);
       Assert.Contains("failedGO", shown[4]);
+      // Won on the retry: the second summary's tap pays that mission's reward.
+      Assert.Contains("coins \"150\"", shown[5]);
       // The endless level: below the part's death line the car is lost.
       Assert.DoesNotContain("[Exception]", output);
-      Assert.Contains("revive [screen]", shown[5]);
+      Assert.Contains("revive [screen]", shown[6]);
     }
 
     [Fact]
@@ -188,6 +190,16 @@ namespace Tests {
       Assert.Equal(0, torque(300, -1));
       c.toggleLimitTilt(false);
       Assert.Equal(250, torque(50, 1));
+
+      // A wheel sprite set up on a slope keeps its place beside the physics wheel.
+      c.body.transform.eulerAngles = new Vector3(0, 0, 30);
+      c.leftWheel.transform.position = c.body.transform.TransformPoint(new Vector3(-1, -0.5f, 0));
+      var sprite = MainScene.child(c.body, "wheelSprite").AddComponent<WheelSprite>();
+      sprite.transform.localPosition = new Vector3(-1, -0.4f, 0);
+      sprite.init(c.leftWheel, c);
+      sprite.onLateUpdate(false);
+      Assert.Equal(-1, sprite.transform.localPosition.x, 3);
+      Assert.Equal(-0.4f, sprite.transform.localPosition.y, 3);
       destroy(c);
     }
 
@@ -259,10 +271,12 @@ namespace Tests {
             p.set(f, MainScene.child(p, f, x).transform);
           return p;
         }).ToArray();
+        var puzzle = MainScene.child(l, "PuzzlePart").AddComponent<EndlessPartBinding>();
         var bg = EngineHost.prefab(() => new GameObject("Background").AddComponent<EndlessLevelBackgroundTerrains>()
           .set("backgroundTerrains", new Ferr2DT_PathTerrain[0]).gameObject);
         e.set("level", l).set("parts", parts).set("partsWithEvents", new EndlessPartBinding[0])
           .set("levels", new[] { new EndlessLevel.LevelFromParts { parts = new[] { parts[1], parts[0] } } })
+          .set("puzzleLevel", new EndlessLevel.LevelFromParts { parts = new[] { puzzle } })
           .set("finishPrefab", EngineHost.prefab(() => new GameObject("Finish")))
           .set("backgroundTerrainsPrefab", bg.GetComponent<EndlessLevelBackgroundTerrains>());
         return l.gameObject;
@@ -272,6 +286,8 @@ namespace Tests {
       // What the level spawned stays in it (and goes with it).
       IEnumerable<EndlessPartBinding> spawned() => level.GetComponentsInChildren<EndlessPartBinding>().Where(p => p.name.EndsWith("(Clone)"));
 
+      // The puzzle level's part is hidden with the others until its level starts.
+      Assert.False(level.GetComponentsInChildren<EndlessPartBinding>(true).Single(p => p.name == "PuzzlePart").gameObject.activeSelf);
       var endless = level.GetComponent<EndlessLevel>();
       endless.startEndless(c);
       Assert.Equal(EndlessLevel.GameMode.Endless, endless.gameMode);

@@ -97,12 +97,14 @@ public class ReviveScreen : Assets.Code.Screens.Screen, IMB_OnEnable {
   }
 
   /// <summary>
-  /// Two 0.2 s steps, 0.4 s in total, on unscaled time, so it still plays when Time.timeScale is 0.
+  /// Two 0.2 s steps, 0.4 s in total, after which the button is back at full scale, on unscaled
+  /// time, so it still plays when Time.timeScale is 0.
   /// </summary>
   public static Sequence jelloButtonTween(Transform t) {
     return DOTween.Sequence()
       .Append(t.DOScale(new Vector3(1.2f, 0.8f, 1), 0.2f))
       .Append(t.DOScale(new Vector3(0.8f, 1.2f, 1), 0.2f))
+      .AppendCallback(() => t.localScale = Vector3.one)
       .SetUpdate(true);
   }
 

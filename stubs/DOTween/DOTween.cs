@@ -13,9 +13,10 @@ namespace DG.Tweening {
 
     public static Sequence Sequence() => add(new Sequence());
 
-    // Kills the running tweens of that target, and the sequences holding a tween of it.
-    public static void Kill(object targetOrId) {
-      foreach (var t in active.Where(t => t.hasTarget(targetOrId)).ToList()) t.kill(false);
+    // Kills the running tweens of that target, and the sequences holding a tween of it; complete
+    // first moves them to their end.
+    public static void Kill(object targetOrId, bool complete = false) {
+      foreach (var t in active.Where(t => t.hasTarget(targetOrId)).ToList()) t.kill(complete);
     }
 
     internal static T add<T>(T t) where T : Tween {

@@ -43,6 +43,6 @@ namespace DG.Tweening {
 
     public void DORestart() => tween?.restart();
 
-    public void DOTogglePause() => tween?.togglePause();
+    public void DOPause() => tween?.Pause();
   }
 }

@@ -127,8 +127,6 @@ namespace DG.Tweening {
       isPlaying = true;
     }
 
-    internal void togglePause() => isPlaying = !isPlaying;
-
     internal void kill(bool complete) {
       if (killed) return;
       if (complete && loops >= 0) {

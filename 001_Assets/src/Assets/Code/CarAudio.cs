@@ -29,11 +29,11 @@ namespace Assets.Code
         /// <summary>
         /// 0 while sounds are disabled in Settings, otherwise 1.
         /// </summary>
-        private float volumeMultiplier = 1;
+        protected float volumeMultiplier = 1;
         /// <summary>
         /// 0 while paused, otherwise 1.
         /// </summary>
-        private float secondMultiplier = 1;
+        protected float secondMultiplier = 1;
         private AudioMixerGroup carAudioMixerGroup;
         private bool goForward = false;
 
@@ -59,7 +59,7 @@ namespace Assets.Code
 			this.goForward = goForward;
         }
 
-        public void Update()
+        public virtual void Update()
         {
             // Does nothing until init has run.
             if (car == null) return;
@@ -71,13 +71,12 @@ namespace Assets.Code
             if (audio.pitch > maxPitch) 
                 audio.pitch = maxPitch;
 
-            // In the touch branch, this value is where the fade starts.
-            audio.volume = volume * volumeMultiplier * secondMultiplier;
             if (onlyOnTouch)
             {
                 float volToBe = 0;
                 // Fades toward full volume while either wheel touches something and toward silence
-                // otherwise. It uses unscaled time, so the fade keeps running when timeScale is 0.
+                // otherwise, from the volume the last frame left. It uses unscaled time, so the fade
+                // keeps running when timeScale is 0.
                 if (car.leftWheel.IsTouchingLayers() || car.rightWheel.IsTouchingLayers())
                 {
                     volToBe = volume;

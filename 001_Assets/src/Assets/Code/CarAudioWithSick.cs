@@ -28,12 +28,17 @@ namespace Assets.Code {
           audio.Play();
           if (healSound) healSound.play(1, Sounds.AudioType.Sound);
         }
-        // Normal pitch and volume logic runs only while not sick, keeping the sick clip at pitch 1
-        // and sickVolume.
         base.fixedUpdate(goForward);
       }
       // Stored last so the next step can detect the transition.
       previousState = car.materialChanged;
+    }
+
+    public override void Update() {
+      // Normal pitch and volume logic runs only while not sick, keeping the sick clip at pitch 1
+      // and sickVolume; the sound setting and pause still mute it.
+      if (!previousState) base.Update();
+      else audio.volume = sickVolume * volumeMultiplier * secondMultiplier;
     }
   }
 }

@@ -6,6 +6,7 @@ using Assets.Code.Models;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Reactive;
 
 namespace Assets.Code
 {
@@ -16,6 +17,7 @@ namespace Assets.Code
         public Text priceText;
 		
 		private CarsSkinModel model;
+		private ISubscription unlockedSubscription = Subscription.empty;
 
         public void setModel(CarsSkinModel model, int price)
         {
@@ -28,9 +30,11 @@ namespace Assets.Code
             carName.text = model.prefab.title;
             
             // Applies the current unlock state at once; the subscription then follows later
-            // changes. Unlocked cars show their name, locked ones their price.
+            // changes, until the next model or the button's end. Unlocked cars show their name,
+            // locked ones their price.
             showNameOrPrice(this.model.isUnlocked.value);
-            this.model.isUnlocked.subscribe(showNameOrPrice);
+            unlockedSubscription.unsubscribe();
+            unlockedSubscription = this.model.isUnlocked.subscribeWhileAlive(gameObject, showNameOrPrice);
         }
 
 		private void showNameOrPrice(bool showName)

@@ -189,7 +189,7 @@ namespace Assets.Code
 		        if (lightsOn)
 			        carLights.DOPlay();
 		        else
-			        carLights.DOTogglePause();
+			        carLights.DOPause();
 	        }
         }
 

@@ -13,10 +13,10 @@ namespace Assets.Code {
       this.carWheel = carWheel;
       this.car = car;
       initialPos = transform.localPosition;
-      initialPhysicsPos = currentWheelRelativePos();
-      // Fixed gap between sprite and physics wheel, captured before any motion so the sprite keeps
-      // its authored placement.
-      spriteToRealDiff = transform.localPosition - currentWheelRelativePos();
+      initialPhysicsPos = car.body.transform.worldToLocalMatrix.MultiplyVector(currentWheelRelativePos());
+      // Fixed gap between sprite and physics wheel in the body's space, captured before any motion
+      // so the sprite keeps its authored placement.
+      spriteToRealDiff = transform.localPosition - initialPhysicsPos;
     }
 
     public virtual void rotateWheelsInMenu(float ammount) {

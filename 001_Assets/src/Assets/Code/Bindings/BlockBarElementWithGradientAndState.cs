@@ -56,9 +56,12 @@ namespace Assets.Code.Bindings {
 
     /// <summary>
     /// Scales relative to the current scale. With 1.1 and .5 it reaches 110% at 0.5 s and is back
-    /// at 1 s; a call during the pulse starts from the mid-pulse scale.
+    /// at 1 s; a call during the pulse first completes it, so the new pulse starts from the rest scale.
     /// </summary>
-    public void animate() => gameObject.transform.DOScale(transform.localScale * scaleFactor, duration).SetLoops(2, LoopType.Yoyo).Play();
+    public void animate() {
+      DOTween.Kill(transform, true);
+      gameObject.transform.DOScale(transform.localScale * scaleFactor, duration).SetLoops(2, LoopType.Yoyo).Play();
+    }
 
     private void refresh() {
       var grad = gradientColor;

@@ -131,7 +131,9 @@ namespace Assets.Code.Cars {
 
       public void animateDrive() => runAnimation(driveAnimationName(driveAnimation));
 
-      public void animateHappyDrive() => runAnimation(backing.carHappyDrive);
+      public void animateHappyDrive() => runAnimation(
+        driveAnimation == ChhotaCarSpritesBinding.DriveAnimation.MOTORCYCLE ? backing.motorcycleHappyDrive : backing.carHappyDrive
+      );
 
       private void runAnimation(string animationName) {
         lastRunAnimation = animationName;

@@ -51,7 +51,7 @@ namespace Assets.Code.Endless {
 
     public void Awake() {
       // Hide every authored part so that only the chosen level's parts show up later.
-      foreach (var part in parts.Concat(partsWithEvents).Concat(levels.SelectMany(a => a.parts))) {
+      foreach (var part in parts.Concat(partsWithEvents).Concat(levels.SelectMany(a => a.parts)).Concat(puzzleLevel.parts)) {
         part.gameObject.SetActive(false);
       }
       if(backgroundTerrainsPrefab) backgroundTerrains = backgroundTerrainsPrefab.clone(Vector3.zero, Quaternion.identity, transform);

@@ -147,7 +147,7 @@ namespace Assets.Code.Init {
           if (Parts.tlpgame_ads)
             startConsentGate(analytics, onFinish);
           else
-            ASync.StartCoroutine(initialize(analytics, initAsTestMode, F.none<AgeGateData>(), onFinish));
+            startInit(analytics, F.none<AgeGateData>(), onFinish);
         });
     }
 
@@ -234,7 +234,7 @@ namespace Assets.Code.Init {
     void sceneLoadProgress(float p) { slider.value = sceneLoadStart + p * sceneLoadRange; }
 
     /// <summary>
-    /// One slot per InitStageName value; the bar reaches 1 only if every stage reports and the
+    /// One slot per InitStageName value; the bar reaches 1 once every stage has reported and the
     /// final loadProgress call runs once more.
     /// </summary>
     static readonly int REST_TOTAL_STEPS = Enum.GetValues(typeof(InitStageName)).Length;
@@ -246,12 +246,12 @@ namespace Assets.Code.Init {
       foreach (var text in statusText) {
         status.text = text;
       }
-      // Steps start at 1 after the scene load, so step 1 sits exactly at sceneLoadEnd and each
-      // later step adds restLoadRange / REST_TOTAL_STEPS. Example: with sceneLoadEnd 0.7 and 8
-      // stages, step 3 gives 0.7 + 2/8 * 0.3 = 0.775. Step 0 resets the bar to zero.
+      // Steps start at 1 after the scene load, and each step fills restLoadRange / REST_TOTAL_STEPS
+      // past sceneLoadEnd, so the final step N fills the bar. Example: with sceneLoadEnd 0.7 and 8
+      // stages, step 3 gives 0.7 + 3/8 * 0.3 = 0.8125. Step 0 resets the bar to zero.
       slider.value = step == 0
         ? 0
-        : sceneLoadEnd + (step - 1f) / REST_TOTAL_STEPS * restLoadRange;
+        : sceneLoadEnd + (float) step / REST_TOTAL_STEPS * restLoadRange;
       if (Log.d.isDebug()) Log.d.debug($"[Loader loadProgress] step={step} slider={slider.value} {statusText}");
       currentStep++;
     }

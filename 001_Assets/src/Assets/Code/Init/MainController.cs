@@ -204,7 +204,7 @@ namespace Assets.Code.Init {
         createAdsPart: () => new AdsInitPartFKRs(
           offerwall: offerwall,
           wModels: modelsInitPart.wModels, analytics: analytics, iab: iab,
-          lorvarelConfig: Future.unfulfilled<LORVARELConfig>(),
+          lorvarelConfig: lorvarelConfig.future,
           greedyGameManager: greedyGameManager,
           adsSystem: adsSystem
         ),

@@ -277,7 +277,7 @@ namespace Assets.Code.Screens {
       // When nothing is saved yet, an unlocked car from the current world is looked up instead.
       if (lastSku.value.Equals("")) {
         foreach (CarsSkinModel car in world.currentWorldCarsSkinModels.find(x => x.isUnlocked.value))
-          selectedIndex = skuToIndex(car.title);
+          selectedIndex = skuToIndex(car.prefab.uniqueId);
       }
 
       currentPage = indexToPage(selectedIndex);

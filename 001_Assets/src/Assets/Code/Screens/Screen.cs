@@ -106,7 +106,7 @@ using Assets.Code.Screens.Factories;
 		}
 
 		public override string ToString() {
-			return "Screen["+ analyticsScreenName;
+			return "Screen["+ analyticsScreenName + "]";
 		}
 
         /// <summary>

@@ -46,8 +46,10 @@ public class SoundInfo : SoundInfoBase {
       }
       catch (Exception e) {
         Log.d.error(e, this);
-        // On failure a new silent AudioSource is returned, so callers still get a usable object.
+        // On failure a new silent AudioSource is returned, so callers still get a usable object;
+        // it is destroyed half a second later, as a played one is after its clip.
         var go = new GameObject("Audio error");
+        Destroy(go, 0.5f);
         return go.AddComponent<AudioSource>();
       }
     }

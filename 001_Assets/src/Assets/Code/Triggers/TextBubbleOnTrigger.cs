@@ -55,6 +55,8 @@ public class TextBubbleOnTrigger : MonoBehaviour, IMB_OnTriggerEnter2D, IMB_Upda
           wait = new WaitForSeconds(dur);
         }
         yield return wait;
+        // A close during the typing ends it, so no second close is scheduled.
+        if (state == State.Closing) yield break;
       }
       state = State.FinishedTyping;
       // When closeAfterDelay is off, the bubble closes only on a tap or on an outside call to

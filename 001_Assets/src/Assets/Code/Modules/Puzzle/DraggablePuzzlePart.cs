@@ -53,8 +53,7 @@ namespace Assets.Code.Modules.Puzzle {
           Vector2.one * size
         );
 
-        // Handlers are never unsubscribed; Dispose clears only onSlotted, so ending a drag inside
-        // the slot after Dispose throws a NullReferenceException.
+        // Dispose unsubscribes them, so a disposed Init no longer moves or slots the piece.
         backing.onBeginDrag += onBeginDrag;
         backing.onEndDrag += onEndDrag;
         backing.onDrag += onDrag;
@@ -112,6 +111,9 @@ namespace Assets.Code.Modules.Puzzle {
 
       public void Dispose() {
         onSlotted = null;
+        backing.onBeginDrag -= onBeginDrag;
+        backing.onEndDrag -= onEndDrag;
+        backing.onDrag -= onDrag;
       }
     }
     
