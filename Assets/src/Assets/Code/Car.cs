@@ -68,7 +68,7 @@ namespace Assets.Code {
     public Option<DOTweenAnimation> getCarLightsOpt() => carLightsOpt.value;
 
     #pragma warning disable 169
-    private void onWheelContact1(Collision2D c) => lastWheelLeftCollision = Time.time;
+    private void onLeftWheelContact(Collision2D c) => lastWheelLeftCollision = Time.time;
 
     private bool smoothMaxSpeedOn => smoothMaxSpeed;
     private bool smoothSpeedupOn => smoothSpeedup;
@@ -79,8 +79,8 @@ namespace Assets.Code {
       wheelJoints = GetComponentsInChildren<WheelJoint2D>();
       hingeJoints = GetComponentsInChildren<HingeJoint2D>();
       sliders = GetComponentsInChildren<SliderJoint2D>();
-      if (leftWheel) leftWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(onWheelContact1);
-      if (rightWheel) rightWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(onWheelContact);
+      if (leftWheel) leftWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(onLeftWheelContact);
+      if (rightWheel) rightWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(onRightWheelContact);
       base.init(realPlayer);
     }
 
@@ -126,16 +126,16 @@ namespace Assets.Code {
         }
       }
 
-      float wheelSpeedr = accelerate ? wheelSpeed * calculatedBoost * speedCoef * speedLowerCoef : 0.0f;
-      float wheelForcer = wheelForce;
-      bool accelerateR = accelerate;
+      float motorSpeed = accelerate ? wheelSpeed * calculatedBoost * speedCoef * speedLowerCoef : 0.0f;
+      float motorTorque = wheelForce;
+      bool useMotor = accelerate;
 
       // Braking on release holds the wheels with a zero-speed motor at brakeWheelForce, so the
       // motor stays on even though accelerate is false.
       if (backBrake) {
-        wheelSpeedr = 0.0f;
-        wheelForcer = brakeWheelForce;
-        accelerateR = true;
+        motorSpeed = 0.0f;
+        motorTorque = brakeWheelForce;
+        useMotor = true;
       }
       #endregion
 
@@ -146,13 +146,13 @@ namespace Assets.Code {
           JointMotor2D motor = joint.motor;
           // Wheel joints take a negated speed and hinge joints a positive one, so both drive the
           // car the same way.
-          motor.motorSpeed = -wheelSpeedr;
-          motor.maxMotorTorque = wheelForcer;
+          motor.motorSpeed = -motorSpeed;
+          motor.maxMotorTorque = motorTorque;
           joint.motor = motor;
-          bool enableMotor = accelerateR;
+          bool enableMotor = useMotor;
           // With disableMotorOnHighSpeed, a wheel already spinning faster than the target drops
           // its motor instead of being held back to the target speed.
-          if (!backBrake && disableMotorOnHighSpeed && joint.jointSpeed < -wheelSpeedr) {
+          if (!backBrake && disableMotorOnHighSpeed && joint.jointSpeed < -motorSpeed) {
             enableMotor = false;
           }
           joint.useMotor = enableMotor;
@@ -160,11 +160,11 @@ namespace Assets.Code {
         for (int i = 0; i < hingeJoints.Length; i++) {
           var joint = hingeJoints[i];
           JointMotor2D motor = joint.motor;
-          motor.motorSpeed = wheelSpeedr;
-          motor.maxMotorTorque = wheelForcer;
+          motor.motorSpeed = motorSpeed;
+          motor.maxMotorTorque = motorTorque;
           joint.motor = motor;
-          bool enableMotor = accelerateR;
-          if (!backBrake && disableMotorOnHighSpeed && joint.jointSpeed > wheelSpeedr) {
+          bool enableMotor = useMotor;
+          if (!backBrake && disableMotorOnHighSpeed && joint.jointSpeed > motorSpeed) {
             enableMotor = false;
           }
           joint.useMotor = enableMotor;
@@ -243,6 +243,6 @@ namespace Assets.Code {
 
     #pragma warning disable 169
     private void onTerrainContact(Collision2D c) { if (c.gameObject.layer == (int) SRLayers.Terrain) doMud = true; }
-    private void onWheelContact(Collision2D c) => lastWheelCollision = Time.time;
+    private void onRightWheelContact(Collision2D c) => lastWheelCollision = Time.time;
   }
 }

@@ -33,7 +33,7 @@ namespace Assets.Code
         /// <summary>
         /// 0 while paused, otherwise 1.
         /// </summary>
-        protected float secondMultiplier = 1;
+        protected float pauseMultiplier = 1;
         private AudioMixerGroup carAudioMixerGroup;
         private bool goForward = false;
 
@@ -49,7 +49,7 @@ namespace Assets.Code
             audio = gameObject.AddComponent<AudioSource>();
             audio.clip = audioClip;
             audio.loop = true;
-            audio.volume = volume * volumeMultiplier * secondMultiplier;
+            audio.volume = volume * volumeMultiplier * pauseMultiplier;
             audio.outputAudioMixerGroup = carAudioMixerGroup;
             playAudio();
         }
@@ -82,11 +82,11 @@ namespace Assets.Code
                     volToBe = volume;
                 }
 
-                audio.volume = volumeMultiplier * secondMultiplier * Mathf.Lerp(audio.volume, volToBe, Time.unscaledDeltaTime * touchFadeSpeed);
+                audio.volume = volumeMultiplier * pauseMultiplier * Mathf.Lerp(audio.volume, volToBe, Time.unscaledDeltaTime * touchFadeSpeed);
             }
             else
             {
-                audio.volume = volume * volumeMultiplier * secondMultiplier;
+                audio.volume = volume * volumeMultiplier * pauseMultiplier;
             }
         }
 
@@ -95,12 +95,12 @@ namespace Assets.Code
         /// </summary>
         public void pause()
         {
-            secondMultiplier = 0;
+            pauseMultiplier = 0;
         }
 
         public void resume()
         {
-            secondMultiplier = 1;
+            pauseMultiplier = 1;
         }
 
         public void stopAudio()

@@ -38,7 +38,7 @@ namespace Assets.Code {
       // Normal pitch and volume logic runs only while not sick, keeping the sick clip at pitch 1
       // and sickVolume; the sound setting and pause still mute it.
       if (!previousState) base.Update();
-      else audio.volume = sickVolume * volumeMultiplier * secondMultiplier;
+      else audio.volume = sickVolume * volumeMultiplier * pauseMultiplier;
     }
   }
 }

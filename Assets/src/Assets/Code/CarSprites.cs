@@ -96,7 +96,7 @@ namespace Assets.Code
             if (cargoPrefab != null)
             {
                 // Spawned at the body's pose but not parented. FixedUpdate keeps it there.
-                cargo = (Rigidbody2D)Instantiate(cargoPrefab, car.body.transform.position, car.body.transform.rotation);
+                cargo = Instantiate(cargoPrefab, car.body.transform.position, car.body.transform.rotation);
             }
             
             if (customAudio)
@@ -108,7 +108,7 @@ namespace Assets.Code
             onInitialize.Invoke();
         }
 
-        public void rotateWheels(float ammount)
+        public void rotateWheels(float amount)
 		{
             if (animator)
             {
@@ -116,8 +116,8 @@ namespace Assets.Code
                 animator.SetFloat("speed", 1);
             }
             
-            leftSprite?.rotateWheelsInMenu(ammount);
-			rightSprite?.rotateWheelsInMenu(ammount);
+            leftSprite?.rotateWheelsInMenu(amount);
+			rightSprite?.rotateWheelsInMenu(amount);
 		}
 
 		/// <summary>
@@ -219,13 +219,13 @@ namespace Assets.Code
 	        var color = spriteRenderers.get(0).map(a => a.color) || 
 	                    spineRenderers.get(0).map(a => a.Skeleton.GetColor());
 	        
-	        foreach (Color _ in color)
+	        foreach (Color startColor in color)
 	        {
 		        // A new fade cancels the running one and continues from the current alpha.
 		        foreach (Coroutine coroutine in fadingCoroutine)
 			        StopCoroutine(coroutine);
 			        
-		        fadingCoroutine = StartCoroutine(spriteAndSkeletonAlphaFade(spriteRenderers, spineRenderers, _.a, targetAlpha, time)).some();
+		        fadingCoroutine = StartCoroutine(spriteAndSkeletonAlphaFade(spriteRenderers, spineRenderers, startColor.a, targetAlpha, time)).some();
 	        }
         }
 
@@ -249,11 +249,11 @@ namespace Assets.Code
         private void setAlphaValue(SpriteRenderer[] srArray, SkeletonAnimation[] spineArray)
         {
 	        // Every renderer gets the shared alpha, overwriting its own.
-	        foreach (var _ in srArray)
-		        _.color = _.color.withAlpha(_alpha.value);
+	        foreach (var spriteRenderer in srArray)
+		        spriteRenderer.color = spriteRenderer.color.withAlpha(_alpha.value);
 
-	        foreach (var _ in spineArray)
-		        _.skeleton.SetColor(_.skeleton.GetColor().withAlpha(_alpha.value));
+	        foreach (var spineAnimation in spineArray)
+		        spineAnimation.skeleton.SetColor(spineAnimation.skeleton.GetColor().withAlpha(_alpha.value));
         }
 
         private IEnumerator spriteAlphaFade(float from, float to, float time)

@@ -41,7 +41,7 @@ namespace Assets.Code {
     private readonly PrefVal<bool> firstHomePrefVal = PrefVal.player.boolean("first-home", true);
     private readonly PrefVal<bool> userUsedIAP = PrefVal.player.boolean("user-used-iap");
 
-    public readonly PrefVal<int> missionFunnelMissonsCompleted = PrefVal.player.integer("misson-funnel-missions");
+    public readonly PrefVal<int> missionFunnelMissionsCompleted = PrefVal.player.integer("misson-funnel-missions");
 
     public TimeSpan sessionTime => DateTime.UtcNow - sessionStart;
 

@@ -12,7 +12,7 @@ namespace Assets.Code {
       direction = Vector3.Normalize(anchor.localPosition - initialPos);
     }
     
-    public override void rotateWheelsInMenu(float ammount) { }
+    public override void rotateWheelsInMenu(float amount) { }
     
     public override void onLateUpdate(bool wheelPositionsLocked) {
       var worldToLocalMatrix = car.body.transform.worldToLocalMatrix;

@@ -19,8 +19,8 @@ namespace Assets.Code {
       spriteToRealDiff = transform.localPosition - initialPhysicsPos;
     }
 
-    public virtual void rotateWheelsInMenu(float ammount) {
-      transform.Rotate(new Vector3(0, 0, ammount));
+    public virtual void rotateWheelsInMenu(float amount) {
+      transform.Rotate(new Vector3(0, 0, amount));
     }
 
     protected Vector3 currentWheelRelativePos() {

@@ -73,7 +73,7 @@ namespace Code.Init {
           binding.left.onClick.map(_ => -1)
         ).join(
           binding.right.onClick.map(_ => 1)
-        ).subscribe(adp);
+        ).subscribe(moveSelection);
 
         // Only slides play the click sound, at most once per 0.15 s of unscaled time, so fast
         // slides do not stack sounds.
@@ -135,7 +135,8 @@ namespace Code.Init {
       }
 
       void updateDisplay() {
-        // Stores the wrapped index, so later lookups and steps in adp start from a valid position.
+        // Stores the wrapped index, so later lookups and steps in moveSelection start from a valid
+        // position.
         currentElementIdx = wrapElement(currentElementIdx);
         binding.text1.text = elementDisplayText(currentElementIdx - 1);
         binding.text2.text = elementDisplayText(currentElementIdx);
@@ -158,8 +159,8 @@ namespace Code.Init {
         return elementIdx;
       }
       
-      void adp(int pages) {
-        currentElementIdx += pages;
+      void moveSelection(int steps) {
+        currentElementIdx += steps;
         updateDisplay();
       }
     }

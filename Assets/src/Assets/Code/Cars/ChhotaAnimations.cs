@@ -56,8 +56,7 @@ namespace Assets.Code.Cars {
         // Counts consecutive completions of the same animation name, so event routines can wait
         // for N loops.
         backing.animation.state.Complete += (state, index, loop) => {
-          var anim = state.GetCurrent(index).animation;
-          var name = anim.Name;
+          var name = state.GetCurrent(index).animation.Name;
           if (name == lastCompletedAnimationName) lastCompletedAnimationCount++;
           else {
             lastCompletedAnimationName = name;
@@ -114,13 +113,13 @@ namespace Assets.Code.Cars {
 
       public void run() => runAnimation(backing.run);
 
-      public IEnumerator eventAnimationRoutine(ChhotaEvent.AnimData type) {
+      public IEnumerator eventAnimationRoutine(ChhotaEvent.AnimData animData) {
         backing.animation.loop = true;
-        backing.animation.timeScale = type.actionTimeScale;
-        runAnimation(eventAnimationName(type.eventType));
+        backing.animation.timeScale = animData.actionTimeScale;
+        runAnimation(eventAnimationName(animData.eventType));
         // The count is zero until the event animation itself completes, so with eventTimes at zero
         // or below this wait ends at once.
-        while (lastAnimationCompletedTimes < type.eventTimes) {
+        while (lastAnimationCompletedTimes < animData.eventTimes) {
           yield return null;
         }
 

@@ -185,15 +185,15 @@ namespace Assets.Code.Endless {
       var newPart = Instantiate(futurePart, transform);
       newPart.initRandomlyEnabledElements(gameMode);
       // Offset the copy so its startPos lands exactly on the previous part's end point.
-      var newEndPos = futurePart.transform.position - futurePart.startPos.position + lastPos;
+      var newPartPos = futurePart.transform.position - futurePart.startPos.position + lastPos;
 
       // currentPart counts prepared parts, not spawned ones. The gap grows each time it applies,
       // e.g. with spacing 2 the gaps are 2, then 4, then 6. A value of 0 disables it.
       if (increaseBlockSpacingEveryNBlocks != 0 && currentPart % increaseBlockSpacingEveryNBlocks == 0) {
         currentBlockSpacingSize += blockSpacingSize;
-        newEndPos.x += currentBlockSpacingSize;
+        newPartPos.x += currentBlockSpacingSize;
       }
-      newPart.transform.position = newEndPos;
+      newPart.transform.position = newPartPos;
       newPart.gameObject.SetActive(true);
       lastPos = newPart.endPos.position;
       activeParts.AddLast(newPart);

@@ -41,7 +41,7 @@ namespace Assets.Code.Endless {
     public Mission[] missions = new Mission[0];
 
     public Option<MissionDataWithDesc> currentMission(WorldLevelId highest, ImmutableArray<WorldModel> wModels) {
-      for (var i = ChhotaPrefs.instance.missionFunnelMissonsCompleted.value; i < missions.Length; i++) {
+      for (var i = ChhotaPrefs.instance.missionFunnelMissionsCompleted.value; i < missions.Length; i++) {
         var m = missions[i];
         if (m.type == MissionType.CompleteLevel) {
           var done = m.world >= 1 && m.world <= wModels.Length &&

@@ -77,7 +77,7 @@ namespace Assets.Code.Init {
 
       stageReporting.start(InitStageName.ModelsInit);
       yield return null;
-      var mc = new ModelsInitPart(
+      var modelsInitPart = new ModelsInitPart(
         gameData, iabOpt.map<IAPStateProvider>(a => a),
         tlpgame.analytics, timing
       );
@@ -121,7 +121,7 @@ namespace Assets.Code.Init {
         main.rateUs, main.additionalButtonsPanel, main.background, main.noAds, isLevelTestMode,
         main.offerwallButtonPositions, main.menuTerrain, main.backgroundAudio,
         main.unlockScreens, main.buyWholeGameScreens,
-        RxRef.a(false), mc, tlpgame.analytics, dialogFactory,
+        RxRef.a(false), modelsInitPart, tlpgame.analytics, dialogFactory,
         noAdsDisabled, mainLogoTextureReplacement, ggManager, adsSystem, lorvarelConfig
       );
     }

@@ -140,7 +140,7 @@ namespace Assets.Code.Init {
         adBoostAvailable, modelsInitPart.boostModels.Values.ToImmutableArray()
       );
 
-      var clearCoinsAvailable = iab.fold(RxVal.cached(false), a => a.billingSupported.toRxVal().map(_ => _.flatten().isSome));
+      var freeCoinsAvailable = iab.fold(RxVal.cached(false), a => a.billingSupported.toRxVal().map(_ => _.flatten().isSome));
       // Starts as false until the screens part fulfils inBuyCoinsScreenPromise. After that it
       // follows the supplied value, so the banner can show before screens exist.
       var inBuyCoinsScreen = FutureExts.toRxVal(Future<IRxVal<bool>>.async(out var inBuyCoinsScreenPromise), false);
@@ -149,12 +149,12 @@ namespace Assets.Code.Init {
       var inIABError = FutureExts.toRxVal(Future<IRxVal<bool>>.async(out var inIABErrorPromise), false);
       // Free coins are offered only when billing is supported and the buy-coins screen is not
       // open. For example, billing on with the shop open gives false.
-      bool calcShowClearCoins(bool bs, bool ibcs) => bs && !ibcs;
+      bool calcShowFreeCoins(bool billingSupported, bool inBuyCoins) => billingSupported && !inBuyCoins;
       // The banner needs coins to be available, the shop not to be open and no IAB error. Any one
       // of these being true is enough to hide it.
       var showFreeCoinsBanner =
-        clearCoinsAvailable.zip(inBuyCoinsScreen).map(_ => _.ua(calcShowClearCoins))
-          .zip(inIABError).map(t => t.ua((ba, ips) => ba && !ips));
+        freeCoinsAvailable.zip(inBuyCoinsScreen).map(_ => _.ua(calcShowFreeCoins))
+          .zip(inIABError).map(t => t.ua((showCoins, inError) => showCoins && !inError));
       
       var notifications = LocalNotifications.createInstance();
       // Fuel model configured with 10 and 180 seconds. What these stand for is defined by
@@ -231,16 +231,16 @@ namespace Assets.Code.Init {
           // Wall-clock start, used to compute the session duration reported when the app is
           // abandoned.
           var sessionStart = DateTime.Now;
-          var internerReachable = Application.internetReachability;
+          var internetReachable = Application.internetReachability;
           // Refreshes the cached reachability every 10 seconds and returns true each time, so
           // polling continues. The end-session event then reports the most recent sample rather
           // than reading reachability while the app is being abandoned.
           EveryXSeconds(10, () => {
-            internerReachable = Application.internetReachability;
+            internetReachable = Application.internetReachability;
             return true;
           });
           DrasatorAnalytics.onAppAbandoned.subscribe(_ => 
-            analytics.report(new AE_GameEndSession(internerReachable, gameState.gameCoins.coins,
+            analytics.report(new AE_GameEndSession(internetReachable, gameState.gameCoins.coins,
             (DateTime.Now - sessionStart).toDuration(), screensPart.sc.active.value,
             screensPart.sc.adShownFromCurrentScreen)));
           // refillFuelIap is set through an object initialiser after construction, so the

@@ -79,7 +79,7 @@ namespace Assets.Code.Init {
         screens.missionPopup.initInfo(m.description, m.data.reward);
         if (!data.won) screens.missionPopup.showCompleteOrFailed(false);
         else {
-          ChhotaPrefs.instance.missionFunnelMissonsCompleted.value++;
+          ChhotaPrefs.instance.missionFunnelMissionsCompleted.value++;
           screens.missionPopup.showCompleteSummary(
             gameCoinsView.transform.position, () => gameCoins.coins += (int) m.data.reward
           );

@@ -101,22 +101,22 @@ namespace Assets.Code.Screens {
             }
 
             private DraggablePuzzlePart clonePuzzlePiece(DraggablePuzzlePart puzzlePiece) {
-                var newPossiblePlacesClone = Instantiate(puzzlePiece);
-                newPossiblePlacesClone.glowCanvas.gameObject.SetActive(false);
+                var pieceClone = Instantiate(puzzlePiece);
+                pieceClone.glowCanvas.gameObject.SetActive(false);
                 // F.opt wraps the optional component, so the loop body runs only when the clone
                 // has one.
                 foreach (var clickEventReceiver in 
-                    F.opt(newPossiblePlacesClone.gameObject.GetComponent<InvisibleUIClickEventsReceiver>())
+                    F.opt(pieceClone.gameObject.GetComponent<InvisibleUIClickEventsReceiver>())
                 ) {
                     // The faded copy must not catch taps meant for the real piece underneath.
                     clickEventReceiver.raycastTarget = false;
                 }
                 // Sharing the hand's parent keeps the clone in the same space the hand moves in;
                 // the world position is set on the next line.
-                newPossiblePlacesClone.transform.SetParent(backing.handTransform.transform.parent, false);
-                newPossiblePlacesClone.transform.position = puzzlePiece.transform.position;
-                applyAlpha(newPossiblePlacesClone.renderer, .5f);
-                return newPossiblePlacesClone;
+                pieceClone.transform.SetParent(backing.handTransform.transform.parent, false);
+                pieceClone.transform.position = puzzlePiece.transform.position;
+                applyAlpha(pieceClone.renderer, .5f);
+                return pieceClone;
             }
         }
     }

@@ -11,8 +11,8 @@ namespace Assets.MiniScripts.CodeEvents {
 
     public override void onEvent() {
       // Applies the rotation offset only when a play screen exists.
-      foreach (PlayScreen descent in PlayScreen.instance) {
-        descent.setRotationOffset(rotation, duration, easeType);
+      foreach (PlayScreen playScreen in PlayScreen.instance) {
+        playScreen.setRotationOffset(rotation, duration, easeType);
       }
     }
   }

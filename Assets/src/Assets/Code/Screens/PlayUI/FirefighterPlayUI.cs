@@ -40,9 +40,9 @@ namespace Assets.Code.Screens.PlayUI {
       foreach (var cannon in maybeCannon) {
         cannon.init(car.body, true);
         // Sprays only while the button is held: press turns the cannon on, release turns it off.
-        var ff = water.gameObject.EnsureComponent<UIDownUpForwarder>();
-        ff.onUp.subscribe(_ => cannon.enableCannon(false));
-        ff.onDown.subscribe(_ => cannon.enableCannon(true));
+        var waterDownUp = water.gameObject.EnsureComponent<UIDownUpForwarder>();
+        waterDownUp.onUp.subscribe(_ => cannon.enableCannon(false));
+        waterDownUp.onDown.subscribe(_ => cannon.enableCannon(true));
       }
       // A car without a cannon gets one added with false, so the monkey button still has an
       // activeTarget to check.

@@ -106,12 +106,12 @@ namespace Assets.Code.Screens.PlayUI {
     }
 
     public virtual PlayScreen.CarInput fixedUpdateControls() {
-      float a = 0;
+      float tilt = 0;
       // Right lowers and left raises, so pressing both gives 0, for example 1 minus 1.
-      if (tiltRightTouching()) a--;
-      if (tiltLeftTouching()) a++;
+      if (tiltRightTouching()) tilt--;
+      if (tiltLeftTouching()) tilt++;
 
-      return new PlayScreen.CarInput(false, false, a);
+      return new PlayScreen.CarInput(false, false, tilt);
     }
 
     public virtual void init(WorldBinding selectedWorld) {}

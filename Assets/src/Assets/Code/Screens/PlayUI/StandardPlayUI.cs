@@ -28,11 +28,11 @@ namespace Assets.Code.Screens.PlayUI {
     /// </summary>
     public override PlayScreen.CarInput fixedUpdateControls() {
       var orig = base.fixedUpdateControls();
-      var goButton = this.goButton.isDown;
-      goButton |= Input.GetKey(KeyCode.JoystickButton0);
-      goButton |= Input.GetKey(KeyCode.UpArrow);
-      goButton |= Input.GetKey(KeyCode.Space);
-      return new PlayScreen.CarInput(goButton || orig.forward, orig.back, orig.tilt);
+      var goPressed = goButton.isDown;
+      goPressed |= Input.GetKey(KeyCode.JoystickButton0);
+      goPressed |= Input.GetKey(KeyCode.UpArrow);
+      goPressed |= Input.GetKey(KeyCode.Space);
+      return new PlayScreen.CarInput(goPressed || orig.forward, orig.back, orig.tilt);
     }
 
     /// <summary>

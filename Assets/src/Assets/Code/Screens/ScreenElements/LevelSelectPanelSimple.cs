@@ -32,8 +32,8 @@ namespace Assets.Code.Screens.ScreenElements {
         // The puzzle level's button gets no click subscription, so its clicks never reach
         // _levelButtonClick.
         if (i != EndlessLevel.PUZZLE_LEVEL.value)
-          buttons[i].onClick.subscribe(ll => {
-            _levelButtonClick.push(ll);
+          buttons[i].onClick.subscribe(levelId => {
+            _levelButtonClick.push(levelId);
           });
       }
     }
