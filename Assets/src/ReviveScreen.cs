@@ -83,7 +83,7 @@ public class ReviveScreen : Assets.Code.Screens.Screen, IMB_OnEnable {
         showIncentivizedAd().onComplete(result => {
           // Ad is going to play
           if (result.isSome) {
-            result.@get.onComplete(success => {
+            result.get.onComplete(success => {
               // Handle
               if (success) {
                 revivedForAdCount++;

@@ -38,8 +38,6 @@ namespace Assets.Code
                 carName.text = carPrefab.title;
             }
 
-		    var spriteRenderers = car.gameObject.GetComponentsInChildren<SpriteRenderer>();
-
             // Added after scaling, in the parent's local units.
             car.transform.localPosition += (Vector3) car.iconOffset;
 		}

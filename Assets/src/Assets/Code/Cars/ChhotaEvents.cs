@@ -48,8 +48,7 @@ namespace Assets.Code.Cars {
     private static readonly WaitForFixedUpdate waitFixed = new WaitForFixedUpdate();
 
     public Option<ChhotaEvent> getChhotaEvent() {
-      var targetOpt = activeTarget.opt();
-      var eventOpt = targetOpt.flatMap(col => {
+      var eventOpt = activeTarget.opt().flatMap(col => {
         var ce = col.GetComponent<ChhotaEvent>();
         // The trigger collider may sit on a child of the event object, so the parent is checked as
         // well.

@@ -126,8 +126,7 @@ namespace Assets.Code.Init {
       }
 
       foreach (var ads in adsPart.lorvarelAds) {
-        var opt = ads.showRewarded(analyticsName);
-        return opt.map(result => result.videoWatched);
+        return ads.showRewarded(analyticsName).map(result => result.videoWatched);
       }
       return none<Future<bool>>();
     }
@@ -143,7 +142,7 @@ namespace Assets.Code.Init {
           BuyBoxScreen.notEnoughCoinsDialog(dialogFactory)
             .onComplete(result => {
               if (result)
-                sc.eventStream.push(new ScreenEventOpenShop(Assets.Code.Screens.Events.ScreenEventOpenShop.Tab.Coins));
+                sc.eventStream.push(new ScreenEventOpenShop(ScreenEventOpenShop.Tab.Coins));
             });
         else {
           BuyBoxScreen.notEnoughCoinsInfo(dialogFactory);
@@ -153,7 +152,7 @@ namespace Assets.Code.Init {
         // The game goes back to the play screen before the game continues.
         sc.backTo(screens.play);
         screens.play.continueGame();
-        // A current mission exists only when the game data is DataForGameTypeChhota, and is none
+        // A current mission exists only when the game data is DataForGameTypeDrasator, and is none
         // otherwise.
         var missionData = MissionData.fromMissionData(
           opt(gameData as DataForGameTypeDrasator).flatMap(currentMissionFor), screens.play.missionCompleted);
@@ -176,8 +175,7 @@ namespace Assets.Code.Init {
         // revive screen opens either way.
         foreach (var beltarix in adsPart.beltarixAds) {
             sc.setAdInvokedToTrue();
-            var task = beltarix.showAd();
-            task.onComplete(result => reportView(AE_AdShown.ShownAdType.Interstitial, result));
+            beltarix.showAd().onComplete(result => reportView(AE_AdShown.ShownAdType.Interstitial, result));
         }
         sc.changeScreen(screens.revive);
         return true;
@@ -236,6 +234,6 @@ namespace Assets.Code.Init {
     }
 
     Option<MissionDataWithDesc> currentMissionFor(DataForGameTypeDrasator data) =>
-      data.playerMissions.currentMission((PlayerMissions.WorldLevelId) highestWorldLevelUnlocked(), wModels);
+      data.playerMissions.currentMission(highestWorldLevelUnlocked(), wModels);
   }
 }

@@ -157,7 +157,7 @@ namespace Assets.Code.Screens {
               var boostLevel = tpl._1;
               var coins = tpl._2;
               // At level 30 or above, both plus icons and the price are hidden.
-              var isLevelMaxed = boostLevel >= 30;
+              var isLevelMaxed = boostLevel >= ChhotaBoostModel.MAX_LEVEL;
               var isCoinsMax = coins >= boostModel.priceForNextUpgrade();
               boostBindingClone.plusIconActive.gameObject.SetActive(isCoinsMax & !isLevelMaxed);
               boostBindingClone.plusIconInactive.gameObject.SetActive(!isCoinsMax & !isLevelMaxed);
@@ -181,7 +181,7 @@ namespace Assets.Code.Screens {
           });
           // Animates the block just reached. Level 16 gives index 0, and level 0 wraps to 14
           // through modPositive, so the index is never negative.
-          var animationIndex = (boostLevel - 1).modPositive((int) boostBindingClone.levels.maxActions);
+          var animationIndex = (boostLevel - 1).modPositive(boostBindingClone.levels.maxActions);
           boostBindingClone.levels.withIndElement(animationIndex, element => element.animate());
         });
 
@@ -257,10 +257,10 @@ namespace Assets.Code.Screens {
     void controlCarNameField(string carName, bool isUnlocked) {
       if (isUnlocked) carNameUnlocked.text = carName;
       else carNameLocked.text = carName;
-      toggelCarNameField(isUnlocked);
+      toggleCarNameField(isUnlocked);
     }
 
-    void toggelCarNameField(bool isUnlocked) {
+    void toggleCarNameField(bool isUnlocked) {
       carNameLocked.gameObject.SetActive(!isUnlocked);
       carNameUnlocked.gameObject.SetActive(isUnlocked);
     }

@@ -69,11 +69,9 @@ using Assets.Code.Screens.Factories;
 		public void init(IRxVal<WorldModel> selectedWorld, IObserver<ScreenEvent> eventStream, 
             LORVARELAnalytics analytics, IRxRef<BoostType> boostType, Act<MonoBehaviour> screenAction,
             DialogFactory dialogFactory) {
-			string name = GetType ().Name;
-
 			// Strips "Screen" and splits camel case, e.g. "PuzzleSolveScreen" becomes "Puzzle
 			// Solve".
-			baseScreenName = Regex.Replace(name.Replace("Screen", ""), "([a-z])([A-Z])", "$1 $2");
+			baseScreenName = Regex.Replace(GetType().Name.Replace("Screen", ""), "([a-z])([A-Z])", "$1 $2");
 
 			// Empty when the readable name matches no ScreensEnum value; isScreenNameInList then
 			// returns false.

@@ -45,7 +45,7 @@ namespace Assets.Code.Screens {
                 // Only Drasator bindings with a worldImage get an icon. Scale and offset go on the
                 // icon container, and the image keeps its own local transform inside it.
                 if (worldBindingDrasator != null && worldBindingDrasator.worldImage != null) {
-                    GameObject worldImage = Instantiate(((WorldBindingDrasator)worlds[i].binding).worldImage);
+                    GameObject worldImage = Instantiate(worldBindingDrasator.worldImage);
                     worldButton.worldIcon.localScale = Vector3.one * worldBindingDrasator.worldImageScale;
                     worldButton.worldIcon.localPosition = worldBindingDrasator.worldImageOffset;
                     worldImage.transform.SetParent(worldButton.worldIcon, false);
@@ -91,8 +91,7 @@ namespace Assets.Code.Screens {
                 for (int i = 0; i < buttons.Count; i++)
                 {
                     // World numbers are 1-based: buttons[0] asks about world 1.
-                    bool theMission = mission.isMissionForWorld((uint)i + 1, highestLevel);
-                    buttons[i].setMissionLabelActive(theMission);
+                    buttons[i].setMissionLabelActive(mission.isMissionForWorld((uint)i + 1, highestLevel));
                 }
             }
         }

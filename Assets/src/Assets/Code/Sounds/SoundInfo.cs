@@ -38,10 +38,8 @@ public class SoundInfo : SoundInfoBase {
           Range(volumeRange.min, volumeRange.max) * volume,
           false, 0f
         );
-        var destroyTime = source.clip.length;
-
         // The source is destroyed half a second after the clip length.
-        Destroy(source.gameObject, destroyTime + 0.5f);
+        Destroy(source.gameObject, source.clip.length + 0.5f);
         return source;
       }
       catch (Exception e) {

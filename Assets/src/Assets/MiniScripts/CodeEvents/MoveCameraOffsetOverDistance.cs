@@ -82,9 +82,8 @@ namespace Assets.MiniScripts.CodeEvents
 
         private void tweenCamera(float duration, Vector3 v)
         {
-            var v1 = v;
             foreach (var playScreen in PlayScreen.instance)
-                playScreen.customCameraOffset = new CameraOffsetData(v1, duration);
+                playScreen.customCameraOffset = new CameraOffsetData(v, duration);
         }
 
         private float getCameraPos(float start, float end) =>

@@ -78,8 +78,8 @@ namespace Assets.Code.Screens.Dialog {
     ) {
       var d = pool.borrow();
       d.show(message, false, pool, onBack,
-        buttons.thisValue.map(b => t(b.common, (Fn<ButtonAction>) (() => b.action))),
-        buttons.thatValue.map(b => t(b.common, (Fn<ButtonAction>) (() => b.action))));
+        buttons.thisValue.map(b => t(b.common, () => b.action)),
+        buttons.thatValue.map(b => t(b.common, () => b.action)));
       return d;
     }
 
