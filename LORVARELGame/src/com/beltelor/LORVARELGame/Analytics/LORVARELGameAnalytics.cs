@@ -37,7 +37,7 @@ namespace com.beltelor.LORVARELGame.Analytics {
       var services =
         ImmutableArray.Create(crunchy(deviceGeocoding, experimentNameF, getCurrentScreenData))
         .AddRange(settings.trackingIds.Select(id =>
-          (LORVARELAnalytics) new LogAnalyticsService($"tracking {id}", () => "")
+          new LogAnalyticsService($"tracking {id}", () => "")
         ));
       var analytics = new LORVARELAnalyticsStack(services);
       if (log.isDebug()) log.debug($"Analytics: {analytics}");

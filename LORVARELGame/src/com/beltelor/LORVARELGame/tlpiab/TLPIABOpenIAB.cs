@@ -213,9 +213,8 @@ namespace com.beltelor.LORVARELGame.tlpiab {
           storeSkusForEachIap.Select(a => a.Key.skuForSession(store, spVariant).store).ToArray();
 
         if (Log.d.isVerbose()) {
-          const string tag = "TLPIAB";
-          Log.d.verbose($"[{tag}] {nameof(storeSkusThatWillBeQueried)}: {storeSkusThatWillBeQueried.mkStringEnum(", ", "[", "]")}");
-          Log.d.verbose($"[{tag}] {nameof(storeSkuToIap)}: {storeSkuToIap.mkString('\n')}");
+          Log.d.verbose($"[{TAG}] {nameof(storeSkusThatWillBeQueried)}: {storeSkusThatWillBeQueried.mkStringEnum(", ", "[", "]")}");
+          Log.d.verbose($"[{TAG}] {nameof(storeSkuToIap)}: {storeSkuToIap.mkString('\n')}");
         }
 
         // Retry logic
@@ -334,17 +333,17 @@ namespace com.beltelor.LORVARELGame.tlpiab {
         foreach (var details in skuDetailses) {
           var sku = details.Sku;
 
-          var locationOpt = storeSkuToIAP.get(sku);
-          if (locationOpt.isSome) {
-            var loc = locationOpt.get;
+          var iapOpt = storeSkuToIAP.get(sku);
+          if (iapOpt.isSome) {
+            var iap = iapOpt.get;
 
-            var state = states.getState(loc);
+            var state = states.getState(iap);
             var storePrice = new StorePrice(details.Price);
             // A store price can be set only once per IAP. If two SKUs of one IAP both return
             // details, the second is logged as an error and dropped.
             if (!state.storePricePromise.tryComplete(storePrice)) {
               Log.d.error(
-                $"Details for SKU '{sku}' mapped to {loc}/{storePrice}, but its store price was already " +
+                $"Details for SKU '{sku}' mapped to {iap}/{storePrice}, but its store price was already " +
                 $"set to {state.storePrice}!"
               );
             }
